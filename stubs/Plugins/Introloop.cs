@@ -1,0 +1,29 @@
+// Stands in for E7.Introloop (a BGM player that loops a song after its intro). No audio: the player keeps
+// what is playing (IsPlaying true after Play/PlayFade, false after Stop/StopFade) and the mixer group.
+using UnityEngine;
+using UnityEngine.Audio;
+
+namespace E7.Introloop
+{
+    /// <summary>A song asset (loaded from an asset bundle by the game).</summary>
+    public class IntroloopAudio : ScriptableObject
+    {
+    }
+
+    public class IntroloopPlayer
+    {
+        private static IntroloopPlayer instance;
+        public static IntroloopPlayer Instance => instance ??= new IntroloopPlayer();
+
+        public bool IsPlaying { get; private set; }
+        /// <summary>The audio last played (kept after Stop).</summary>
+        public IntroloopAudio CurrentAudio { get; private set; }
+        public AudioMixerGroup MixerGroup { get; private set; }
+
+        public void SetMixerGroup(AudioMixerGroup audioMixerGroup) { MixerGroup = audioMixerGroup; }
+        public void Play(IntroloopAudio audio) { CurrentAudio = audio; IsPlaying = audio != null; }
+        public void PlayFade(IntroloopAudio audio, float fadeLengthSeconds) => Play(audio);
+        public void Stop() { IsPlaying = false; }
+        public void StopFade(float fadeLengthSeconds) => Stop();
+    }
+}

@@ -1,0 +1,40 @@
+// Stands in for spine-unity (namespace Spine.Unity): SkeletonDataAsset and the SkeletonRenderer /
+// SkeletonAnimator components. Nothing is drawn or animated; the components only keep their data asset.
+using UnityEngine;
+
+namespace Spine.Unity
+{
+    /// <summary>A skeleton's data (loaded from asset bundles as "&lt;name&gt;_SkeletonData"); only its name matters.</summary>
+    public class SkeletonDataAsset : ScriptableObject
+    {
+        public SkeletonDataAsset() { }
+        public SkeletonDataAsset(string assetName) { name = assetName; }
+
+        /// <summary>Drops the loaded skeleton data; nothing is loaded here.</summary>
+        public void Clear() { }
+    }
+
+    public class SkeletonRenderer : MonoBehaviour
+    {
+        public SkeletonDataAsset skeletonDataAsset;
+        public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
+        public string initialSkinName;
+        public bool valid { get { return skeletonDataAsset != null; } }
+
+        /// <summary>Rebuilds the skeleton from skeletonDataAsset; nothing to build here.</summary>
+        public virtual void Initialize(bool overwrite) { }
+    }
+
+    /// <summary>Spine skeleton driven by a Unity Animator on the same object.</summary>
+    public class SkeletonAnimator : SkeletonRenderer
+    {
+    }
+
+    /// <summary>Spine skeleton driven by its own animation state.</summary>
+    public class SkeletonAnimation : SkeletonRenderer
+    {
+        public string AnimationName;
+        public bool loop;
+        public float timeScale = 1f;
+    }
+}

@@ -1,0 +1,315 @@
+// Stand-in for UnityEngine.Networking (UnityWebRequest and its handlers) and the legacy WWW / WWWForm:
+// real HTTP through HttpClient, run on a thread-pool task; isDone turns true when the response is in,
+// and the AsyncOperation that Send()/SendWebRequest() returns is what a coroutine yields on.
+// Setting GAME_SERVER_URL (e.g. http://127.0.0.1:5080) replaces every request's scheme, host and port,
+// keeping path and query, so the game's placeholder hosts reach the stand-in server on this machine.
+// Without it requests go where the URL says, with a short timeout. isError/isNetworkError mean a
+// transport failure (as in Unity 5.x); an HTTP error status only sets isHttpError and responseCode.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine.Networking;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler : IDisposable
+    {
+        internal byte[] _data;
+        public bool isDone { get; internal set; }
+        public virtual byte[] data => _data;
+        public virtual string text => _data == null ? null : Encoding.UTF8.GetString(_data);
+        public virtual void Dispose() { }
+    }
+
+    public class DownloadHandlerBuffer : DownloadHandler
+    {
+        public DownloadHandlerBuffer() { }
+        public static string GetContent(UnityWebRequest www) => www?.downloadHandler?.text;
+    }
+
+    public class UploadHandler : IDisposable
+    {
+        internal byte[] _data;
+        public byte[] data => _data;
+        public string contentType { get; set; }
+        public virtual void Dispose() { }
+    }
+
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { _data = data; }
+    }
+
+    /// <summary>What Send()/SendWebRequest() return: done when the request's response (or failure) is in.</summary>
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+        public override bool isDone
+        {
+            get
+            {
+                bool done = webRequest == null || webRequest.isDone;
+                if (done) InvokeCompleted();
+                return done;
+            }
+        }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public const string kHttpVerbGET = "GET";
+        public const string kHttpVerbHEAD = "HEAD";
+        public const string kHttpVerbPOST = "POST";
+        public const string kHttpVerbPUT = "PUT";
+        public const string kHttpVerbCREATE = "CREATE";
+        public const string kHttpVerbDELETE = "DELETE";
+
+        /// <summary>Seconds a request may take when its own timeout is 0 (and no local server is set).</summary>
+        public static int DefaultTimeoutSeconds = 10;
+
+        static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler
+        {
+            ConnectTimeout = TimeSpan.FromSeconds(3),
+            AllowAutoRedirect = true,
+            UseCookies = false,
+        }) { Timeout = Timeout.InfiniteTimeSpan };
+
+        readonly Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        volatile bool _done;
+        volatile bool _sent;
+        CancellationTokenSource _cts;
+        UnityWebRequestAsyncOperation _op;
+
+        public string url { get; set; }
+        public Uri uri { get => url == null ? null : new Uri(url); set => url = value?.ToString(); }
+        public string method { get; set; } = kHttpVerbGET;
+        public int timeout { get; set; }
+        public bool chunkedTransfer { get; set; }
+        public bool useHttpContinue { get; set; } = true;
+        public int redirectLimit { get; set; } = 32;
+        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
+        public bool disposeUploadHandlerOnDispose { get; set; } = true;
+        public UploadHandler uploadHandler { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+
+        public bool isDone => _done;
+        public bool isError => _done && error != null && !_httpErrorOnly;
+        public bool isNetworkError => isError;
+        public bool isHttpError => _done && responseCode >= 400;
+        public bool isModifiable => !_sent;
+        public string error { get; private set; }
+        bool _httpErrorOnly;
+        public long responseCode { get; private set; }
+        public float downloadProgress => _done ? 1f : 0f;
+        public float uploadProgress => _done ? 1f : 0f;
+        public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
+        public ulong uploadedBytes => (ulong)(uploadHandler?.data?.Length ?? 0);
+
+        public UnityWebRequest() { }
+        public UnityWebRequest(string url) { this.url = url; }
+        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        {
+            this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
+        }
+
+        public static UnityWebRequest Get(string uri)
+            => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+
+        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
+
+        public static UnityWebRequest Post(string uri, string postData)
+        {
+            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
+                new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = "application/x-www-form-urlencoded" });
+            return r;
+        }
+
+        public static UnityWebRequest Post(string uri, WWWForm form)
+        {
+            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
+                new UploadHandlerRaw(form?.data ?? new byte[0]) { contentType = "application/x-www-form-urlencoded" });
+            return r;
+        }
+
+        public static UnityWebRequest Put(string uri, byte[] bodyData)
+            => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
+
+        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
+
+        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
+        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
+
+        public void SetRequestHeader(string name, string value)
+        {
+            if (string.IsNullOrEmpty(name)) throw new ArgumentException("Cannot set a request header with a null or empty name");
+            _headers[name] = value ?? "";
+        }
+
+        public string GetRequestHeader(string name) => _headers.TryGetValue(name, out var v) ? v : null;
+        public string GetResponseHeader(string name) { lock (_responseHeaders) return _responseHeaders.TryGetValue(name, out var v) ? v : null; }
+        public Dictionary<string, string> GetResponseHeaders() { lock (_responseHeaders) return new Dictionary<string, string>(_responseHeaders); }
+
+        /// <summary>The old (pre-2017.2) name of SendWebRequest.</summary>
+        public AsyncOperation Send() => SendWebRequest();
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            if (_op != null) return _op;
+            _op = new UnityWebRequestAsyncOperation { webRequest = this };
+            _sent = true;
+            _cts = new CancellationTokenSource();
+            string target = RedirectUrl(url);
+            int seconds = timeout > 0 ? timeout : DefaultTimeoutSeconds;
+            _cts.CancelAfter(TimeSpan.FromSeconds(seconds));
+            var ct = _cts.Token;
+            Task.Run(() => Run(target, ct));
+            return _op;
+        }
+
+        public void Abort()
+        {
+            try { _cts?.Cancel(); } catch (ObjectDisposedException) { }
+        }
+
+        public void Dispose()
+        {
+            Abort();
+            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
+            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+        }
+
+        /// <summary>GAME_SERVER_URL's scheme, host and port, with the request's path and query.</summary>
+        internal static string RedirectUrl(string original)
+        {
+            string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            if (string.IsNullOrEmpty(server) || string.IsNullOrEmpty(original)) return original;
+            if (!Uri.TryCreate(original, UriKind.Absolute, out var u) || !Uri.TryCreate(server, UriKind.Absolute, out var s)) return original;
+            string basePath = s.AbsolutePath.TrimEnd('/');
+            return s.Scheme + "://" + s.Authority + basePath + u.PathAndQuery;
+        }
+
+        async Task Run(string target, CancellationToken ct)
+        {
+            try
+            {
+                using var msg = new HttpRequestMessage(new HttpMethod(string.IsNullOrEmpty(method) ? kHttpVerbGET : method), target);
+                byte[] body = uploadHandler?.data;
+                string contentType = uploadHandler?.contentType;
+                if (body != null)
+                {
+                    msg.Content = new ByteArrayContent(body);
+                    if (_headers.TryGetValue("Content-Type", out var ctHeader)) contentType = ctHeader;
+                    if (!string.IsNullOrEmpty(contentType)) msg.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
+                }
+                foreach (var h in _headers)
+                {
+                    if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) continue;
+                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) msg.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                }
+                using var resp = await s_client.SendAsync(msg, ct).ConfigureAwait(false);
+                byte[] data = await resp.Content.ReadAsByteArrayAsync(ct).ConfigureAwait(false);
+                lock (_responseHeaders)
+                {
+                    foreach (var h in resp.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
+                    foreach (var h in resp.Content.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
+                }
+                responseCode = (long)resp.StatusCode;
+                if (downloadHandler != null) { downloadHandler._data = data; downloadHandler.isDone = true; }
+                if (responseCode >= 400)
+                {
+                    _httpErrorOnly = true;
+                    error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                error = "Request timeout";
+            }
+            catch (HttpRequestException e)
+            {
+                error = e.InnerException?.Message ?? e.Message;
+                if (string.IsNullOrEmpty(error)) error = "Cannot connect to destination host";
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
+            finally
+            {
+                _done = true;
+            }
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Form fields, sent url-encoded (the game only passes these to WWW).</summary>
+    public class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
+        readonly Dictionary<string, string> _headers = new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
+
+        public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
+        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        public void AddBinaryData(string fieldName, byte[] contents) => AddField(fieldName, Convert.ToBase64String(contents ?? new byte[0]));
+        public Dictionary<string, string> headers => new Dictionary<string, string>(_headers);
+
+        public byte[] data
+        {
+            get
+            {
+                var sb = new StringBuilder();
+                foreach (var f in _fields)
+                {
+                    if (sb.Length > 0) sb.Append('&');
+                    sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value));
+                }
+                return Encoding.UTF8.GetBytes(sb.ToString());
+            }
+        }
+    }
+
+    /// <summary>The legacy WWW: a GET (or a url-encoded POST with a form) a coroutine yields on.</summary>
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        readonly UnityWebRequest _req;
+
+        public WWW(string url)
+        {
+            _req = UnityWebRequest.Get(url);
+            _req.SendWebRequest();
+        }
+
+        public WWW(string url, WWWForm form)
+        {
+            _req = form == null ? UnityWebRequest.Get(url) : UnityWebRequest.Post(url, form);
+            _req.SendWebRequest();
+        }
+
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers = null)
+        {
+            _req = postData == null ? UnityWebRequest.Get(url)
+                : new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(postData));
+            if (headers != null) foreach (var h in headers) _req.SetRequestHeader(h.Key, h.Value);
+            _req.SendWebRequest();
+        }
+
+        public override bool keepWaiting => !_req.isDone;
+        public bool isDone => _req.isDone;
+        /// <summary>Null on success; the transport or HTTP error otherwise.</summary>
+        public string error => _req.isDone ? _req.error : null;
+        public string text => _req.isDone ? _req.downloadHandler?.text ?? "" : "";
+        public byte[] bytes => _req.isDone ? _req.downloadHandler?.data ?? new byte[0] : new byte[0];
+        public string url => _req.url;
+        public float progress => _req.isDone ? 1f : 0f;
+        public Dictionary<string, string> responseHeaders => _req.GetResponseHeaders();
+        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
+        public void Dispose() => _req.Dispose();
+    }
+}
