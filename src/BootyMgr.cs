@@ -172,7 +172,7 @@ public class BootyMgr : MonoBehaviour
 	}
 
 	// DB에 LeftTime Save
-	public void SaveLeftTime(bool bnothread)
+	public void SaveLeftTime(bool bnothread = false)
 	{
 		this.connectDBMgr.UpdateLeftTimeData(this.ltBootyRefresh, bnothread);
 	}

@@ -20,7 +20,7 @@ public partial class CharMgr : MonoBehaviour
     /// summon kind and ionlystar is sent in the request body unchanged. Every exit path must stop
     /// ptcCharShop and hide the cover so the shop screen does not stay locked.
     /// </summary>
-    IEnumerator SvPostGachaChar(int igachatype, int ionlystar = -1)
+    IEnumerator SvPostGachaChar(int igachatype = 0, int ionlystar = -1)
     {
         bool bdupchar = false;
         // Accumulates the time spent waiting on the network and token refresh; ShowCharNew uses it

@@ -9,6 +9,404 @@ using ScottGarland;
 
 public partial class CharMgr : MonoBehaviour
 {
+	// Summon ticket kinds, as in StorageMgr.
+	public const int NSummons = 1;
+	public const int SSummons = 2;
+
+	#region "Manager Component"
+	[Header("Manager Component")]
+	[SerializeField] protected GameMgr gameMgr;
+	[SerializeField] protected GameUIMgr gameUIMgr;
+	[SerializeField] protected ConnectDBMgr connectDBMgr;
+	[SerializeField] protected BattleMgr battleMgr;
+	[SerializeField] protected QuestMgr questMgr;
+	[SerializeField] protected KanoMgr kanoMgr;
+	[SerializeField] protected StorageMgr storageMgr;
+	[SerializeField] protected AchieveMgr achieveMgr;
+	[SerializeField] protected DailyQuestMgr dailyQuestMgr;
+	[SerializeField] protected AdvConnectMgr advConnectMgr;
+	[SerializeField] protected IndexMgr indexMgr;
+	[SerializeField] protected SettingsMgr settingsMgr;
+	#endregion
+
+	#region "Char List"
+	[Space(5), Header("Char List")]
+	[SerializeField] protected AudioSource asBuy;
+	[SerializeField] protected AudioSource asCommon;
+	[SerializeField] protected AudioSource asLvUp;
+	[SerializeField] protected AudioSource asNewChar;
+	[SerializeField] protected GameObject goGroupAll;
+	[SerializeField] protected GameObject goGroupBattle;
+	[SerializeField] protected GameObject goGroupNone;
+	[SerializeField] protected GameObject prfCharItem;
+	[SerializeField] protected GameObject prfCharNoneItem;
+	[SerializeField] protected GameObject prfEmptyItem;
+	[SerializeField] protected GameObject prfEmptytNoneItem;
+	[SerializeField] protected Transform trfBtnBattleSlot;
+	[SerializeField] protected Transform trfInvisible;
+	[SerializeField] protected Transform trfTblCharBattle;
+	[SerializeField] protected Transform trfTblCharNone;
+	[SerializeField] protected UIScrollView svCharItem;
+	[SerializeField] protected UITable tblBtnBattleSlot;
+	[SerializeField] protected UITable tblCharBattle;
+	[SerializeField] protected UITable tblCharNone;
+	[SerializeField] protected UIButtonIV btnAllLvUp;
+	[SerializeField] protected UILabel lblAddSlot;
+	[SerializeField] protected UILabel lblAllLvUpPrice;
+	[SerializeField] protected UILabel lblBattleBtn;
+	[SerializeField] protected UILabel lblBattleCnt;
+	[SerializeField] protected UILabel lblBtlCnt;
+	[SerializeField] protected UILabel lblBtnBattleSlot;
+	[SerializeField] protected UILabel lblNoneBtn;
+	[SerializeField] protected UILabel lblReturnBtn;
+	[SerializeField] protected UILabel lblWaitBtn;
+	[SerializeField] protected UISprite sprBattleBtn;
+	[SerializeField] protected UISprite sprNoneBtn;
+	#endregion
+
+	#region "Gacha / Shop"
+	[Space(5), Header("Gacha / Shop")]
+	[SerializeField] protected UITable tblNSummons;
+	[SerializeField] protected UITable tblSSummons;
+	[SerializeField] protected UILabel lblCharRefreshTime;
+	[SerializeField] protected UILabel lblDiaSumBtn;
+	[SerializeField] protected UILabel lblGachaDiaPrice;
+	[SerializeField] protected UILabel lblGachaRate;
+	[SerializeField] protected UILabel lblNSumBtn;
+	[SerializeField] protected UILabel lblNSummons;
+	[SerializeField] protected UILabel lblSSumBtn;
+	[SerializeField] protected UILabel lblSSummons;
+	[SerializeField] protected UILabel lblShopBtn1;
+	[SerializeField] protected UILabel lblShopBtn2;
+	[SerializeField] protected UILabel lblSumMsg;
+	[SerializeField] protected UILabel lblSumNow;
+	[SerializeField] protected UILabel lblSumTitle;
+	[SerializeField] protected ParticleSystem ptcCharShop;
+	[SerializeField] protected CharBuyItem[] arCharBuyItem;		// length one per CharBuyData row (DataMgr.charBuyDataList.Length, at least 2)
+	#endregion
+
+	#region "Char Info"
+	[Space(5), Header("Char Info")]
+	[SerializeField] protected AudioSource asCharRein;
+	[SerializeField] protected Color clrInfoName;
+	[SerializeField] protected Color clrInfoNameDisable;
+	[SerializeField] protected Color clrInfoTitle;
+	[SerializeField] protected Color clrInfoTitleDisable;
+	[SerializeField] protected Color clrInfoTitleRed;
+	[SerializeField] protected Color clrInfoTitleYellow;
+	[SerializeField] protected Color clrInfoValue;
+	[SerializeField] protected Color clrInfoValueDisable;
+	[SerializeField] protected CharInfoSpine charInfoSpine;
+	[SerializeField] protected GameObject goBtnCharInfoAbil;
+	[SerializeField] protected GameObject goBtnCharInfoAbilFake;
+	[SerializeField] protected GameObject goBtnCharInfoAbilReset;
+	[SerializeField] protected GameObject goBtnCharInfoEquip;
+	[SerializeField] protected GameObject goBtnCharInfoEquipFake;
+	[SerializeField] protected GameObject goBtnCharInfoStat;
+	[SerializeField] protected GameObject goBtnCharInfoStatFake;
+	[SerializeField] protected GameObject goBtnInfoSetBattle;
+	[SerializeField] protected GameObject goBtnInfoSetNone;
+	[SerializeField] protected GameObject goCharInfoReinUp;
+	[SerializeField] protected GameObject groupCharInfoAbil;
+	[SerializeField] protected GameObject groupCharInfoEquip;
+	[SerializeField] protected GameObject groupCharInfoStat;
+	[SerializeField] protected Transform trfCharInfoSpine;
+	[SerializeField] protected UITable tblCharInfoAbilResetPrice;
+	[SerializeField] protected UITable tblCharInfoReinPrice;
+	[SerializeField] protected UITable tblCharInfoReinPrice10;
+	[SerializeField] protected UITable tblCharInfoReinPrice100;
+	[SerializeField] protected UITable tblCharInfoReinResetPrice;
+	[SerializeField] protected UITable tblCharInfoStarPrice;
+	[SerializeField] protected UITable tblCharInfoUpBtn;
+	[SerializeField] protected UIButtonIV btnCharInfoRein;
+	[SerializeField] protected UIButtonIV btnCharInfoRein10;
+	[SerializeField] protected UIButtonIV btnCharInfoRein100;
+	[SerializeField] protected UIButtonIV btnInfoSetBattle;
+	[SerializeField] protected UIButtonIV btnInfoSetNone;
+	[SerializeField] protected UILabel lblAbilResetBtn;
+	[SerializeField] protected UILabel lblAbilResetCon;
+	[SerializeField] protected UILabel lblAbilTitle;
+	[SerializeField] protected UILabel lblBtnEquipSetAll;
+	[SerializeField] protected UILabel lblBtnEquipUnsetAll;
+	[SerializeField] protected UILabel lblCharInfoAbilResetPrice;
+	[SerializeField] protected UILabel lblCharInfoArg;
+	[SerializeField] protected UILabel lblCharInfoAtk;
+	[SerializeField] protected UILabel lblCharInfoAvd;
+	[SerializeField] protected UILabel lblCharInfoCV;
+	[SerializeField] protected UILabel lblCharInfoCrt;
+	[SerializeField] protected UILabel lblCharInfoCrtPow;
+	[SerializeField] protected UILabel lblCharInfoDamDec;
+	[SerializeField] protected UILabel lblCharInfoDef;
+	[SerializeField] protected UILabel lblCharInfoHp;
+	[SerializeField] protected UILabel lblCharInfoMov;
+	[SerializeField] protected UILabel lblCharInfoName;
+	[SerializeField] protected UILabel lblCharInfoNoHave;
+	[SerializeField] protected UILabel lblCharInfoRein;
+	[SerializeField] protected UILabel lblCharInfoReinPrice;
+	[SerializeField] protected UILabel lblCharInfoReinPrice10;
+	[SerializeField] protected UILabel lblCharInfoReinPrice100;
+	[SerializeField] protected UILabel lblCharInfoReinResetPrice;
+	[SerializeField] protected UILabel lblCharInfoReinTitle;
+	[SerializeField] protected UILabel lblCharInfoSpd;
+	[SerializeField] protected UILabel lblCharInfoStarPrice;
+	[SerializeField] protected UILabel lblCharInfoTitleB;
+	[SerializeField] protected UILabel lblCharInfoTitleC;
+	[SerializeField] protected UILabel lblCharInfoType;
+	[SerializeField] protected UILabel lblEquipBoxOpen;
+	[SerializeField] protected UILabel lblEquipBoxTitle;
+	[SerializeField] protected UILabel lblEquipCon;
+	[SerializeField] protected UILabel lblEquipGetTitle;
+	[SerializeField] protected UILabel lblInfoArg;
+	[SerializeField] protected UILabel lblInfoAtk;
+	[SerializeField] protected UILabel lblInfoAvd;
+	[SerializeField] protected UILabel lblInfoCrt;
+	[SerializeField] protected UILabel lblInfoCrtPow;
+	[SerializeField] protected UILabel lblInfoDamDec;
+	[SerializeField] protected UILabel lblInfoDef;
+	[SerializeField] protected UILabel lblInfoHp;
+	[SerializeField] protected UILabel lblInfoMov;
+	[SerializeField] protected UILabel lblInfoSpd;
+	[SerializeField] protected UILabel lblReinBtn;
+	[SerializeField] protected UILabel lblReinResetBtn;
+	[SerializeField] protected UILabel lblReinResetCon;
+	[SerializeField] protected UILabel lblSkillTitle;
+	[SerializeField] protected UISprite sprCharInfoArg;
+	[SerializeField] protected UISprite sprCharInfoAtk;
+	[SerializeField] protected UISprite sprCharInfoAvd;
+	[SerializeField] protected UISprite sprCharInfoCrt;
+	[SerializeField] protected UISprite sprCharInfoCrtPow;
+	[SerializeField] protected UISprite sprCharInfoDamDec;
+	[SerializeField] protected UISprite sprCharInfoDef;
+	[SerializeField] protected UISprite sprCharInfoHp;
+	[SerializeField] protected UISprite sprCharInfoMov;
+	[SerializeField] protected UISprite sprCharInfoReinLine;
+	[SerializeField] protected UISprite sprCharInfoSpd;
+	[SerializeField] protected UISprite ui2dCharInfoCType;
+	[SerializeField] protected UISprite ui2dCharInfoType;
+	[SerializeField] protected ParticleSystem ptcCharReinUpM;
+	[SerializeField] protected ParticleSystem ptcCharReinUpP;
+	[SerializeField] protected CharAbilItem[] arCharAbilItem;		// length 5: one per ability, [4] is priced in diamonds
+	[SerializeField] protected CharEquipItem[] arCharEquipItem;		// length 5: one per equipment slot (sCharData.arEquipLevel)
+	[SerializeField] protected CharSkillItem[] arCharSkillItem;		// length 2: [0] passive, [1] active
+	[SerializeField] protected LblEffect[] arLblEfcReinUp;		// length any >= 1: pool, the first idle label plays
+	[SerializeField] protected GameObject[] arCharInfoUp;		// length any: shown together for 2 seconds
+	[SerializeField] protected GameObject[] arGoCharInfoStar;		// length 6: one per star, six is the cap
+	[SerializeField] protected UILabel[] arLblTab;		// length 3: stat, equip, abil tabs
+	[SerializeField] protected UILabel[] arLblTabFake;		// length 3: as arLblTab
+	#endregion
+
+	#region "Char Info Popup"
+	[Space(5), Header("Char Info Popup")]
+	[SerializeField] protected CharInfoSpine charInfoSpinePp;
+	[SerializeField] protected UILabel lblAbilTitlePp;
+	[SerializeField] protected UILabel lblBattleBtnPp;
+	[SerializeField] protected UILabel lblCharInfoArgPp;
+	[SerializeField] protected UILabel lblCharInfoAtkPp;
+	[SerializeField] protected UILabel lblCharInfoAvdPp;
+	[SerializeField] protected UILabel lblCharInfoCVPp;
+	[SerializeField] protected UILabel lblCharInfoCrtPowPp;
+	[SerializeField] protected UILabel lblCharInfoCrtPp;
+	[SerializeField] protected UILabel lblCharInfoDamDecPp;
+	[SerializeField] protected UILabel lblCharInfoDefPp;
+	[SerializeField] protected UILabel lblCharInfoHpPp;
+	[SerializeField] protected UILabel lblCharInfoMovPp;
+	[SerializeField] protected UILabel lblCharInfoNamePp;
+	[SerializeField] protected UILabel lblCharInfoReinPp;
+	[SerializeField] protected UILabel lblCharInfoReinTitlePp;
+	[SerializeField] protected UILabel lblCharInfoSpdPp;
+	[SerializeField] protected UILabel lblCharInfoTitleBPp;
+	[SerializeField] protected UILabel lblCharInfoTitleCPp;
+	[SerializeField] protected UILabel lblCharInfoTypePp;
+	[SerializeField] protected UILabel lblIllustBtnPp;
+	[SerializeField] protected UILabel lblInfoArgPp;
+	[SerializeField] protected UILabel lblInfoAtkPp;
+	[SerializeField] protected UILabel lblInfoAvdPp;
+	[SerializeField] protected UILabel lblInfoCrtPowPp;
+	[SerializeField] protected UILabel lblInfoCrtPp;
+	[SerializeField] protected UILabel lblInfoDamDecPp;
+	[SerializeField] protected UILabel lblInfoDefPp;
+	[SerializeField] protected UILabel lblInfoHpPp;
+	[SerializeField] protected UILabel lblInfoMovPp;
+	[SerializeField] protected UILabel lblInfoSpdPp;
+	[SerializeField] protected UILabel lblSkillTitlePp;
+	[SerializeField] protected UISprite ui2dCharInfoCTypePp;
+	[SerializeField] protected UISprite ui2dCharInfoTypePp;
+	[SerializeField] protected CharAbilItem charAbilItemPp;
+	[SerializeField] protected CharSkillItem[] arCharSkillItemPp;		// length 2: as arCharSkillItem
+	[SerializeField] protected GameObject[] arGoCharInfoStarPp;		// length 6: as arGoCharInfoStar
+	#endregion
+
+	#region "Illust / Story"
+	[Space(5), Header("Illust / Story")]
+	[SerializeField] protected AudioSource asIllustVoice;
+	[SerializeField] protected UILabel lblIllustArea;
+	[SerializeField] protected UILabel lblIllustBtn;
+	[SerializeField] protected UILabel lblIllustName;
+	[SerializeField] protected UILabel lblIllustStory;
+	[SerializeField] protected UILabel lblIllustStoryTitle;
+	[SerializeField] protected UILabel lblStoryBtn;
+	[SerializeField] protected UILabel lblStoryCon;
+	[SerializeField] protected UILabel lblStoryPopupTitle;
+	[SerializeField] protected UILabel lblStoryTitle;
+	[SerializeField] protected UISprite sprIllustBtn;
+	[SerializeField] protected UISprite sprStoryBtn;
+	[SerializeField] protected UI2DSprite sp2dIllust;
+	[SerializeField] protected GameObject[] arGoIllustStar;		// length 6: as arGoCharInfoStar
+	#endregion
+
+	#region "Star Up"
+	[Space(5), Header("Star Up")]
+	[SerializeField] protected GameObject goGroupCharProm;
+	[SerializeField] protected GameObject goGroupStarUp;
+	[SerializeField] protected Transform trfGroupStarUpStat;
+	[SerializeField] protected Transform trfStarUpBig;
+	[SerializeField] protected Transform trfStarUpEmpty;
+	[SerializeField] protected Transform trfStarUpStar;
+	[SerializeField] protected UITable tblCharPromCnt;
+	[SerializeField] protected UITable tblCharStarUpStar;
+	[SerializeField] protected UITable tblCharStarUpStarAft;
+	[SerializeField] protected UITable tblStarUpStar;
+	[SerializeField] protected UIButtonIV btnCharInfoStarUp;
+	[SerializeField] protected UIButtonIV btnCharStarUpOK;
+	[SerializeField] protected UILabel lblCharPromCnt;
+	[SerializeField] protected UILabel lblCharPromCon;
+	[SerializeField] protected UILabel lblCharStarUpCnt;
+	[SerializeField] protected UILabel lblCharStarUpCntName;
+	[SerializeField] protected UILabel lblCharStarUpCon1;
+	[SerializeField] protected UILabel lblCharStarUpCon2;
+	[SerializeField] protected UILabel lblCharStarUpCon3;
+	[SerializeField] protected UILabel lblCharStarUpOKBtn;
+	[SerializeField] protected UILabel lblCharStarUpTitle;
+	[SerializeField] protected UILabel lblPromBtn;
+	[SerializeField] protected UILabel lblStarUp;
+	[SerializeField] protected UILabel lblStarUpAtkAft;
+	[SerializeField] protected UILabel lblStarUpAtkBef;
+	[SerializeField] protected UILabel lblStarUpBtnOK;
+	[SerializeField] protected UILabel lblStarUpCV;
+	[SerializeField] protected UILabel lblStarUpDefAft;
+	[SerializeField] protected UILabel lblStarUpDefBef;
+	[SerializeField] protected UILabel lblStarUpHpAft;
+	[SerializeField] protected UILabel lblStarUpHpBef;
+	[SerializeField] protected UILabel lblStarUpName;
+	[SerializeField] protected UILabel lblStarUpSkill0;
+	[SerializeField] protected UILabel lblStarUpSkillGet0;
+	[SerializeField] protected UILabel lblStarUpType;
+	[SerializeField] protected UISprite sprStarUpStatBg;
+	[SerializeField] protected UISprite ui2dCharStarUpIcon;
+	[SerializeField] protected UISprite ui2dCharStarUpIconAft;
+	[SerializeField] protected UISprite ui2dCharStarUpIconBg;
+	[SerializeField] protected UISprite ui2dCharStarUpIconBgAft;
+	[SerializeField] protected UISprite ui2dStarUpSkill0;
+	[SerializeField] protected UISprite ui2dStarUpType;
+	[SerializeField] protected UIProgressBar prgCharStarUpCnt;
+	[SerializeField] protected TweenPosition twpStarUpStar;
+	[SerializeField] protected TweenScale twsStarUpBig;
+	[SerializeField] protected GameObject[] arGoCharStarUpStar;		// length 6: as arGoCharInfoStar
+	[SerializeField] protected GameObject[] arGoCharStarUpStarAft;		// length 6: as arGoCharInfoStar
+	[SerializeField] protected GameObject[] arGoStarUpStar;		// length 6: as arGoCharInfoStar
+	#endregion
+
+	#region "Char New"
+	[Space(5), Header("Char New")]
+	[SerializeField] protected Animator animator;
+	[SerializeField] protected Spine.Unity.SkeletonAnimator skAnimator;
+	[SerializeField] protected UIPanel pnCharNew;
+	[SerializeField] protected GameObject goBtnCharNewRetry;
+	[SerializeField] protected GameObject goBtnCharNewShop;
+	[SerializeField] protected GameObject goCharNewBadge;
+	[SerializeField] protected GameObject goCharNewBubble;
+	[SerializeField] protected GameObject goGroupCharNew;
+	[SerializeField] protected GameObject goGroupNew;
+	[SerializeField] protected GameObject goPtcBlue;
+	[SerializeField] protected GameObject goPtcYellow;
+	[SerializeField] protected GameObject goSpineCharNew;
+	[SerializeField] protected Transform trfBtnCharNewOK;
+	[SerializeField] protected UITable tblCharNewRetry;
+	[SerializeField] protected UITable tblCharNewStar;
+	[SerializeField] protected UILabel lblCharNewBtnNoDia;
+	[SerializeField] protected UILabel lblCharNewBtnOK;
+	[SerializeField] protected UILabel lblCharNewBtnRetry;
+	[SerializeField] protected UILabel lblCharNewBtnShop;
+	[SerializeField] protected UILabel lblCharNewCV;
+	[SerializeField] protected UILabel lblCharNewCon;
+	[SerializeField] protected UILabel lblCharNewName;
+	[SerializeField] protected UILabel lblCharNewRetry;
+	[SerializeField] protected UILabel lblCharNewType;
+	[SerializeField] protected UISprite sprCharNewCircle;
+	[SerializeField] protected UISprite sprCharNewLight;
+	[SerializeField] protected UISprite sprCharNewRetry;
+	[SerializeField] protected UISprite ui2dCharNewType;
+	[SerializeField] protected TweenAlpha twaCharNew;
+	[SerializeField] protected GameObject[] arGoCharNewStar;		// length 6: as arGoCharInfoStar
+	#endregion
+
+	#region "Event Open"
+	[Space(5), Header("Event Open")]
+	[SerializeField] protected UITable tblEventOpenStar;
+	[SerializeField] protected UILabel lblEventOpenCharName;
+	[SerializeField] protected UILabel lblEventOpenDate;
+	[SerializeField] protected UILabel lblEventOpenDiaCnt;
+	[SerializeField] protected UILabel lblEventOpenDiaName;
+	[SerializeField] protected UISprite sprEventOpenCharBg;
+	[SerializeField] protected UISprite sprEventOpenCharIcon;
+	[SerializeField] protected UISprite sprEventOpenCharType;
+	[SerializeField] protected UISprite sprEventOpenDiaIcon;
+	[SerializeField] protected GameObject[] arGoEventOpenStar;		// length 6: as arGoCharInfoStar
+	#endregion
+
+	#region "Variable"
+	// List rows: CreateItems makes one per roster character, CreateEmptyItems five empty fillers
+	// for the battle list, and the owned list gets one filler per roster character.
+	protected CharItem[] charItemList;
+	protected CharItem[] charNoneItemList;
+	protected GameObject[] goEmptyItemList;
+	protected GameObject[] goEmptyNoneItemList;
+
+	// Level-up prices per character (x1, x10, x100) and of the level-up-all button.
+	protected BigInteger[] biPriceList;
+	protected BigInteger[] biPrice10List;
+	protected BigInteger[] biPrice100List;
+	protected BigInteger biPriceAll1 = 0;
+
+	// Icon atlases, taken from DataMgr in Start.
+	private UIAtlas atlasCharIcon;
+	private UIAtlas atlasSkillIcon;
+	private UIAtlas atlasGearIcon;
+
+	// Character-shop refresh timer.
+	protected LeftTimeData ltCharRefresh;
+
+	// Characters gained since the list was last seen.
+	protected List<int> iNewList = new List<int>();
+
+	// Loading: Start clears it last, so presses are ignored until setup is done.
+	protected bool bLoading = true;
+	protected bool bMoveToFirst = false;
+	protected bool bInfoShowOnly = false;
+	protected bool bSkipNewEvent = false;
+
+	// The third rebirth input opens the x10/x100 buttons; they close two seconds after the last.
+	protected bool bMultiReinOpen = false;
+	protected float fMultiReinTick = 0f;
+	protected int iMultiReinCnt = 0;
+
+	// Temporary variables: -1 means none.
+	protected int iCurChar = -1;
+	protected int iCurCharMenu = -1;
+	protected int iCurGear = -1;
+	protected int iTempChar = -1;
+	protected int iFirstBattleChar = -1;
+	protected int iBuyIndex = -1;
+	protected int iCurCharBuy = -1;
+	protected int iBefBuyType = 0;
+	protected int iCharNewGet = -1;
+	protected int iNewStarChar = -1;
+	protected int iAssetBundleNewChar = -1;
+	// Start closes the owned list, so the battle tab (1) is the one showing at first.
+	protected int iCurTab = 1;
+	#endregion
+
+
 	protected void Start()
 	{
 		this.lblCharInfoReinResetPrice.text = DataMgr.constData.PRICE_ResetRein.ToString();
@@ -184,7 +582,7 @@ public partial class CharMgr : MonoBehaviour
 		}
 	}
 	
-	public void SaveLeftTime(bool bnothread)
+	public void SaveLeftTime(bool bnothread = false)
 	{
 		this.connectDBMgr.UpdateLeftTimeData(this.ltCharRefresh, bnothread);
 	}
@@ -717,7 +1115,7 @@ public partial class CharMgr : MonoBehaviour
 	/// A negative index rescans every character. A valid index only checks whether that one
 	/// character now sorts ahead of the current first.
 	/// </summary>
-	private void CheckBattleOrder(int index)
+	private void CheckBattleOrder(int index = -1)
 	{
 		if (index < 0)
 		{

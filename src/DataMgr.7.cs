@@ -17,7 +17,6 @@ public partial class DataMgr : MonoBehaviour
     //-------------------------------------------------------------------
     //-------------------------------------------------------------------
     // Skeleton Data
-    private RuntimeAnimatorController ctrCurio = null; // RuntimeAnimatorController for curio anim.
     /// <summary>
     /// Drops the cached curio data and unloads its bundle, destroying every asset already taken
     /// from it.

@@ -887,70 +887,10 @@ public partial class DataMgr : MonoBehaviour
 
 	public string[] helpTexts;
 	public SelroLin.JsonBannerData[] bannerDatas;
-
-	private string strCharIllustName;
-	private AssetBundle assetBundleCharIllust;
-	private AssetBundle assetBundleIndex;
-	private AssetBundle assetBundleIndexBG;
-	private Spine.Unity.SkeletonDataAsset skIndex;
-	private Sprite sprIndexBack;
-	private AssetBundle assetBundleKanoBG;
-	private Sprite sprKanoBG;
-	private AssetBundle assetBundleSayoBG;
-	private Sprite sprSayoBG;
-	
-	private string strKanoName;
-	private AssetBundle assetBundleKano;
-	private Sprite sprKano;
-	private Sprite sprSayo;
-	private AssetBundle assetBundleCharIcon;
-	private UIAtlas atlasCharIcon;
-	private AssetBundle assetBundleCharHexIcon;
-	private UIAtlas atlasCharHexIcon;
-	private AssetBundle assetBundleBootyIcon;
-	private UIAtlas atlasBootyIcon;
-	private AssetBundle assetBundleGearIcon;
-	private UIAtlas atlasGearIcon;
-	private AssetBundle assetBundleShopIcon;
-	private UIAtlas atlasShopIcon;
-	private AssetBundle assetBundleQuestIcon;
-	private UIAtlas atlasQuestIcon;
-	private AssetBundle assetBundleDgIcon;
-	private UIAtlas atlasDgIcon;
-	private AssetBundle assetBundleSkillIcon;
-	private UIAtlas atlasSkillIcon;
-	private AssetBundle assetBundleOSkillIcon;
-	private UIAtlas atlasOSkillIcon;
-	private AssetBundle assetBundleBannerImg;
-	private UIAtlas atlasBannerImg;
-	private AssetBundle assetBundleBannerShop;
-	private UIAtlas atlasBannerShop;
-	private AssetBundle assetBundleEvDungeon;
-	private UIAtlas atlasEvDungeon;
-	private AssetBundle assetBundlePopupInfo;
-	private UIAtlas atlasPopupInfo;
-
-	private string strBGName;
-	private AssetBundle assetBundleBG;
-	private AssetBundle assetBundleSpawnAnim;
-	private Spine.Unity.SkeletonDataAsset skSpawnAnim;
-	private RuntimeAnimatorController ctrSpawnFriendly;
-	private RuntimeAnimatorController ctrSpawnEnemy;
-	private AssetBundle assetBundleCurioAnim;
-	private Spine.Unity.SkeletonDataAsset skCurioAnim;
-	private RuntimeAnimatorController ctrCurio;
 	
 	private Dictionary<string, SelroLin.KVAssetRef> assetRefCharLargeDic;
-	private Dictionary<string, Spine.Unity.SkeletonDataAsset> skCharLargeDic;
-	private Dictionary<string, RuntimeAnimatorController> ctrCharLargeDic;
 	private Dictionary<string, SelroLin.KVAssetRef> assetRefCharDic;
-	private Dictionary<string, Spine.Unity.SkeletonDataAsset> skCharDic;
-	private Dictionary<string, RuntimeAnimatorController> ctrCharDic;
-	private Dictionary<string, AudioClip> acCharDic;
 	private Dictionary<string, SelroLin.KVAssetRef> assetRefEnemyDic;
-	private Dictionary<string, Spine.Unity.SkeletonDataAsset> skEnemyDic;
-	private Dictionary<string, RuntimeAnimatorController> ctrEnemyDic;
-	private Dictionary<string, AudioClip> acEnemyDic;
 	private Dictionary<string, SelroLin.KVAssetVoiceRef> assetRefVoiceDic;
 	
 	private Dictionary<string, SelroLin.KVAssetRef> assetRefBGMDic;

@@ -357,7 +357,7 @@ public class DungeonMgr : MonoBehaviour
         }
     }
 
-    public void SaveLeftTime(bool bnothread)
+    public void SaveLeftTime(bool bnothread = false)
     {
         connectDBMgr.UpdateLeftTimeData(ltDgJoinTime, bnothread);
     }

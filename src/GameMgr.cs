@@ -368,6 +368,18 @@ public class GameMgr : MonoBehaviour
 	// 다이아 사용
 	public void SubDia(BigInteger bisub)
 	{
+		if (bisub >= DataMgr.playData.GameDia)
+		{
+			DataMgr.playData.UseDia += DataMgr.playData.GameDia;
+			DataMgr.playData.GameDia = 0;
+		}
+		else
+		{
+			DataMgr.playData.UseDia += bisub;
+			DataMgr.playData.GameDia -= bisub;
+		}
+
+		this.gameUIMgr.SetDia();
 	}
 	// 다이아 설정
 	public void SetDia(BigInteger bihave, BigInteger biuse)

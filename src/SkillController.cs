@@ -695,7 +695,7 @@ public class SkillController : MonoBehaviour {
 	#endregion play methods
 
 	#region skill sound method.
-	public void PlaySkillSound(int index){
+	public void PlaySkillSound(int index = 0){
 		// An out-of-range or missing index is ignored, so animation events may refer to sound
 		// slots that an effect lacks.
 		if(!(arAsSkill != null && 

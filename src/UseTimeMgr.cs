@@ -329,7 +329,7 @@ public class UseTimeMgr : MonoBehaviour
     /// <summary>
     /// bnothread is passed straight through to the database update.
     /// </summary>
-    public void SaveLeftTime(bool bnothread)
+    public void SaveLeftTime(bool bnothread = false)
     {
         connectDBMgr.UpdateLeftTimeData(boostLeftTimeList, bnothread);
     }
@@ -351,7 +351,7 @@ public class UseTimeMgr : MonoBehaviour
     /// plus a 600 s grant gives 900 s, but a 600 s ad reward gives 600 s. An ad reward no larger
     /// than the time left is ignored.
     /// </summary>
-    public void SetBoostTime(int inum, int iaddtime, bool bads)
+    public void SetBoostTime(int inum, int iaddtime, bool bads = false)
     {
         switch (inum)
         {

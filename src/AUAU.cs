@@ -1,0 +1,7 @@
+/// <summary>
+/// Server error code: the token belongs to another user or login (handled as code 4 everywhere).
+/// </summary>
+public enum AUAU
+{
+	NOUSERID = 4,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Items of one booty set (sBootySetData.arHaveItem).
+/// </summary>
+public enum Booty_ItemSetIdx
+{
+	MAX = 4,
+}

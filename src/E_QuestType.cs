@@ -1,0 +1,7 @@
+/// <summary>
+/// Quest kinds.
+/// </summary>
+public enum E_QuestType
+{
+	MAINQUEST = 0,
+}

@@ -1,0 +1,405 @@
+using UnityEngine;
+using System.Collections;
+using ScottGarland;
+
+/// <summary>
+/// The shop: one ShopItem row per visible entry of DataMgr.shopDataWList (ShopData.xml), bought
+/// with diamonds (BuyType 1), by watching an ad (2) or with cash (4). An entry with a ReBuyTime
+/// waits that many seconds before it can be bought again; its timer is a LeftTimeData row.
+/// </summary>
+public class ShopMgr : MonoBehaviour
+{
+	/// <summary>
+	/// Shop types (ShopData.ShopType). DIA is also the diamond icon of the "not enough diamonds"
+	/// popups.
+	/// </summary>
+	public enum ESHOPTYPE
+	{
+		DIA = 1,
+	}
+
+	// BuyType of ShopData.
+	protected const int I_BUY_DIA = 1;
+	protected const int I_BUY_ADS = 2;
+	protected const int I_BUY_CASH = 4;
+
+	// ItemType of ShopData: what a purchase gives.
+	protected const int I_ITEM_GOLD = 0;
+	protected const int I_ITEM_DIA = 1;
+	protected const int I_ITEM_REINPOINT = 3;
+	protected const int I_ITEM_PROMPOINT = 5;
+	protected const int I_ITEM_BOOST = 6;
+	protected const int I_ITEM_EQUIPBOX = 9;
+	protected const int I_ITEM_EFC = 10;
+	protected const int I_ITEM_SPECIAL = 11;
+	protected const int I_ITEM_DGJOIN = 12;
+	protected const int I_ITEM_ARTFPOINT = 13;
+	protected const int I_ITEM_NSUMMONS = 14;
+	protected const int I_ITEM_SSUMMONS = 15;
+
+	/// <summary>
+	/// Reward type AdsMgr reports back for a shop ad (ShopAdsComplete / ShopBuyFail).
+	/// </summary>
+	protected const int I_ADS_SHOP = 1;
+	/// <summary>
+	/// LeftTimeData.TYPE of the rebuy timers; NUM is the shop entry's ID.
+	/// </summary>
+	protected const int I_LTD_SHOP = 100;
+
+	#region "Manager Component"
+	[Header("Manager Component")]
+	[SerializeField] protected GameMgr gameMgr;
+	[SerializeField] protected GameUIMgr gameUIMgr;
+	[SerializeField] protected ConnectDBMgr connectDBMgr;
+	[SerializeField] protected UseTimeMgr useTimeMgr;
+	[SerializeField] protected AdsMgr adsMgr;
+	#endregion
+
+	#region "Shop Item"
+	[Space(5), Header("Shop Item")]
+	[SerializeField] protected GameObject prfShopItem;
+	[SerializeField] protected UITable tblShop;
+	[SerializeField] protected Transform trfTblShop;
+	[SerializeField] protected AudioSource asBuy;
+	[SerializeField] protected AudioSource asCommon;
+	#endregion
+
+	// [ShopType][index] as shopDataWList; null where the entry is hidden.
+	protected ShopItem[][] arWShopItem;
+	// Rebuy timers as arWShopItem; null where the entry has no ReBuyTime.
+	protected LeftTimeData[][] arWLeftTime;
+
+	protected bool bLoading = true;
+
+	protected void Start()
+	{
+		CreateItems();
+		StartCoroutine(LoopShowEvent());
+		bLoading = false;
+	}
+
+	protected void CreateItems()
+	{
+		UIAtlas atlas = DataMgr.Instance.GetAtlasShopIcon();
+		int iitem = 0;
+
+		arWShopItem = new ShopItem[DataMgr.Instance.shopDataWList.Count][];
+		arWLeftTime = new LeftTimeData[DataMgr.Instance.shopDataWList.Count][];
+		for (int i = 0; i < DataMgr.Instance.shopDataWList.Count; i++)
+		{
+			arWShopItem[i] = new ShopItem[DataMgr.Instance.shopDataWList[i].Count];
+			arWLeftTime[i] = new LeftTimeData[DataMgr.Instance.shopDataWList[i].Count];
+			for (int j = 0; j < DataMgr.Instance.shopDataWList[i].Count; j++)
+			{
+				SelroLin.sShopData data = DataMgr.Instance.shopDataWList[i][j];
+				if (data.ReBuyTime > 0)
+				{
+					arWLeftTime[i][j] = connectDBMgr.GetLeftTimeDataOne(I_LTD_SHOP, data.ID);
+				}
+				if (!data.IsVisible)
+				{
+					continue;
+				}
+
+				GameObject instItem = UnityEngine.Object.Instantiate<GameObject>(prfShopItem);
+				instItem.transform.SetParent(trfTblShop);
+				instItem.transform.localScale = Vector3.one;
+				instItem.SetActive(true);
+
+				ShopItem item = instItem.GetComponent<ShopItem>();
+				item.SetIndex(iitem, i, j);
+				item.SetLeftTimeIndex(arWLeftTime[i][j] != null ? arWLeftTime[i][j].ID : -1);
+				item.SetShopMgr(this);
+				item.SetSound(asBuy, asCommon);
+				item.Localization();
+				item.SetAtlas(atlas);
+				item.SetIcon(data.Path);
+				item.SetName(LocalizationText.GetText(data.Name));
+				if (!string.IsNullOrEmpty(data.Desc))
+				{
+					item.SetDesc(LocalizationText.GetText(data.Desc));
+				}
+				item.SetPrice(data.BuyPrice);
+				arWShopItem[i][j] = item;
+				ReInitItem(i, j);
+				iitem++;
+			}
+		}
+		tblShop.repositionNow = true;
+	}
+
+	/// <summary>
+	/// Buttons of one row from its buy type, limit, count and timer.
+	/// </summary>
+	protected void ReInitItem(int ishoptype, int ishopindex)
+	{
+		if (arWShopItem[ishoptype][ishopindex] == null)
+		{
+			return;
+		}
+
+		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[ishoptype][ishopindex];
+		arWShopItem[ishoptype][ishopindex].SetBtnAvail(data.BuyType, data.BuyMulti, data.BuyCount, data.ReBuyTime, GetLeftTime(ishoptype, ishopindex));
+	}
+
+	protected int GetLeftTime(int ishoptype, int ishopindex)
+	{
+		LeftTimeData lt = arWLeftTime[ishoptype][ishopindex];
+		return lt == null ? 0 : lt.LeftTime;
+	}
+
+	/// <summary>
+	/// Gold packs give a number of normal monsters' gold at the current stage, so their text
+	/// follows DataMgr.CalcCurGold.
+	/// </summary>
+	public void ReInitGoldItem()
+	{
+		if (arWShopItem == null)
+		{
+			return;
+		}
+
+		for (int i = 0; i < arWShopItem.Length; i++)
+		{
+			for (int j = 0; j < arWShopItem[i].Length; j++)
+			{
+				SelroLin.sShopData data = DataMgr.Instance.shopDataWList[i][j];
+				if (arWShopItem[i][j] == null || data.ItemType != I_ITEM_GOLD)
+				{
+					continue;
+				}
+				arWShopItem[i][j].SetDesc(GetGoldAmount(data).ToStringFormat());
+			}
+		}
+	}
+
+	protected BigInteger GetGoldAmount(SelroLin.sShopData data)
+	{
+		return DataMgr.Instance.GetCurGold(0) * data.ItemCount1;
+	}
+
+	/// <summary>
+	/// From ShopItem's buy button. bconfirm asks before diamonds are spent.
+	/// </summary>
+	public void BtnBuyShopPressed(int ishoptype, int ishopindex, bool bconfirm)
+	{
+		if (bLoading)
+		{
+			return;
+		}
+
+		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[ishoptype][ishopindex];
+		// Sold out, or still waiting for the rebuy time.
+		if ((data.BuyMulti > 0 && data.BuyCount >= data.BuyMulti) || GetLeftTime(ishoptype, ishopindex) > 0)
+		{
+			return;
+		}
+
+		switch (data.BuyType)
+		{
+			case I_BUY_DIA:
+				BigInteger biprice = GetDiaPrice(data);
+				if (DataMgr.playData.GameDia < biprice)
+				{
+					gameUIMgr.OpenPopup2Button(LocalizationText.GetText("msg_nodia"), (int)ESHOPTYPE.DIA,
+						LocalizationText.GetText("all_buydia"), LocalizationText.GetText("all_cancel"), gameUIMgr.GoToShopDia);
+					return;
+				}
+				if (bconfirm)
+				{
+					gameUIMgr.OpenPopupUseDia(biprice, () => ActionBuyDia(ishoptype, ishopindex));
+				}
+				else
+				{
+					ActionBuyDia(ishoptype, ishopindex);
+				}
+				break;
+			case I_BUY_ADS:
+				bLoading = true;
+				adsMgr.ShowRewardAds(AdsMgr.AD_AdMob, I_ADS_SHOP, "shop_ads", data.ItemType, data.ItemCount1.ToString(), ishoptype, ishopindex);
+				break;
+			case I_BUY_CASH:
+				// Billing is not available here: the store answers unpaid.
+				gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_nobuy"));
+				break;
+			default:
+				break;
+		}
+	}
+
+	protected BigInteger GetDiaPrice(SelroLin.sShopData data)
+	{
+		return (long)(data.BuyPrice + 0.5f);
+	}
+
+	protected void ActionBuyDia(int ishoptype, int ishopindex)
+	{
+		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[ishoptype][ishopindex];
+		BigInteger biprice = GetDiaPrice(data);
+		// Checked again: the balance may have changed while the popup was open.
+		if (DataMgr.playData.GameDia < biprice)
+		{
+			return;
+		}
+
+		gameMgr.SubDia(biprice);
+		AnalyticsMgr.EventUseDia("Shop", biprice);
+		BuyComplete(ishoptype, ishopindex, false);
+	}
+
+	public void ShopAdsComplete(int ishoptype, int ishopindex)
+	{
+		BuyComplete(ishoptype, ishopindex, true);
+		bLoading = false;
+	}
+
+	/// <summary>
+	/// The ad was skipped or failed: nothing is given and the row's buttons are set again.
+	/// </summary>
+	public void ShopBuyFail(int ishoptype, int ishopindex)
+	{
+		ReInitItem(ishoptype, ishopindex);
+		bLoading = false;
+	}
+
+	/// <summary>
+	/// Gives the entry, counts the purchase and starts its rebuy timer.
+	/// </summary>
+	protected void BuyComplete(int ishoptype, int ishopindex, bool bads)
+	{
+		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[ishoptype][ishopindex];
+
+		data.BuyCount++;
+		connectDBMgr.UpdateShopData(data.ID, data.BuyCount);
+
+		switch (data.ItemType)
+		{
+			case I_ITEM_GOLD:
+				gameMgr.AddGold(GetGoldAmount(data));
+				break;
+			case I_ITEM_DIA:
+				gameMgr.AddDia(data.ItemCount1);
+				break;
+			case I_ITEM_REINPOINT:
+				gameMgr.AddReinPoint(data.ItemCount1);
+				break;
+			case I_ITEM_PROMPOINT:
+				gameMgr.AddPromPoint(data.ItemCount1);
+				break;
+			case I_ITEM_BOOST:
+				useTimeMgr.SetBoostTime(data.SubType, (int)data.ItemCount1, bads);
+				break;
+			case I_ITEM_EQUIPBOX:
+				gameMgr.AddEquipBox(data.SubType, (int)data.ItemCount1);
+				break;
+			case I_ITEM_EFC:
+				DataMgr.Instance.SetEfcShop(data.SubType, data.BuyCount, data.ItemCount1);
+				break;
+			case I_ITEM_SPECIAL:
+				DataMgr.Instance.SetSpecialShop(data.SubType, data.BuyCount, data.ItemCount1);
+				break;
+			case I_ITEM_DGJOIN:
+				// As DataMgr.LoadShopData: the base count plus one per purchase.
+				DataMgr.Instance.DGMaxJoin = DataMgr.constData.DG_MaxJoin + data.BuyCount;
+				break;
+			case I_ITEM_ARTFPOINT:
+				gameMgr.AddArtfPoint(data.ItemCount1);
+				break;
+			case I_ITEM_NSUMMONS:
+				gameMgr.AddNSummons((int)data.ItemCount1);
+				break;
+			case I_ITEM_SSUMMONS:
+				gameMgr.AddSSummons((int)data.ItemCount1);
+				break;
+			default:
+				break;
+		}
+
+		LeftTimeData lt = arWLeftTime[ishoptype][ishopindex];
+		if (lt != null)
+		{
+			lt.LeftTime = data.ReBuyTime;
+			connectDBMgr.UpdateLeftTimeData(lt);
+		}
+
+		AnalyticsMgr.EventBuyShop(data.ID);
+
+		ReInitItem(ishoptype, ishopindex);
+		if (arWShopItem[ishoptype][ishopindex] != null)
+		{
+			arWShopItem[ishoptype][ishopindex].ShowBuyEfc();
+		}
+	}
+
+	/// <summary>
+	/// Time spent away (ConnectDBMgr.CalcApplicationTime) runs the rebuy timers down.
+	/// </summary>
+	public void DecreaseTime(int isec)
+	{
+		if (arWLeftTime == null)
+		{
+			return;
+		}
+
+		for (int i = 0; i < arWLeftTime.Length; i++)
+		{
+			for (int j = 0; j < arWLeftTime[i].Length; j++)
+			{
+				LeftTimeData lt = arWLeftTime[i][j];
+				if (lt == null || lt.LeftTime <= 0)
+				{
+					continue;
+				}
+				lt.LeftTime = (lt.LeftTime > isec) ? lt.LeftTime - isec : 0;
+				ReInitItem(i, j);
+			}
+		}
+	}
+
+	public void SaveLeftTime(bool bnothread = false)
+	{
+		if (arWLeftTime == null)
+		{
+			return;
+		}
+
+		for (int i = 0; i < arWLeftTime.Length; i++)
+		{
+			for (int j = 0; j < arWLeftTime[i].Length; j++)
+			{
+				if (arWLeftTime[i][j] != null)
+				{
+					connectDBMgr.UpdateLeftTimeData(arWLeftTime[i][j], bnothread);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The rebuy timers count down in real time, so they run even when timeScale is 0.
+	/// </summary>
+	protected IEnumerator LoopShowEvent()
+	{
+		while (true)
+		{
+			yield return new WaitForSecondsRealtime(1.0f);
+
+			for (int i = 0; i < arWLeftTime.Length; i++)
+			{
+				for (int j = 0; j < arWLeftTime[i].Length; j++)
+				{
+					LeftTimeData lt = arWLeftTime[i][j];
+					if (lt == null || lt.LeftTime <= 0)
+					{
+						continue;
+					}
+					lt.LeftTime--;
+					if (arWShopItem[i][j] != null)
+					{
+						arWShopItem[i][j].SetBuyTime(DataMgr.Instance.shopDataWList[i][j].ReBuyTime, lt.LeftTime, DataMgr.Instance.shopDataWList[i][j].BuyPrice);
+					}
+				}
+			}
+		}
+	}
+}
