@@ -4,5 +4,5 @@
 public enum RarelityType
 {
 	BASIC = 0,
-	MAX = 4,
+	MAX = 6,
 }

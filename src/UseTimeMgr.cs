@@ -10,7 +10,6 @@ public enum BOOSTTYPE
 {
     ACCEL,
     ACCEL2,
-    ACCEL3,
     PRIMEATK,
     STAGERATE,
     REIN_PT,

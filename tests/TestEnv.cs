@@ -27,3 +27,13 @@ public abstract class GameTest : IDisposable
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
 	}
 }
+
+public static class Screen
+{
+	/// <summary>The text of a UILabel that a component holds in a serialized field.</summary>
+	public static string Text(Component owner, string field)
+	{
+		var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		return ((UILabel)f.GetValue(owner)).text;
+	}
+}

@@ -179,6 +179,7 @@ namespace UnityEngine
             _made.Clear();
             if (_path != null) lock (s_open) s_open.Remove(_path);
             _path = null;
+            _destroyed = true;  // as in Unity, the unloaded bundle itself compares equal to null
         }
 
         public static void UnloadAllAssetBundles(bool unloadAllObjects)

@@ -1,0 +1,355 @@
+// The game scene, built in code as Unity would load it: one GameObject per manager, every null
+// serialized field filled by reflection, prefab templates, the data folder's asset bundles, and the
+// wake order the game needs. Used by the host program and by the tests.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public sealed class SceneBuilder
+    {
+        /// <summary>The managers the game scene holds, in wake order after ConnectDBMgr and MainMgr.
+        /// DataMgr wakes first: Unity keeps it from the title scene (DontDestroyOnLoad).</summary>
+        public static readonly string[] ManagerNames =
+        {
+            "DataMgr", "ConnectDBMgr", "MainMgr", "GameMgr", "GameUIMgr", "BattleMgr", "CharMgr", "QuestMgr",
+            "BootyMgr", "StorageMgr", "DungeonMgr", "PvpMgr", "RankingMgr", "MailMgr", "AchieveMgr",
+            "DailyQuestMgr", "GoalMgr", "AttendMgr", "KanoMgr", "BookMgr", "FlyRewMgr", "UseTimeMgr", "ShopMgr",
+            "ReinMgr", "AdvConnectMgr", "IVCameraController", "IndexMgr", "SettingsMgr", "AdsMgr", "AdMobMgr",
+            "UnityAdsMgr", "AnalyticsMgr", "BGMMgr", "CoverMgr",
+        };
+
+        /// <summary>Serialized array lengths the code needs ("Type.field" or "field"; a trailing * matches a prefix;
+        /// -1: one per CharBuyData row, E_ItembuyType.MAX). Arrays not listed are empty (the code loops over them).</summary>
+        public static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
+        {
+            ["CharMgr.arCharAbilItem"] = 5, ["CharMgr.arCharEquipItem"] = 5, ["arCharSkillItem"] = 2, ["arCharSkillItemPp"] = 2,
+            ["arLblTab"] = 3, ["arLblTabFake"] = 3, ["CharMgr.arLblEfcReinUp"] = 5,
+            ["CharMgr.arCharBuyItem"] = -1, ["IndexMgr.arSprBuyChar"] = -1, ["IndexMgr.arGoBuyComp"] = -1,
+            ["arGoCharInfoStar"] = 6, ["arGoCharInfoStarPp"] = 6, ["arGoIllustStar"] = 6, ["arGoCharStarUpStar"] = 6,
+            ["arGoCharStarUpStarAft"] = 6, ["arGoStarUpStar"] = 6, ["arGoCharNewStar"] = 6, ["arGoEventOpenStar"] = 6,
+            ["arGoStar"] = 6, ["arGoInfoStar"] = 6, ["arGoKanoStar"] = 6, ["arGoGearInfoStar"] = 6,
+            ["GameUIMgr.arPopup1Button"] = 3, ["GameUIMgr.arGoBotMenu"] = 5,          // menus 0..3 are opened by index
+            ["AttendMgr.arAttendItem"] = 20,                                            // 20 attendance days
+            ["BattleMgr.skill*"] = 2,                                                   // pools of skill effects
+            ["BootyMgr.arLblInfoEfc"] = 3,                                              // Booty_EfcType.MAX
+            ["BootyMgr.arLblInfoEfcSet"] = 4, ["BootyMgr.arSprInfoSetIcon"] = 4, ["BootyMgr.arLblInfoSetName"] = 4,   // Booty_ItemSetIdx.MAX
+            ["BootyMgr.arTblInfoSetStar"] = 4, ["BootyMgr.arSprInfoSetBg"] = 4, ["BootyMgr.arGoInfoSetCover"] = 4,
+            ["DungeonMgr.arDgItem"] = 5,                                                // Global.arStr_DgName
+            ["KanoMgr.arKanoItem"] = 10, ["KanoMgr.arKanoIndexItem"] = 10,              // sKanoData.arSlot
+            ["StorageMgr.arBtnTab"] = 3, ["StorageMgr.arSprBtnTab"] = 3, ["StorageMgr.arGroupStorage"] = 3,
+            ["StorageMgr.arBtnCmpsTab"] = 5, ["StorageMgr.arLblCmpsTab"] = 5,
+            ["StorageMgr.arEquipBoxItem"] = 9, ["StorageMgr.arEquipGetItem"] = 15,     // Global.arStrEBoxName, gear kinds
+            ["UseTimeMgr.arGoBoostIcon"] = 6, ["UseTimeMgr.arLblBoostTime"] = 6,        // BOOSTTYPE
+        };
+
+        /// <summary>Component a prf* template carries, where the field name doesn't say it (prfQuestItem → QuestItem).</summary>
+        public static readonly Dictionary<string, string> PrefabComponents = new Dictionary<string, string>
+        {
+            ["prfEmptytNoneItem"] = null, ["prfCharNoneItem"] = "CharItem", ["BookMgr.prfCharItem"] = "BookItem",
+            ["prfChar"] = "CharFSM", ["prfBullet"] = "BulletController", ["prfFriendlyHpBar"] = "HpBar", ["prfEnemyHpBar"] = "HpBar",
+            ["prfFriendlyDamage"] = "LblEffect", ["prfFriendlyMiss"] = "LblEffect", ["prfFriendlyHeal"] = "LblEffect",
+            ["prfEnemyDamage"] = "LblEffect", ["prfEnemyMiss"] = "LblEffect", ["prfEnemyHeal"] = "LblEffect",
+            ["prfSkill"] = "LblEffect", ["prfDropGold"] = "DropItem",
+        };
+
+        const int MaxDepth = 6;
+        static readonly Assembly GameAssembly = typeof(DataMgr).Assembly;
+
+        readonly Dictionary<Type, Component> managers = new Dictionary<Type, Component>();
+        readonly List<Type> order = new List<Type>();
+        readonly Dictionary<GameObject, string> bound = new Dictionary<GameObject, string>();
+        GameObject prefabs;
+
+        /// <summary>Scene objects made for serialized fields, by their "Owner/field" name.</summary>
+        public IReadOnlyDictionary<GameObject, string> Bound => bound;
+        public IEnumerable<Component> Managers => order.Select(t => managers[t]);
+
+        /// <summary>Builds the scene, puts the bundles in the data folder and wakes it: the game's start.
+        /// Call EngineLoop.Reset() first when a world already ran in this process.</summary>
+        public static SceneBuilder Start()
+        {
+            var sb = new SceneBuilder();
+            sb.PrepareData();
+            sb.Build();
+            sb.Wake();
+            return sb;
+        }
+
+        // ---- managers -----------------------------------------------------------------------------
+
+        public T Get<T>() where T : Component => (T)Get(typeof(T));
+        public Component Get(Type t) => managers.TryGetValue(t, out var c) ? c : null;
+        public Component Get(string typeName) => managers.Values.FirstOrDefault(c => c.GetType().Name == typeName);
+
+        static Type FindType(string name) =>
+            GameAssembly.GetType(name) ?? AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+            ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name);
+
+        static IEnumerable<Type> SafeTypes(Assembly a)
+        {
+            try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+        }
+
+        /// <summary>A manager: a type of the list, or a game type named *Mgr that a manager references.</summary>
+        bool IsManager(Type t) =>
+            managers.ContainsKey(t) || (t.Assembly == GameAssembly && typeof(MonoBehaviour).IsAssignableFrom(t)
+                && !t.IsAbstract && (t.Name.EndsWith("Mgr") || ManagerNames.Contains(t.Name)));
+
+        Component Manager(Type t)
+        {
+            if (managers.TryGetValue(t, out var c)) return c;
+            var go = new GameObject(t.Name);
+            go.SetActive(false);
+            c = go.AddComponent(t);
+            managers[t] = c;
+            order.Add(t);
+            if (t.Name == "ConnectDBMgr") go.AddComponent(FindType("SimpleSQL.SimpleSQLManager"));
+            return c;
+        }
+
+        // ---- build ----------------------------------------------------------------------------------
+
+        /// <summary>Makes every manager (inactive) and fills their null serialized fields.</summary>
+        public void Build()
+        {
+            prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            foreach (var n in ManagerNames) Manager(FindType(n) ?? throw new InvalidOperationException("no type " + n));
+            for (int i = 0; i < order.Count; i++)   // grows as fields name more managers
+            {
+                var c = managers[order[i]];
+                foreach (var comp in c.gameObject.GetComponents<Component>())
+                    Fill(comp, c.gameObject.name, 0, new List<Type> { comp.GetType() });
+            }
+        }
+
+        static IEnumerable<FieldInfo> SerializedFields(Type t)
+        {
+            const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (var fi in t.GetFields(f))
+                    if (!fi.IsInitOnly && !fi.IsDefined(typeof(NonSerializedAttribute), false) && (fi.IsPublic || fi.IsDefined(typeof(SerializeField), true))
+                        && !fi.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)))
+                        yield return fi;
+        }
+
+        void Fill(Component c, string path, int depth, List<Type> chain)
+        {
+            if (c.GetType().Assembly != GameAssembly) return;
+            foreach (var f in SerializedFields(c.GetType()))
+            {
+                var cur = f.GetValue(c);
+                if (cur != null && !(cur is Object o && !o)) continue;
+                var v = f.FieldType.IsArray ? MakeArray(c, f, path, depth, chain) : Make(c, f.FieldType, f.Name, path, depth, chain);
+                if (v != null) f.SetValue(c, v);
+            }
+        }
+
+        static int ArrayLength(Type owner, string field)
+        {
+            int? n = null;
+            foreach (var kv in ArrayLengths)
+            {
+                int dot = kv.Key.IndexOf('.');
+                string type = dot < 0 ? null : kv.Key.Substring(0, dot), name = kv.Key.Substring(dot + 1);
+                bool nameOk = name.EndsWith("*") ? field.StartsWith(name.TrimEnd('*')) : field == name;
+                bool typeOk = type == null || Enumerable.Range(0, 8).Select(i => Ancestor(owner, i)).Any(t => t?.Name == type);
+                if (nameOk && typeOk && (n == null || type != null)) n = kv.Value;
+            }
+            if (n < 0) n = (int)Enum.Parse(FindType("E_ItembuyType"), "MAX");
+            return n ?? 0;
+        }
+
+        static Type Ancestor(Type t, int i) { for (; i > 0 && t != null; i--) t = t.BaseType; return t; }
+
+        object MakeArray(Component owner, FieldInfo f, string path, int depth, List<Type> chain)
+        {
+            var et = f.FieldType.GetElementType();
+            int n = ArrayLength(owner.GetType(), f.Name);
+            if (!typeof(Object).IsAssignableFrom(et) && !(UnitySerializes(et) && !(owner is DataMgr))) return null;
+            var a = Array.CreateInstance(et, n);
+            for (int i = 0; i < n; i++) a.SetValue(Make(owner, et, f.Name + "[" + i + "]", path, depth, chain), i);
+            return a;
+        }
+
+        object Make(Component owner, Type t, string name, string path, int depth, List<Type> chain)
+        {
+            if (typeof(Component).IsAssignableFrom(t) && IsManager(t)) return Manager(t);
+            if (typeof(Component).IsAssignableFrom(t) && t != typeof(Transform) && owner.GetComponent(t) is Component sib && sib != owner) return sib;
+            if (name.StartsWith("prf") && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+            {
+                var tpl = Template(owner.GetType(), name, t);
+                return t == typeof(GameObject) ? tpl : (object)tpl.GetComponent(t);
+            }
+            if (t == typeof(Transform) && name == "trfSelf") return owner.transform;
+            if (t == typeof(CharacterController)) return owner.GetComponent(t) ?? owner.gameObject.AddComponent(t);   // moves the unit itself
+            if (t == typeof(GameObject) || t == typeof(Transform))
+            {
+                var go = Child(owner, name, path);
+                return t == typeof(GameObject) ? go : (object)go.transform;
+            }
+            if (typeof(Component).IsAssignableFrom(t))
+            {
+                if (depth >= MaxDepth || chain.Contains(t)) return null;
+                var ct = Concrete(t);
+                if (ct == null) return null;
+                var go = Child(owner, name, path);
+                var c = go.GetComponent(ct) ?? go.AddComponent(ct);
+                chain.Add(ct);
+                Fill(c, path + "/" + name, depth + 1, chain);
+                chain.RemoveAt(chain.Count - 1);
+                return c;
+            }
+            if (owner is DataMgr) return null;   // its data is loaded, not wired
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && UnitySerializes(t.GetGenericArguments()[0]))
+                return Activator.CreateInstance(t);
+            if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && UnitySerializes(t)
+                && t.GetConstructor(Type.EmptyTypes) != null)
+                return Activator.CreateInstance(t);
+            if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null
+                && t != typeof(TextAsset))
+            {
+                var o = (Object)Activator.CreateInstance(t);
+                o.name = name;
+                return o;
+            }
+            return null;
+        }
+
+        /// <summary>What Unity's serializer makes of a missing value: empty arrays and lists, new [Serializable] objects.</summary>
+        static bool UnitySerializes(Type t) =>
+            typeof(Object).IsAssignableFrom(t) || t.IsPrimitive || t.IsEnum || t == typeof(string)
+            || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t));
+
+        static Type Concrete(Type t)
+        {
+            if (!t.IsAbstract && !t.IsInterface) return t;
+            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes)
+                .FirstOrDefault(x => t.IsAssignableFrom(x) && !x.IsAbstract && x.GetConstructor(Type.EmptyTypes) != null);
+        }
+
+        GameObject Child(Component owner, string name, string path)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(owner.transform, false);
+            bound[go] = path + "/" + name;
+            return go;
+        }
+
+        /// <summary>An inactive template (an active object under the inactive "Prefabs" holder, as a prefab
+        /// asset is) carrying the component the code takes from it.</summary>
+        GameObject Template(Type owner, string name, Type fieldType)
+        {
+            string key = Enumerable.Range(0, 8).Select(i => Ancestor(owner, i)?.Name + "." + name).FirstOrDefault(PrefabComponents.ContainsKey) ?? name;
+            Type ct = typeof(Component).IsAssignableFrom(fieldType) ? fieldType
+                : PrefabComponents.TryGetValue(key, out var cn) ? (cn == null ? null : FindType(cn)) : FindType(name.Substring(3));
+            var go = new GameObject(name);
+            go.transform.SetParent(prefabs.transform, false);
+            if (ct == null) return go;
+            var c = go.AddComponent(ct);
+            Fill(c, name, 1, new List<Type> { ct });
+            var animator = SerializedFields(ct).Where(f => f.FieldType == typeof(Animator)).Select(f => f.GetValue(c) as Animator).FirstOrDefault();
+            if (animator != null) UnitArt(c, animator);
+            return go;
+        }
+
+        /// <summary>A unit: the animation events reach the unit's CharFSM through CharAnimEvent on the
+        /// Animator's object, as the unit prefab has it; the controller comes from the unit's bundle.</summary>
+        static void UnitArt(Component unit, Animator animator)
+        {
+            var relay = FindType("CharAnimEvent");
+            if (relay == null || animator.GetComponent(relay) != null) return;
+            var r = animator.gameObject.AddComponent(relay);
+            var f = relay.GetFields().FirstOrDefault(x => x.FieldType.IsInstanceOfType(unit));
+            f?.SetValue(r, unit);
+        }
+
+        // ---- data folder ----------------------------------------------------------------------------
+
+        /// <summary>Does what the game's asset download would: writes the placeholder bundles described by
+        /// Resources/AssetBundles.json to persistentDataPath/AssetBundles/&lt;name&gt;.unity3d.</summary>
+        public void PrepareData()
+        {
+            var desc = Path.Combine(Resources.RootPath, "AssetBundles.json");
+            if (!File.Exists(desc)) return;
+            var root = Path.Combine(Application.persistentDataPath, "AssetBundles");
+            using var doc = JsonDocument.Parse(File.ReadAllText(desc), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            foreach (var (name, content) in BundleFiles(doc.RootElement))
+            {
+                var file = Path.Combine(root, name.Replace('/', Path.DirectorySeparatorChar) + ".unity3d");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, content);
+            }
+        }
+
+        /// <summary>The bundle files the description names (format: see Resources/AssetBundles.json "_comment").</summary>
+        static IEnumerable<(string name, string content)> BundleFiles(JsonElement root)
+        {
+            if (!root.TryGetProperty("bundles", out var bundles) || !root.TryGetProperty("kinds", out var kinds)) yield break;
+            foreach (var b in bundles.EnumerateObject())
+            {
+                if (!kinds.TryGetProperty(b.Value.GetString() ?? "", out var assets)) continue;
+                string last = b.Name.Substring(b.Name.LastIndexOf('/') + 1);
+                string json = "{\"name\": " + JsonSerializer.Serialize(b.Name) + ", \"assets\": "
+                    + assets.GetRawText().Replace("{name}", last) + "}";
+                yield return (b.Name, json);
+            }
+        }
+
+        // ---- wake and run ---------------------------------------------------------------------------
+
+        /// <summary>Activates the managers: DataMgr, ConnectDBMgr, MainMgr, then the rest in list order.</summary>
+        public void Wake()
+        {
+            foreach (var t in order.ToArray())
+            {
+                managers[t].gameObject.SetActive(true);
+                // A second start in one process (tests, after EngineLoop.Reset): the game's own return
+                // to the title clears the data its statics kept from the last world.
+                if (t == typeof(DataMgr) && DataMgr.playData != null) ForgetLastWorld();
+            }
+        }
+
+        /// <summary>The static part of DataMgr.ResetData (its instance here is new), and the cover count.</summary>
+        static void ForgetLastWorld()
+        {
+            DataMgr.Instance.ResetAllValuemgr();
+            Singleton<Global>.Clear();
+            Singleton<StringMgr>.Clear();
+            DataMgr.constData = null; DataMgr.playData = null; DataMgr.stageDatas = null; DataMgr.equipData = null;
+            DataMgr.kanoData = null; DataMgr.dailyData = null; DataMgr.attendData = null;
+            CoverMgr.CoverReset();
+        }
+
+        /// <summary>What an NGUI button's EventDelegate does: calls "Component.Method" (with an int argument)
+        /// on the scene's manager of that type, or the first active component of that type.</summary>
+        public bool Tap(string call, int? arg = null)
+        {
+            int dot = call.LastIndexOf('.');
+            if (dot <= 0) throw new ArgumentException("expected Component.Method: " + call);
+            string type = call.Substring(0, dot), method = call.Substring(dot + 1);
+            var target = Get(type) as MonoBehaviour ?? Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == type);
+            if (target == null) throw new ArgumentException("no active component " + type);
+            var ed = arg.HasValue ? new EventDelegate(target, method, arg.Value) : new EventDelegate(target, method);
+            return ed.Execute();
+        }
+
+        /// <summary>Runs frames until <paramref name="seconds"/> of game (scaled) time have passed; while the
+        /// game is paused (timeScale 0) real time counts instead. Stops early on Application.Quit.</summary>
+        public static void Wait(float seconds, float dt = 1f / 30f)
+        {
+            double end = Time.timeAsDouble + seconds - 1e-6, endReal = Time.unscaledTimeAsDouble + seconds - 1e-6;
+            while (!EngineLoop.QuitRequested && Time.timeAsDouble < end && (Time.timeScale > 0f || Time.unscaledTimeAsDouble < endReal))
+                EngineLoop.Frame(dt);
+        }
+    }
+}
