@@ -15,9 +15,10 @@ public class BattleTests : GameTest
 		BigInteger gold = DataMgr.playData.GameGold;
 
 		SceneBuilder.Wait(60f);
+		Assert.True(DataMgr.playData.Stage >= 2, "no stage won in 60 s");
+		// the next stage is shown once its change is over
+		Assert.True(Play.Until(() => !Screen.Field<bool>(game, "bStageChange") && Screen.Text(game, "lblStage") == "STAGE " + DataMgr.playData.Stage, 10f));
 		long stage = DataMgr.playData.Stage;
-		Assert.True(stage >= 2, "no stage won in 60 s");
-		Assert.Equal("STAGE " + stage, Screen.Text(game, "lblStage"));
 		Assert.True(DataMgr.playData.GameGold > gold, "no kill gold credited");
 		Assert.Equal(DataMgr.playData.GameGold.ToStringFormat(), Screen.Text(scene.Get<GameUIMgr>(), "lblGold"));
 
@@ -25,8 +26,7 @@ public class BattleTests : GameTest
 		Assert.Equal(stage, scene.Get<ConnectDBMgr>().GetPlayData().Stage);
 
 		game.EnemyWin();	// a lost stage goes back one
-		SceneBuilder.Wait(5f);
 		Assert.Equal(stage - 1, DataMgr.playData.Stage);
-		Assert.Equal("STAGE " + (stage - 1), Screen.Text(game, "lblStage"));
+		Assert.True(Play.Until(() => Screen.Text(game, "lblStage") == "STAGE " + (stage - 1), 10f));
 	}
 }

@@ -30,10 +30,24 @@ public abstract class GameTest : IDisposable
 
 public static class Screen
 {
-	/// <summary>The text of a UILabel that a component holds in a serialized field.</summary>
-	public static string Text(Component owner, string field)
+	/// <summary>A component's field, as the scene holds it.</summary>
+	public static T Field<T>(object owner, string field)
 	{
 		var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-		return ((UILabel)f.GetValue(owner)).text;
+		return (T)f.GetValue(owner);
+	}
+
+	/// <summary>The text of a UILabel that a component holds in a serialized field.</summary>
+	public static string Text(Component owner, string field) => Field<UILabel>(owner, field).text;
+}
+
+public static class Play
+{
+	/// <summary>Runs frames until the condition holds, for at most the given game time.</summary>
+	public static bool Until(System.Func<bool> condition, float maxSeconds)
+	{
+		for (float t = 0; t < maxSeconds && !condition(); t += 0.25f)
+			Host.SceneBuilder.Wait(0.25f);
+		return condition();
 	}
 }
