@@ -18,8 +18,8 @@ namespace Host
             var scene = new SceneBuilder();
             scene.PrepareData();
             scene.Build();
-            var watch = new ScreenWatch(scene);
             scene.Wake();
+            var watch = new ScreenWatch(scene);   // after the Awakes, which hide what starts hidden
             SceneBuilder.Wait(1f);
             Print(watch);
 

@@ -28,6 +28,25 @@ public abstract class GameTest : IDisposable
 	}
 }
 
+/// <summary>A game test against the stand-in server, started in-process on a free loopback port.</summary>
+public abstract class ServerTest : GameTest
+{
+	protected readonly GameServer server;
+
+	protected ServerTest()
+	{
+		server = GameServer.Start(0, Path.Combine(AppContext.BaseDirectory, "Resources"), 1);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		server.Dispose();
+	}
+}
+
 public static class Screen
 {
 	/// <summary>A component's field, as the scene holds it.</summary>
