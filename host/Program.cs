@@ -24,6 +24,7 @@ namespace Host
             Print(watch);
 
             string line;
+            bool paused = false;
             while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 var parts = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -40,10 +41,12 @@ namespace Host
                             EngineLoop.Frame();
                             break;
                         case "wait":
-                            SceneBuilder.Wait(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f);
+                            float secs = parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 1f;
+                            if (paused) EngineLoop.PassBackgroundTime(secs);   // in the background: no frames
+                            else SceneBuilder.Wait(secs);
                             break;
-                        case "pause": EngineLoop.ApplicationPause(true); EngineLoop.Frame(); break;
-                        case "resume": EngineLoop.ApplicationPause(false); EngineLoop.Frame(); break;
+                        case "pause": EngineLoop.ApplicationPause(true); paused = true; break;
+                        case "resume": paused = false; EngineLoop.ApplicationPause(false); EngineLoop.Frame(); break;
                         case "quit": EngineLoop.QuitRequested = true; break;
                         default: Console.WriteLine("commands: tap <Component>.<Method> [int] | wait <seconds> | pause | resume | quit"); continue;
                     }

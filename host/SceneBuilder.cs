@@ -36,7 +36,7 @@ namespace Host
             ["arGoCharInfoStar"] = 6, ["arGoCharInfoStarPp"] = 6, ["arGoIllustStar"] = 6, ["arGoCharStarUpStar"] = 6,
             ["arGoCharStarUpStarAft"] = 6, ["arGoStarUpStar"] = 6, ["arGoCharNewStar"] = 6, ["arGoEventOpenStar"] = 6,
             ["arGoStar"] = 6, ["arGoInfoStar"] = 6, ["arGoKanoStar"] = 6, ["arGoGearInfoStar"] = 6,
-            ["GameUIMgr.arPopup1Button"] = 3, ["GameUIMgr.arGoBotMenu"] = 5,          // menus 0..3 are opened by index
+            ["GameUIMgr.arPopup1Button"] = 3, ["LogoutMgr.arPopup1Button"] = 1, ["GameUIMgr.arGoBotMenu"] = 5,          // menus 0..3 are opened by index
             ["AttendMgr.arAttendItem"] = 20,                                            // 20 attendance days
             ["BattleMgr.skill*"] = 2,                                                   // pools of skill effects
             ["BootyMgr.arLblInfoEfc"] = 3,                                              // Booty_EfcType.MAX
@@ -59,6 +59,18 @@ namespace Host
             ["prfEnemyDamage"] = "LblEffect", ["prfEnemyMiss"] = "LblEffect", ["prfEnemyHeal"] = "LblEffect",
             ["prfSkill"] = "LblEffect", ["prfDropGold"] = "DropItem",
         };
+
+        /// <summary>Cells of a reuse grid (the UIReuseGrid add-on): "Owner.field" → the cell component its
+        /// template carries and how many cells the grid holds.</summary>
+        public static readonly Dictionary<string, (string cell, int count)> ReuseGridCells = new Dictionary<string, (string cell, int count)>
+        {
+            ["StorageMgr.rgridCompose"] = ("ComposeItem", 15),                          // 15 fit unscrolled (svCompose)
+        };
+
+        /// <summary>Scene objects the scene saves inactive, which the code shows itself ("Owner.field"; an
+        /// array's elements): the rein-up "+n" label pool picks an inactive label, the x10/x100 panel opens on a third tap,
+        /// a one-button popup shows when opened.</summary>
+        public static readonly HashSet<string> SavedHidden = new HashSet<string> { "CharMgr.arLblEfcReinUp", "CharMgr.goCharInfoReinUp", "GameUIMgr.arPopup1Button" };
 
         const int MaxDepth = 6;
         static readonly Assembly GameAssembly = typeof(DataMgr).Assembly;
@@ -130,6 +142,41 @@ namespace Host
                 foreach (var comp in c.gameObject.GetComponents<Component>())
                     Fill(comp, c.gameObject.name, 0, new List<Type> { comp.GetType() });
             }
+            AirStrikeArt();
+        }
+
+        /// <summary>The player's air strike (BattleMgr.skillPlayer), as its effect prefab is made: an area
+        /// skill whose own Animator, on "trgPlay", raises SetDamage over the box around the target, then StopSkill.</summary>
+        void AirStrikeArt()
+        {
+            const BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            var battle = Get("BattleMgr");
+            var skillType = FindType("SkillController");
+            if (battle == null || !(battle.GetType().GetField("skillPlayer", f)?.GetValue(battle) is Array skills)) return;
+            foreach (Component skill in skills)
+            {
+                var ctl = new RuntimeAnimatorController { name = "AirStrike" };
+                ctl.SetClip("Play", 1.5f);
+                ctl.SetTriggerState("trgPlay", "Play");
+                ctl.AddEvent("Play", "SetDamage", 0.5f).AddEvent("Play", "StopSkill", 1.4f);
+                var anim = skill.gameObject.AddComponent<Animator>();
+                anim.runtimeAnimatorController = ctl;
+                var box = skill.gameObject.AddComponent<BoxCollider>();
+                box.size = new Vector3(8f, 10f, 10f);
+                skillType.GetField("animSkill", f).SetValue(skill, anim);
+                skillType.GetField("colBoundary", f).SetValue(skill, box);
+                var range = skillType.GetField("skillRangeType", f);
+                range.SetValue(skill, Enum.Parse(range.FieldType, "Range"));
+            }
+        }
+
+        /// <summary>A component of another scene (e.g. the logout scene's LogoutMgr), made inactive and wired
+        /// as Build wires the managers; SetActive(true) wakes it.</summary>
+        public T Add<T>() where T : Component
+        {
+            var c = Manager(typeof(T));
+            Fill(c, c.gameObject.name, 0, new List<Type> { typeof(T) });
+            return (T)c;
         }
 
         static IEnumerable<FieldInfo> SerializedFields(Type t)
@@ -194,7 +241,7 @@ namespace Host
             if (t == typeof(CharacterController)) return owner.GetComponent(t) ?? owner.gameObject.AddComponent(t);   // moves the unit itself
             if (t == typeof(GameObject) || t == typeof(Transform))
             {
-                var go = Child(owner, name, path);
+                var go = (t == typeof(Transform) ? Twin(owner, name) : null) ?? Child(owner, name, path);
                 return t == typeof(GameObject) ? go : (object)go.transform;
             }
             if (typeof(Component).IsAssignableFrom(t))
@@ -202,11 +249,16 @@ namespace Host
                 if (depth >= MaxDepth || chain.Contains(t)) return null;
                 var ct = Concrete(t);
                 if (ct == null) return null;
-                var go = Child(owner, name, path);
+                var go = Twin(owner, name) ?? Child(owner, name, path);
                 var c = go.GetComponent(ct) ?? go.AddComponent(ct);
                 chain.Add(ct);
                 Fill(c, path + "/" + name, depth + 1, chain);
                 chain.RemoveAt(chain.Count - 1);
+                if (c is UIReuseGrid grid && ReuseGridCells.TryGetValue(owner.GetType().Name + "." + name, out var rc))
+                {
+                    grid.goCellPrefab = Template(owner.GetType(), name, FindType(rc.cell));
+                    grid.iCellCount = rc.count;
+                }
                 return c;
             }
             if (owner is DataMgr) return null;   // its data is loaded, not wired
@@ -237,11 +289,23 @@ namespace Host
                 .FirstOrDefault(x => t.IsAssignableFrom(x) && !x.IsAbstract && x.GetConstructor(Type.EmptyTypes) != null);
         }
 
+        /// <summary>The object a Transform field trfX shares with the component field x, made for whichever
+        /// of the two came first (trfTblCharBattle and tblCharBattle: the table whose children are the rows).</summary>
+        static GameObject Twin(Component owner, string name)
+        {
+            bool trf = name.Length > 3 && name.StartsWith("trf");
+            string other = trf ? char.ToLowerInvariant(name[3]) + name.Substring(4) : "trf" + char.ToUpperInvariant(name[0]) + name.Substring(1);
+            var f = SerializedFields(owner.GetType()).FirstOrDefault(x => x.Name == other);
+            if (f == null || (trf ? f.FieldType == typeof(Transform) || !typeof(Component).IsAssignableFrom(f.FieldType) : f.FieldType != typeof(Transform))) return null;
+            return f.GetValue(owner) is Component c && c ? c.gameObject : null;
+        }
+
         GameObject Child(Component owner, string name, string path)
         {
             var go = new GameObject(name);
             go.transform.SetParent(owner.transform, false);
             bound[go] = path + "/" + name;
+            if (SavedHidden.Contains(owner.GetType().Name + "." + name.Split('[')[0])) go.SetActive(false);
             return go;
         }
 
@@ -328,16 +392,32 @@ namespace Host
             DataMgr.constData = null; DataMgr.playData = null; DataMgr.stageDatas = null; DataMgr.equipData = null;
             DataMgr.kanoData = null; DataMgr.dailyData = null; DataMgr.attendData = null;
             CoverMgr.CoverReset();
+            // The statics that a new process starts with: the network clock, the ad state (AdMobMgr's slots and
+            // "handlers set" flag, the stand-in's one rewarded-video object) and the return-from-main flag.
+            const BindingFlags st = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            foreach (var t in new[] { typeof(TimeUtils), typeof(AdsMgr), typeof(AdMobMgr), typeof(MainMgr) })
+            {
+                foreach (var f in t.GetFields(st))
+                    if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                t.TypeInitializer?.Invoke(null, null);
+            }
+            typeof(GoogleMobileAds.Api.RewardBasedVideoAd).GetField("instance", st).SetValue(null, null);
         }
 
         /// <summary>What an NGUI button's EventDelegate does: calls "Component.Method" (with an int argument)
-        /// on the scene's manager of that type, or the first active component of that type.</summary>
+        /// on the scene's manager of that type, or the first active component of that type; "Component[n].Method"
+        /// picks the n-th active one (a list row, e.g. ShopItem[29]).</summary>
         public bool Tap(string call, int? arg = null)
         {
             int dot = call.LastIndexOf('.');
             if (dot <= 0) throw new ArgumentException("expected Component.Method: " + call);
             string type = call.Substring(0, dot), method = call.Substring(dot + 1);
-            var target = Get(type) as MonoBehaviour ?? Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == type);
+            int nth = 0, br = type.IndexOf('[');
+            if (br > 0 && type.EndsWith("]") && !int.TryParse(type.Substring(br + 1, type.Length - br - 2), out nth))
+                throw new ArgumentException("expected Component[n].Method: " + call);
+            if (br > 0) type = type.Substring(0, br);
+            var target = (br < 0 ? Get(type) as MonoBehaviour : null)
+                ?? Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Name == type).ElementAtOrDefault(nth);
             if (target == null) throw new ArgumentException("no active component " + type);
             var ed = arg.HasValue ? new EventDelegate(target, method, arg.Value) : new EventDelegate(target, method);
             return ed.Execute();

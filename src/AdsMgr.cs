@@ -102,6 +102,8 @@ public class AdsMgr : MonoBehaviour
         iAdsType = adstype;
         strZoneName = zonename;
         iRewardType = itype;
+        iGetRewType = igetrewtype;
+        strGetRewCnt = strgetrewcnt;
         iRewardIndex1 = irewindex1;
         iRewardIndex2 = irewindex2;
 

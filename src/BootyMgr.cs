@@ -962,10 +962,11 @@ public class BootyMgr : MonoBehaviour
 				}
 
 				int iiteminfo = DataMgr.Instance.bootySetList[iset].arSetItem[i];
-				// Relic references inside a set start from 1 in the DB, so 0 and below mean no
-				// item. A value of 0 hides the icon.
+				// Relic references inside a set are relic IDs, starting from 1 in the DB, so 0 and
+				// below mean no item. A value of 0 hides the icon.
 				if (iiteminfo > 0)	// booty index가 DB에서 ref_booty 값이 index 1부터 시작함
 				{
+					iiteminfo = Array.FindIndex(DataMgr.Instance.bootyDataList, b => b.ID == DataMgr.Instance.bootySetList[iset].arSetItem[i]);
 					this.arSprInfoSetIcon[i].gameObject.SetActive(true);
 					this.arSprInfoSetIcon[i].spriteName = DataMgr.Instance.bootyDataList[iiteminfo].Path;
 					this.arLblInfoSetName[i].text = DataMgr.Instance.bootyDataList[iiteminfo].Name;
@@ -1108,6 +1109,7 @@ public class BootyMgr : MonoBehaviour
 				int iiteminfo = DataMgr.Instance.bootySetList[iset].arSetItem[i];
 				if (iiteminfo > 0)	// booty index가 DB에서 ref_booty 값이 index 1부터 시작함
 				{
+					iiteminfo = Array.FindIndex(DataMgr.Instance.bootyDataList, b => b.ID == DataMgr.Instance.bootySetList[iset].arSetItem[i]);
 					this.arSprInfoSetIcon[i].gameObject.SetActive(true);
 					this.arSprInfoSetIcon[i].spriteName = DataMgr.Instance.bootyDataList[iiteminfo].Path;
 					this.arLblInfoSetName[i].text = DataMgr.Instance.bootyDataList[iiteminfo].Name;

@@ -598,7 +598,8 @@ public partial class CharMgr : MonoBehaviour
         SetBtnBattleSlot();
     }
     /// <summary>
-    /// The quest move skips the button and tab refreshes done by the other two moves.
+    /// The quest move skips the button and tab refreshes done by the other two moves, but a
+    /// fighter sent to a quest frees a battle slot, so the slot rows and the count are redrawn.
     /// </summary>
     public void SetCharStateQuest(int index, int iquestindex)
     {
@@ -608,6 +609,8 @@ public partial class CharMgr : MonoBehaviour
         }
         RemoveCharState(index);
         AddCharState(index, 2, iquestindex);
+        ReInitEmptyItems();
+        SetBtnBattleSlot();
     }
 
     public void ActionSetBattle()

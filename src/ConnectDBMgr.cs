@@ -517,12 +517,11 @@ public class ConnectDBMgr : MonoBehaviour {
             yield return new WaitForSecondsRealtime(30f);
         }
 
-        // Once network time is available, attendance is rechecked when the first attendance was
-        // not flagged.
-        if(!attendMgr.GetFirstAttend()) {
-            StartCoroutine(CheckLatestConnect(true));
-        }
+        // The time away was counted (as nothing) before the clock came from the network: once it
+        // does, it is counted again, which rechecks attendance too.
         bCheckTime = false;
+        bCalc = false;
+        CalcApplicationTime();
     }
 
     protected virtual IEnumerator CheckConnectContinuous() {
@@ -775,7 +774,7 @@ public class ConnectDBMgr : MonoBehaviour {
             }
             else
             {
-                DateTime dtLastDay = DataMgr.playData.LatestConnect;
+                DateTime dtLastDay = DataMgr.playData.LatestConnectN;
                 DateTime dtLastDate = dtLastDay.Date;
                 if (dtLastDate.Equals(dtCur.AddDays(-1).Date))
                 {

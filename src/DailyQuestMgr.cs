@@ -147,6 +147,8 @@ public class DailyQuestMgr : MonoBehaviour
 					connectDBMgr.UpdateDailyQuestData(DataMgr.Instance.dailyQuestDataList[i], false);
 				}
 			}
+			// A quest reset for the new day shows its button again.
+			dailyQuestItemList[i].SetBtnAvailable(DataMgr.Instance.dailyQuestDataList[i].IHave);
 		}
 
 		SetBadge ();

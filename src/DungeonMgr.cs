@@ -597,11 +597,12 @@ public class DungeonMgr : MonoBehaviour
         bLoading = true;
         Debug.Log("BtnDgDiffPressed: " + idgdiff);
 
-        // On this no-ticket path bLoading stays true, because neither DgJoinSuccess nor DgJoinFail
-        // will be called.
+        // Neither DgJoinSuccess nor DgJoinFail follows the no-ticket popup, so bLoading is cleared
+        // here.
         if (DataMgr.playData.DgJoin < 1)
         {
             gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_nojoin"));
+            bLoading = false;
         }
         else
         {

@@ -1673,7 +1673,7 @@ public class GameMgr : MonoBehaviour
 							this.iDgJoin = -1;
 							yield break;
 						case 7:
-							gameUIMgr.OpenPopup2Button("msg_nojoin", -1, null, null, null, null);
+							gameUIMgr.OpenPopup2Button(LocalizationText.GetText("msg_nojoin"), -1, null, null, null, null);
 							this.iDgJoin = -1;
 							yield break;
 						case 6:	// 파라미터 통신 오류

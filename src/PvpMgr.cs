@@ -224,8 +224,7 @@ public class PvpMgr : MonoBehaviour
                 if (ltPvpJoinTime.LeftTime <= 0)
                 {
                     // A countdown has finished, so one ticket is granted. If that reaches the
-                    // maximum the timer idles; otherwise a new period of DG_TimeJoin seconds
-                    // starts.
+                    // maximum the timer idles; otherwise a new period of 600 seconds starts.
                     DataMgr.playData.PvpJoin++;
                     if (DataMgr.playData.PvpJoin > DataMgr.Instance.PVPMaxJoin)
                     {
@@ -235,7 +234,7 @@ public class PvpMgr : MonoBehaviour
                     }
                     else
                     {
-                        ltPvpJoinTime.LeftTime = DataMgr.constData.DG_TimeJoin;
+                        ltPvpJoinTime.LeftTime = 600;
                         
                         int ihour = 0;
                         int itmpsec = ltPvpJoinTime.LeftTime;

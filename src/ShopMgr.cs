@@ -1,13 +1,14 @@
 using UnityEngine;
 using System.Collections;
 using ScottGarland;
+using UnityEngine.Purchasing;
 
 /// <summary>
 /// The shop: one ShopItem row per visible entry of DataMgr.shopDataWList (ShopData.xml), bought
 /// with diamonds (BuyType 1), by watching an ad (2) or with cash (4). An entry with a ReBuyTime
 /// waits that many seconds before it can be bought again; its timer is a LeftTimeData row.
 /// </summary>
-public class ShopMgr : MonoBehaviour
+public class ShopMgr : MonoBehaviour, IStoreListener
 {
 	/// <summary>
 	/// Shop types (ShopData.ShopType). DIA is also the diamond icon of the "not enough diamonds"
@@ -71,8 +72,14 @@ public class ShopMgr : MonoBehaviour
 
 	protected bool bLoading = true;
 
+	// The store of the cash items, and the entry whose purchase it is running.
+	protected IStoreController storeController;
+	protected int iCashShopType = -1;
+	protected int iCashShopIndex = -1;
+
 	protected void Start()
 	{
+		UnityPurchasing.Initialize(this);
 		CreateItems();
 		StartCoroutine(LoopShowEvent());
 		bLoading = false;
@@ -219,8 +226,10 @@ public class ShopMgr : MonoBehaviour
 				adsMgr.ShowRewardAds(AdsMgr.AD_AdMob, I_ADS_SHOP, "shop_ads", data.ItemType, data.ItemCount1.ToString(), ishoptype, ishopindex);
 				break;
 			case I_BUY_CASH:
-				// Billing is not available here: the store answers unpaid.
-				gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_nobuy"));
+				bLoading = true;
+				iCashShopType = ishoptype;
+				iCashShopIndex = ishopindex;
+				storeController.InitiatePurchase(data.ItemSKU);
 				break;
 			default:
 				break;
@@ -260,6 +269,32 @@ public class ShopMgr : MonoBehaviour
 	{
 		ReInitItem(ishoptype, ishopindex);
 		bLoading = false;
+	}
+
+	public void OnInitialized(IStoreController controller)
+	{
+		storeController = controller;
+	}
+
+	/// <summary>
+	/// The store was paid for the cash entry being bought: it is given as a purchase.
+	/// </summary>
+	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
+	{
+		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[iCashShopType][iCashShopIndex];
+		AnalyticsMgr.EventUseCash(data.ItemSKU, (decimal)data.BuyPrice, "USD", e.purchasedProduct.receipt, null, e.purchasedProduct.transactionID);
+		BuyComplete(iCashShopType, iCashShopIndex, false);
+		bLoading = false;
+		return PurchaseProcessingResult.Complete;
+	}
+
+	/// <summary>
+	/// The store did not take the payment: nothing is given and the player is told.
+	/// </summary>
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
+	{
+		ShopBuyFail(iCashShopType, iCashShopIndex);
+		gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_failbuy"));
 	}
 
 	/// <summary>

@@ -209,7 +209,11 @@ public class UseTimeMgr : MonoBehaviour
                 if (boostLeftTimeList[(int)BOOSTTYPE.ACCEL].LeftTime <= 0)
                     GTimeMgr.Instance.AlterShopAdd(0f);
                 else
+                {
                     GTimeMgr.Instance.AlterShopAdd(0.5f);
+                    showtime = boostLeftTimeList[(int)BOOSTTYPE.ACCEL].LeftTime;
+                    realindex = (int)BOOSTTYPE.ACCEL;
+                }
             }
             else
             {

@@ -45,7 +45,8 @@ public sealed partial class GameServer : IDisposable
     /// <summary>http://127.0.0.1:Port — the value for GAME_SERVER_URL.</summary>
     public string Url => "http://127.0.0.1:" + Port.ToString(CultureInfo.InvariantCulture);
     /// <summary>Added to the wall clock for every date the server uses (attendance day, daily
-    /// claims, serverTime, mail dates). Tests move it forward to reach the next day.</summary>
+    /// claims, serverTime, mail dates, the Date header the game's clock reads). Tests move it forward
+    /// to reach the next day.</summary>
     public TimeSpan ClockOffset { get; set; }
     /// <summary>Gets one line per request ("POST /api/v1/... device -> reply"), if set.</summary>
     public Action<string> Log { get; set; }
@@ -190,6 +191,7 @@ public sealed partial class GameServer : IDisposable
 
         Log?.Invoke(ctx.Request.Method + " " + path + " [" + device + "] " + body + " -> " + reply);
         ctx.Response.StatusCode = status;
+        ctx.Response.Headers.Date = Now().ToUniversalTime().ToString("r", CultureInfo.InvariantCulture);   // TimeUtils' network time
         ctx.Response.ContentType = "application/json; charset=utf-8";
         await ctx.Response.WriteAsync(reply, Encoding.UTF8);
     }

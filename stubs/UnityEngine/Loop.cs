@@ -83,6 +83,13 @@ namespace UnityEngine
             while (Time.s_unscaled < end) Frame(deltaTime);
         }
 
+        /// <summary>The app in the background (after ApplicationPause(true)): no frame runs, but the real-time
+        /// clock (realtimeSinceStartup) goes on, as it does on a device.</summary>
+        public static void PassBackgroundTime(float seconds)
+        {
+            if (seconds > 0f) Time.s_realtime += seconds;
+        }
+
         /// <summary>OnApplicationFocus(false)+OnApplicationPause(true), or OnApplicationPause(false)+OnApplicationFocus(true).</summary>
         public static void ApplicationPause(bool paused)
         {
@@ -121,6 +128,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Forget();
             Resources.Forget();
+            AssetBundle.UnloadAllAssetBundles(false);
             QuitRequested = false;
             InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }

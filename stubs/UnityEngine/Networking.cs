@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Networking (UnityWebRequest and its handlers) and the legacy WWW / WWWForm:
-// real HTTP through HttpClient, run on a thread-pool task; isDone turns true when the response is in,
-// and the AsyncOperation that Send()/SendWebRequest() returns is what a coroutine yields on.
+// real HTTP through HttpClient, run on a thread-pool task; the AsyncOperation that Send()/SendWebRequest()
+// returns is what a coroutine yields on. Asking isDone waits for the response (within the request's
+// timeout), so the simulated frames never outrun the network: game time is not a wall clock.
 // Setting GAME_SERVER_URL (e.g. http://127.0.0.1:5080) replaces every request's scheme, host and port,
 // keeping path and query, so the game's placeholder hosts reach the stand-in server on this machine.
 // Without it requests go where the URL says, with a short timeout. isError/isNetworkError mean a
@@ -80,6 +81,7 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         volatile bool _done;
+        Task _task;
         volatile bool _sent;
         CancellationTokenSource _cts;
         UnityWebRequestAsyncOperation _op;
@@ -96,7 +98,7 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
 
-        public bool isDone => _done;
+        public bool isDone { get { _task?.Wait(); return _done; } }
         public bool isError => _done && error != null && !_httpErrorOnly;
         public bool isNetworkError => isError;
         public bool isHttpError => _done && responseCode >= 400;
@@ -167,7 +169,7 @@ namespace UnityEngine.Networking
             int seconds = timeout > 0 ? timeout : DefaultTimeoutSeconds;
             _cts.CancelAfter(TimeSpan.FromSeconds(seconds));
             var ct = _cts.Token;
-            Task.Run(() => Run(target, ct));
+            _task = Task.Run(() => Run(target, ct));
             return _op;
         }
 

@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Shop, rebirth, scenario and tutorial, offline earnings, settings, save and push, logout.</summary>
+public class ShopLifecycleTests : ServerTest
+{
+	static GameObject Go(Component owner, string field) => Screen.Field<GameObject>(owner, field);
+	static string Popup1(GameUIMgr ui) => Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg");
+
+	[Fact]
+	public void ShopSellsForDiamondsAndAdsRefusesUnpaidCashAndReplaysBoughtEffects()
+	{
+		var scene = SceneBuilder.Start();
+		var ui = scene.Get<GameUIMgr>();
+		Assert.True(Play.Until(() => DataMgr.playData.GameDia.ToString() == "550", 5f));
+		SceneBuilder.Wait(2f);	// the ads load
+
+		// Rebirth Bonus (row 0): 300 diamonds, confirmed
+		scene.Tap("ShopItem[0].BtnBuyShopPressed");
+		scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
+		Assert.Equal("250", Screen.Text(ui, "lblDia"));
+		Assert.Equal(1, scene.Get<ConnectDBMgr>().GetShopData().First(d => d.ID == 1).BuyCount);
+		// Dungeon Ticket (row 5) costs 1000: refused with the not-enough-diamonds popup
+		scene.Tap("ShopItem[5].BtnBuyShopPressed");
+		Assert.Equal(LocalizationText.GetText("msg_nodia"), Screen.Text(ui, "lblPopup2Msg"));
+		scene.Tap("GameUIMgr.BtnPopup2NoPressed");
+
+		// Free Gold (row 30): an ad, then its rebuy timer refuses a second one
+		var gold = DataMgr.playData.GameGold;
+		scene.Tap("ShopItem[30].BtnBuyShopPressed");
+		Assert.True(Play.Until(() => DataMgr.playData.GameGold > gold, 5f));
+		var row = Object.FindObjectsOfType<ShopItem>()[30];
+		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(row, "lblBuyTxtAds"));
+		gold = DataMgr.playData.GameGold;
+		scene.Tap("ShopItem[30].BtnBuyShopPressed");
+		SceneBuilder.Wait(1f);
+		Assert.Equal(gold, DataMgr.playData.GameGold);
+
+		// 60 Diamonds (row 6) is cash: the store answers unpaid
+		scene.Tap("ShopItem[6].BtnBuyShopPressed");
+		Assert.Equal(LocalizationText.GetText("msg_failbuy"), Popup1(ui));
+		Assert.Equal("250", Screen.Text(ui, "lblDia"));
+
+		// The next start replays the bought bonus and keeps the rebuy timer
+		float bonus = Singleton<ReinPointMgr>.Instance.GetTotalPercent();
+		Assert.Equal(1.1f, bonus, 3);
+		scene = Restart();
+		SceneBuilder.Wait(2f);
+		Assert.Equal(bonus, Singleton<ReinPointMgr>.Instance.GetTotalPercent());
+		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[30], "lblBuyTxtAds"));
+	}
+
+	[Fact]
+	public void LastStageOfAWorldRebirthsIntoTheNextWorldByPromptOrAutomatically()
+	{
+		var scene = SceneBuilder.Start();
+		var game = scene.Get<GameMgr>();
+		var rein = scene.Get<ReinMgr>();
+		SceneBuilder.Wait(2f);
+
+		// below the last stage a win only moves on
+		Play.Until(() => !Screen.Field<bool>(game, "bStageChange"), 10f);
+		DataMgr.playData.Stage = 10;
+		game.FriendlyWin();
+		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
+		Assert.Equal(0, DataMgr.playData.ReinCount);
+
+		Play.Until(() => !Screen.Field<bool>(game, "bStageChange"), 10f);
+		DataMgr.playData.Stage = 500;	// world 1's last stage
+		game.FriendlyWin();
+		Assert.True(Go(rein, "goPanelWorldmap").activeSelf);
+		Assert.Equal("EP2", Screen.Text(rein, "lblWorldmap"));
+		scene.Tap("ReinMgr.BtnReinPressed");
+		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
+		Assert.Equal(1, DataMgr.playData.ReinCount);
+		Assert.Equal(2, DataMgr.playData.CurWorldmap);
+		Assert.True(DataMgr.playData.GameReinPoint > 0);
+		Assert.Equal(DataMgr.playData.GameReinPoint.ToStringFormat(), Screen.Text(scene.Get<GameUIMgr>(), "lblReinPoint"));
+		Assert.True(Play.Until(() => Screen.Text(game, "lblStage") == "STAGE 1", 10f));
+		Assert.Equal(2, scene.Get<ConnectDBMgr>().GetPlayData().CurWorldmap);
+
+		// auto rebirth: no prompt
+		scene.Tap("GameUIMgr.BtnAutoReinPressed");
+		Play.Until(() => !Screen.Field<bool>(game, "bStageChange"), 10f);
+		DataMgr.playData.Stage = 1000;	// world 2's last stage
+		game.FriendlyWin();
+		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
+		Assert.Equal(2, DataMgr.playData.ReinCount);
+		Assert.Equal(3, DataMgr.playData.CurWorldmap);
+	}
+
+	[Fact]
+	public void ScenarioPlaysPastItsStageAndTheStage30TutorialShowsOnce()
+	{
+		var scene = SceneBuilder.Start();
+		var game = scene.Get<GameMgr>();
+		var adv = scene.Get<AdvConnectMgr>();
+		SceneBuilder.Wait(2f);
+		Assert.Equal("STAGE 99", Screen.Text(game, "lblNextScenario"));
+
+		Assert.False(game.PlayCurScenario());	// stage 1: not yet
+		Assert.False(Go(adv, "goGroupAdv").activeSelf);
+		DataMgr.playData.Stage = 100;
+		Assert.True(game.PlayCurScenario());
+		Assert.True(Go(adv, "goGroupAdv").activeSelf);
+		Assert.Equal("EP1-100", Screen.Text(adv, "lblScenario"));
+		Assert.Equal("STAGE 100", Screen.Text(game, "lblNextScenario"));
+		scene.Tap("AdvConnectMgr.BtnSkipPressed");
+		Assert.False(Go(adv, "goGroupAdv").activeSelf);
+		Assert.False(Screen.Field<bool>(game, "bScenarioPlay"));
+
+		adv.CheckTutorialStage30();
+		Assert.Equal("Tutorial-Stage30", Screen.Text(adv, "lblScenario"));
+		Assert.Equal(1, PlayerPrefs.GetInt("tutostage30", 0));
+		scene.Tap("AdvConnectMgr.BtnSkipPressed");
+		adv.CheckTutorialStage30();	// seen: not again
+		Assert.False(Go(adv, "goGroupAdv").activeSelf);
+	}
+
+	[Fact]
+	public void TimeAwayPaysQuestGoldAndShowsTheReturnPopupAlsoAfterARestart()
+	{
+		var scene = SceneBuilder.Start();
+		var ui = scene.Get<GameUIMgr>();
+		Assert.True(Play.Until(TimeUtils.IsNetworkTime, 5f));
+		SceneBuilder.Wait(1f);
+		DataMgr.playData.GameGold += 100;
+		scene.Tap("QuestMgr.LvUpGold", 0);
+		Assert.Equal(1, DataMgr.Instance.questDataList[0].Level);
+
+		// a short time away gives nothing
+		EngineLoop.ApplicationPause(true);
+		EngineLoop.PassBackgroundTime(100f);
+		EngineLoop.ApplicationPause(false);
+		Assert.False(Go(ui, "goPopupMsgTime").activeSelf);
+
+		var gold = DataMgr.playData.GameGold;
+		EngineLoop.ApplicationPause(true);
+		EngineLoop.PassBackgroundTime(900f);
+		EngineLoop.ApplicationPause(false);
+		Assert.True(Go(ui, "goPopupMsgTime").activeSelf);
+		Assert.Equal("00:15:00", Screen.Text(ui, "lblMsgTimeTime"));
+		Assert.True(DataMgr.playData.GameGold > gold);
+		Assert.Equal((DataMgr.playData.GameGold - gold).ToStringFormat(), Screen.Text(ui, "lblMsgTimeGold"));
+
+		// closed, the last connect set back an hour, started again
+		scene = Restart(() =>
+		{
+			DataMgr.playData.LatestConnect = DataMgr.playData.LatestConnectN = System.DateTime.UtcNow.AddHours(-1);
+			scene.Get<ConnectDBMgr>().UpdatePlayData(DataMgr.playData, true);
+		});
+		ui = scene.Get<GameUIMgr>();
+		Assert.True(Play.Until(() => Go(ui, "goPopupMsgTime").activeSelf, 5f));
+		Assert.Matches("^(00:59:5.|01:00:0.)$", Screen.Text(ui, "lblMsgTimeTime"));
+	}
+
+	// The program closed (going to the background first) and started again, in a new process
+	static SceneBuilder Restart(System.Action whileClosed = null)
+	{
+		EngineLoop.ApplicationPause(true);
+		whileClosed?.Invoke();
+		EngineLoop.Reset();
+		return SceneBuilder.Start();
+	}
+
+	[Fact]
+	public void SettingsRelabelTheScreenAndKeepTheMutesAndNotificationFlag()
+	{
+		var scene = SceneBuilder.Start();
+		var charMgr = scene.Get<CharMgr>();
+		SceneBuilder.Wait(1f);
+		string text = Screen.Text(charMgr, "lblShopBtn1");
+
+		scene.Tap("SettingsMgr.BtnLanguagePressed", 1);	// no Japanese texts: the keys show
+		Assert.Equal("char_store", Screen.Text(charMgr, "lblShopBtn1"));
+		scene.Tap("SettingsMgr.BtnLanguagePressed", 9);	// no such language
+		Assert.Equal("char_store", Screen.Text(charMgr, "lblShopBtn1"));
+		scene.Tap("SettingsMgr.BtnLanguagePressed", 0);
+		Assert.Equal(text, Screen.Text(charMgr, "lblShopBtn1"));
+
+		scene.Tap("SettingsMgr.BtnBgmMutePressed");
+		scene.Tap("SettingsMgr.BtnSeMutePressed");
+		scene.Tap("SettingsMgr.BtnNotificationPressed");
+		scene = Restart();
+		Assert.Equal(1, PlayerPrefs.GetInt("bgmmute", 0));
+		Assert.Equal(1, PlayerPrefs.GetInt("semute", 0));
+		Assert.False(Global.bNotification);
+		Assert.True(Screen.Field<bool>(scene.Get<SettingsMgr>(), "bMuteBGM"));
+	}
+
+	[Fact]
+	public void SavesLocallyAndToTheServerAndObeysPushCommands()
+	{
+		var log = new List<string>();
+		server.Log = s => { lock (log) log.Add(s); };
+		var scene = SceneBuilder.Start();
+		var ui = scene.Get<GameUIMgr>();
+		SceneBuilder.Wait(62f);	// the minute save
+		Assert.True(scene.Get<ConnectDBMgr>().GetPlayData().PlayTime >= 60);
+
+		DataMgr.CheckMessageDataS("msg", "Maintenance at noon");
+		Assert.Equal("Maintenance at noon", Screen.Text(Screen.Field<PopupToast>(ui, "popupToast"), "lblToast"));
+		DataMgr.CheckMessageDataS("nothing", "x");	// unknown: ignored
+		Assert.False(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0].IsOpen());
+
+		DataMgr.CheckMessageDataS("exit", "");	// the final upload, then the game closes
+		Assert.True(Play.Until(() => { lock (log) return log.Any(l => l.Contains("/rein/maindaily") && l.Contains("\"Stage\"")); }, 10f));
+		Assert.Equal(LocalizationText.GetText("msg_exitforce"), Popup1(ui));
+		scene.Tap("GameUIMgr.BtnBackPressed");
+		Assert.True(EngineLoop.QuitRequested);
+	}
+
+	[Fact]
+	public void LogoutSignsOutClearsPrefsAndTablesAndSaysSo()
+	{
+		var scene = SceneBuilder.Start();
+		SceneBuilder.Wait(2f);
+		var db = scene.Get<ConnectDBMgr>();
+		Assert.NotEmpty(db.GetShopData());
+
+		var logout = scene.Add<LogoutMgr>();
+		logout.gameObject.SetActive(true);
+		SceneBuilder.Wait(0.2f);
+		Assert.Equal(LocalizationText.GetText("msg_logoutnow"), Screen.Text(logout, "lblLogout"));
+		SceneBuilder.Wait(2f);
+		Assert.Null(Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser);
+		Assert.Equal(-1, PlayerPrefs.GetInt("updateall", -1));
+		Assert.Empty(db.GetShopData());
+		var popup = Screen.Field<IVPp1Button[]>(logout, "arPopup1Button")[0];
+		Assert.Equal(LocalizationText.GetText("msg_logoutfinish"), Screen.Text(popup, "lblMsg"));
+		popup.BtnYesPressed();
+		Assert.True(EngineLoop.QuitRequested);
+	}
+}
