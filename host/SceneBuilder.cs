@@ -142,31 +142,42 @@ namespace Host
                 foreach (var comp in c.gameObject.GetComponents<Component>())
                     Fill(comp, c.gameObject.name, 0, new List<Type> { comp.GetType() });
             }
-            AirStrikeArt();
+            SkillArt();
         }
 
-        /// <summary>The player's air strike (BattleMgr.skillPlayer), as its effect prefab is made: an area
-        /// skill whose own Animator, on "trgPlay", raises SetDamage over the box around the target, then StopSkill.</summary>
-        void AirStrikeArt()
+        /// <summary>The skills whose PlaySkill names one target, or a list of targets (BattleMgr's calls); the others
+        /// hit what stands in the box around where they play.</summary>
+        static readonly HashSet<string> SingleSkills = new HashSet<string> { "skillBoundShot", "skillChargeLaser", "skillContFiring",
+            "skillCruelWield", "skillDeepPoke", "skillFlameAmulet", "skillHeadShot", "skillLightning", "skillSpearRetribute", "skillSurpriseAttack" };
+        static readonly HashSet<string> CountSkills = new HashSet<string> { "skillDivineJudge", "skillLavaErupt", "skillSummDagger", "skillTripleLaser" };
+
+        /// <summary>The skill effects of BattleMgr's pools (skill*, the player's air strike among them), as their
+        /// prefabs are made: its own Animator, on "trgPlay", raises SetDamage, then StopSkill; an area skill hits
+        /// over the box around it.</summary>
+        void SkillArt()
         {
             const BindingFlags f = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
             var battle = Get("BattleMgr");
             var skillType = FindType("SkillController");
-            if (battle == null || !(battle.GetType().GetField("skillPlayer", f)?.GetValue(battle) is Array skills)) return;
-            foreach (Component skill in skills)
+            if (battle == null) return;
+            foreach (var pool in battle.GetType().GetFields(f).Where(x => x.FieldType == skillType.MakeArrayType()))
             {
-                var ctl = new RuntimeAnimatorController { name = "AirStrike" };
-                ctl.SetClip("Play", 1.5f);
-                ctl.SetTriggerState("trgPlay", "Play");
-                ctl.AddEvent("Play", "SetDamage", 0.5f).AddEvent("Play", "StopSkill", 1.4f);
-                var anim = skill.gameObject.AddComponent<Animator>();
-                anim.runtimeAnimatorController = ctl;
-                var box = skill.gameObject.AddComponent<BoxCollider>();
-                box.size = new Vector3(8f, 10f, 10f);
-                skillType.GetField("animSkill", f).SetValue(skill, anim);
-                skillType.GetField("colBoundary", f).SetValue(skill, box);
-                var range = skillType.GetField("skillRangeType", f);
-                range.SetValue(skill, Enum.Parse(range.FieldType, "Range"));
+                string range = SingleSkills.Contains(pool.Name) ? "Single" : CountSkills.Contains(pool.Name) ? "Count" : "Range";
+                foreach (Component skill in (Array)pool.GetValue(battle))
+                {
+                    var ctl = new RuntimeAnimatorController { name = pool.Name };
+                    ctl.SetClip("Play", 1.5f);
+                    ctl.SetTriggerState("trgPlay", "Play");
+                    ctl.AddEvent("Play", "SetDamage", 0.5f).AddEvent("Play", "StopSkill", 1.4f);
+                    var anim = skill.gameObject.AddComponent<Animator>();
+                    anim.runtimeAnimatorController = ctl;
+                    var box = skill.gameObject.AddComponent<BoxCollider>();
+                    box.size = new Vector3(8f, 10f, 10f);
+                    skillType.GetField("animSkill", f).SetValue(skill, anim);
+                    skillType.GetField("colBoundary", f).SetValue(skill, box);
+                    var type = skillType.GetField("skillRangeType", f);
+                    type.SetValue(skill, Enum.Parse(type.FieldType, range));
+                }
             }
         }
 

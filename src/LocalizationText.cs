@@ -10,8 +10,8 @@ using System.Collections.Generic;
 ///     language&lt;TAB&gt;key&lt;TAB&gt;text
 /// e.g. "English	all_ok	OK". In the text, \n stands for a line break, \t for a tab and \\ for a
 /// backslash. Empty lines and lines starting with # are skipped; a later line for the same
-/// language and key replaces an earlier one. A key with no text in the current language comes
-/// back as the key itself.
+/// language and key replaces an earlier one. A key with no text in the current language takes
+/// the first language's text, and with none there comes back as the key itself.
 /// </summary>
 public static class LocalizationText
 {
@@ -35,6 +35,14 @@ public static class LocalizationText
 		if (dic != null && dic.TryGetValue(key, out text))
 		{
 			return text;
+		}
+		// A language without a text of its own falls back to the first one's (English).
+		lock (lockTable)
+		{
+			if (dicTable.TryGetValue(Global.arStrLangName[0], out dic) && dic.TryGetValue(key, out text))
+			{
+				return text;
+			}
 		}
 		return key;
 	}

@@ -174,11 +174,11 @@ public class ShopLifecycleTests : ServerTest
 		SceneBuilder.Wait(1f);
 		string text = Screen.Text(charMgr, "lblShopBtn1");
 
-		scene.Tap("SettingsMgr.BtnLanguagePressed", 1);	// no Japanese texts: the keys show
-		Assert.Equal("char_store", Screen.Text(charMgr, "lblShopBtn1"));
+		Screen.Field<UILabel>(charMgr, "lblShopBtn1").text = "";
 		scene.Tap("SettingsMgr.BtnLanguagePressed", 9);	// no such language
-		Assert.Equal("char_store", Screen.Text(charMgr, "lblShopBtn1"));
-		scene.Tap("SettingsMgr.BtnLanguagePressed", 0);
+		Assert.Equal("", Screen.Text(charMgr, "lblShopBtn1"));
+		scene.Tap("SettingsMgr.BtnLanguagePressed", 1);	// relabelled; no Japanese texts: the English ones show
+		Assert.Equal(1, Global.iLanguage);
 		Assert.Equal(text, Screen.Text(charMgr, "lblShopBtn1"));
 
 		scene.Tap("SettingsMgr.BtnBgmMutePressed");

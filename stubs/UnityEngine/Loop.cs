@@ -105,8 +105,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationQuit to every component on an active GameObject.</summary>
-        public static void ApplicationQuit() => Broadcast(m => m.OnApplicationQuit, null);
+        /// <summary>Sends OnApplicationQuit to every component on an active GameObject, then destroys every object.</summary>
+        public static void ApplicationQuit()
+        {
+            Broadcast(m => m.OnApplicationQuit, null);
+            // then, as the app closes, every object is disabled and destroyed (OnDisable, OnDestroy)
+            foreach (var go in s_objects.ToArray())
+                if (!go._destroyed && go._transform._parent == null) DestroyNow(go);
+        }
 
         /// <summary>Forgets every object (no messages are sent), coroutine and invoke, resets Time
         /// (timeScale 1), QuitRequested, InternetReachability and pressed keys, and makes PlayerPrefs
