@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using ScottGarland;
 using SelroLin;
@@ -44,5 +45,28 @@ public class DataTests : GameTest
 		Assert.Equal(play.GameDia, back.GameDia);
 		Assert.Equal(play.LatestConnect, back.LatestConnect);
 		Assert.Equal(play.GameDia, new sPlayData(back.ToPlayData()).GameDia);
+	}
+
+	[Fact]
+	public void MasterTablesLoadThroughTheGameLoadersWithTheRulesTheCodeIndexesBy()
+	{
+		var go = new GameObject("ConnectDBMgr");
+		go.SetActive(false);
+		var connect = go.AddComponent<ConnectDBMgr>();
+		typeof(ConnectDBMgr).GetField("dbMgr", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(connect, go.AddComponent<SimpleSQLManager>());
+		DataMgr.Instance.SetDBMgr(connect);
+		DataMgr.Instance.LoadDBData();	// throws on a table it can't read
+
+		var data = DataMgr.Instance;
+		Assert.True(data.charDataList.Length >= 18);
+		Assert.Equal(Enumerable.Range(0, data.charDataList.Length), data.charDataList.Select(c => c.ID));
+		Assert.True(data.charDataList.Count(c => c.Level > 0) >= 3);
+		Assert.Contains(data.charDataList, c => c.Rairity == 3);
+		Assert.Contains(data.charDataList, c => c.Rairity == 4);
+		Assert.All(data.sEnemyList, g => Assert.True(g.Normals.Count > 0 && g.Middles.Count > 0 && g.Boss != null));
+		Assert.All(data.dungeonDataWList, dg => Assert.Equal(Enumerable.Range(0, 15), dg.Select(d => d.DgDiff)));
+		Assert.Equal(new[] { 12, 13, 14, 15, 16 }, data.dailyQuestDataList.Select(q => q.CondType));
+		Assert.True(data.attendDataList.Length >= 20);
+		Assert.All(data.charDataList, c => Assert.InRange(c.ActiveSkill, 0, data.skillDataList.Length - 1));
 	}
 }
