@@ -1,5 +1,5 @@
 // Stands in for NGUI's EventDelegate: an inspector-wired callback (target component + method name, with
-// optional arguments) or a code callback. Execute really calls the method, by reflection, public or not.
+// optional arguments). Execute really calls the method, by reflection, public or not.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,8 +10,6 @@ using UnityEngine;
 [Serializable]
 public class EventDelegate
 {
-    public delegate void Callback();
-
     [SerializeField] MonoBehaviour mTarget;
     [SerializeField] string mMethodName;
     /// <summary>Arguments passed to the target method (NGUI's delegate parameters); null for none.</summary>
@@ -19,51 +17,15 @@ public class EventDelegate
     /// <summary>Removed from its list after the first Execute.</summary>
     public bool oneShot;
 
-    [NonSerialized] Callback mCachedCallback;
-
-    /// <summary>The delegate list being executed by Execute(List), or null.</summary>
-    public static EventDelegate current;
-
     public EventDelegate() { }
-    public EventDelegate(Callback call) { Set(call); }
     public EventDelegate(MonoBehaviour target, string methodName, params object[] args)
     {
         mTarget = target; mMethodName = methodName; arguments = args != null && args.Length > 0 ? args : null;
     }
 
-    public MonoBehaviour target
-    {
-        get { return mTarget; }
-        set { mTarget = value; mCachedCallback = null; }
-    }
-    public string methodName
-    {
-        get { return mMethodName; }
-        set { mMethodName = value; mCachedCallback = null; }
-    }
-
-    public bool isValid
-    {
-        get { return mCachedCallback != null || ((object)mTarget != null && mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
-    }
-
-    void Set(Callback call)
-    {
-        mCachedCallback = call;
-        if (call != null && call.Target is MonoBehaviour mb) { mTarget = mb; mMethodName = call.Method.Name; }
-        else { mTarget = null; mMethodName = call?.Method.Name; }
-    }
-
     /// <summary>Calls the target method. Returns false when there is nothing (left) to call.</summary>
     public bool Execute()
     {
-        if (mCachedCallback != null)
-        {
-            // A code callback bound to a destroyed component is dead.
-            if ((object)mTarget != null && mTarget == null) return false;
-            mCachedCallback();
-            return true;
-        }
         if ((object)mTarget == null || mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
 
         object[] args = arguments ?? Array.Empty<object>();
@@ -128,66 +90,8 @@ public class EventDelegate
         foreach (EventDelegate del in list.ToArray())
         {
             if (del == null) continue;
-            EventDelegate prev = current;
-            current = del;
-            try { del.Execute(); }
-            finally { current = prev; }
+            del.Execute();
             if (del.oneShot) list.Remove(del);
         }
-    }
-
-    public static bool IsValid(List<EventDelegate> list)
-    {
-        if (list != null) foreach (EventDelegate d in list) if (d != null && d.isValid) return true;
-        return false;
-    }
-
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return null;
-        list.Clear();
-        var del = new EventDelegate(callback);
-        list.Add(del);
-        return del;
-    }
-
-    public static void Set(List<EventDelegate> list, EventDelegate del)
-    {
-        if (list == null) return;
-        list.Clear();
-        list.Add(del);
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
-    {
-        if (list == null) return null;
-        foreach (EventDelegate d in list) if (d != null && d.mCachedCallback == callback) return d;
-        var del = new EventDelegate(callback) { oneShot = oneShot };
-        list.Add(del);
-        return del;
-    }
-
-    public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev != null && ev.oneShot); }
-
-    public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-    {
-        if (list == null || ev == null) return;
-        var copy = new EventDelegate(ev.mTarget, ev.mMethodName, ev.arguments) { mCachedCallback = ev.mCachedCallback, oneShot = oneShot };
-        list.Add(copy);
-    }
-
-    public static bool Remove(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++)
-            if (list[i] != null && list[i].mCachedCallback == callback) { list.RemoveAt(i); return true; }
-        return false;
-    }
-
-    public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-    {
-        return list != null && list.Remove(ev);
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for NGUI's UICamera (the event system: touch state statics and the OnHover/OnPress/OnClick/
 // OnDragOver/OnDragOut messages it sends) and NGUITools. There is no input here: a host or test presses
-// an object with UICamera.Press/Release/Click (at once) or QueueClick (delivered by a UICamera's Update).
+// an object with UICamera.Press/Release/Click (at once).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -16,10 +16,6 @@ public class UICamera : MonoBehaviour
     {
         public GameObject current;
         public GameObject pressed;
-        public GameObject dragged;
-        public Vector2 pos;
-        public int touchId;
-        public float pressTime;
     }
 
     /// <summary>Id of the touch being processed (-1.. -3 mouse buttons, 0+ fingers); -100 when none.</summary>
@@ -28,32 +24,13 @@ public class UICamera : MonoBehaviour
     public static MouseOrTouch currentTouch;
     public static GameObject hoveredObject;
     public static ControlScheme currentScheme = ControlScheme.Touch;
-    /// <summary>The camera sending the events (the UICamera in the scene, if any).</summary>
-    public static UICamera current;
-
-    static readonly List<GameObject> queuedClicks = new List<GameObject>();
-
-    protected virtual void Awake() { if (current == null) current = this; }
-
-    /// <summary>Delivers the taps queued with QueueClick, one frame after they were queued.</summary>
-    protected virtual void Update()
-    {
-        if (queuedClicks.Count == 0) return;
-        GameObject[] taps = queuedClicks.ToArray();
-        queuedClicks.Clear();
-        foreach (GameObject go in taps) Click(go);
-    }
-
-    /// <summary>Queues a tap for the next frame; needs a UICamera in the scene to deliver it.</summary>
-    public static void QueueClick(GameObject go) { if (go != null) queuedClicks.Add(go); }
-
     /// <summary>A finger goes down on go: sends OnPress(true) with currentTouch set (pressed = current = go).
     /// The touch stays current until Release, so a held UIButtonIV repeats in its Update.</summary>
     public static void Press(GameObject go, int touchID = 0)
     {
         currentScheme = touchID < 0 ? ControlScheme.Mouse : ControlScheme.Touch;
         currentTouchID = touchID;
-        currentTouch = new MouseOrTouch { current = go, pressed = go, touchId = touchID, pressTime = Time.unscaledTime };
+        currentTouch = new MouseOrTouch { current = go, pressed = go };
         if (currentScheme == ControlScheme.Mouse) hoveredObject = go;
         Notify(go, "OnPress", true);
     }
@@ -136,22 +113,4 @@ public static class NGUITools
 
     /// <summary>Marks an asset dirty for the editor: nothing to do here.</summary>
     public static void SetDirty(UnityEngine.Object obj) { }
-
-    /// <summary>Instantiates prefab under parent (or a new empty child when prefab is null).</summary>
-    public static GameObject AddChild(GameObject parent, GameObject prefab)
-    {
-        GameObject go = prefab != null ? UnityEngine.Object.Instantiate(prefab) : new GameObject("GameObject");
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-            go.layer = parent.layer;
-        }
-        return go;
-    }
-
-    public static GameObject AddChild(GameObject parent) { return AddChild(parent, null); }
-
-    public static void SetActive(GameObject go, bool state) { if (go != null) go.SetActive(state); }
-
-    public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
 }

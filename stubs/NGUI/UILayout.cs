@@ -30,15 +30,11 @@ public class UITable : UIWidgetContainer
 
 public class UIGrid : UIWidgetContainer
 {
-    public enum Arrangement { Horizontal, Vertical, CellSnap }
     public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
 
-    public Arrangement arrangement = Arrangement.Horizontal;
     public Sorting sorting = Sorting.None;
     /// <summary>Cells per line. NGUI's default is 0 (unlimited); the game divides by it, so 1 here.</summary>
     public int maxPerLine = 1;
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
     public bool hideInactive = false;
     public bool repositionNow;
 
@@ -69,9 +65,6 @@ internal static class NGUIChildren
 
 public class UIScrollView : MonoBehaviour
 {
-    public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
-    public Movement movement = Movement.Vertical;
-
     /// <summary>Scrolls back to the top/left; nothing to move here.</summary>
     public virtual void ResetPosition() { }
     /// <summary>This game's addition: scrolls to the bottom end.</summary>

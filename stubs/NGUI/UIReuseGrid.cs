@@ -32,7 +32,6 @@ public class UIReuseGrid : UIWidgetContainer
     /// <summary>How many cells InitData makes from the template.</summary>
     public int iCellCount = 0;
     public float fCellSize = 100f;
-    public bool bHorizontal = false;
 
     [NonSerialized] List<IReuseCellData> mDataList = new List<IReuseCellData>();
     [NonSerialized] UIReuseScrollViewCell[] mCells = new UIReuseScrollViewCell[0];
@@ -42,8 +41,6 @@ public class UIReuseGrid : UIWidgetContainer
     public List<IReuseCellData> DataList { get { return mDataList; } }
     /// <summary>The cells made by InitData.</summary>
     public UIReuseScrollViewCell[] CellListData { get { return mCells; } }
-    /// <summary>Count and cell size given to the last UpdateBounds.</summary>
-    public int BoundsCount { get { return mBoundsCount; } }
 
     /// <summary>Builds the cells once: iCellCount clones of goCellPrefab under the grid, or, without a
     /// template, the cells already under it. onClick (a cell's GameObject) is kept for the cells.</summary>
@@ -71,9 +68,6 @@ public class UIReuseGrid : UIWidgetContainer
         UpdateAllCellData();
     }
 
-    /// <summary>Calls the click callback given to InitData for a cell.</summary>
-    public void OnClickCell(GameObject cell) { mOnClick?.Invoke(cell); }
-
     public void AddItem(IReuseCellData data, bool update)
     {
         mDataList.Add(data);
@@ -95,12 +89,6 @@ public class UIReuseGrid : UIWidgetContainer
     public void RemoveItem(int index, bool update)
     {
         mDataList.RemoveAt(index);
-        Changed(update);
-    }
-
-    public void RemoveItem(IReuseCellData data, bool update)
-    {
-        mDataList.Remove(data);
         Changed(update);
     }
 

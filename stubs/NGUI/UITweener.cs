@@ -1,4 +1,4 @@
-// Stands in for NGUI's tweens (UITweener, TweenAlpha, TweenPosition, TweenScale, TweenColor). While
+// Stands in for NGUI's tweens (UITweener, TweenAlpha, TweenPosition, TweenScale). While
 // enabled, a tween waits `delay`, then moves its value from `from` to `to` over `duration` in Update
 // (real time unless ignoreTimeScale is off), then disables itself and runs onFinished, as in NGUI.
 using System;
@@ -9,25 +9,16 @@ public abstract class UITweener : MonoBehaviour
 {
     public enum Style { Once, Loop, PingPong }
 
-    /// <summary>The tween whose onFinished is being run, or null.</summary>
-    public static UITweener current;
-
     public Style style = Style.Once;
     public float delay = 0f;
     public float duration = 1f;
     public bool ignoreTimeScale = true;
-    public int tweenGroup = 0;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     [SerializeField] protected float mFactor = 0f;
     [SerializeField] protected float mDirection = 1f;   // +1 forward, -1 reverse
     [NonSerialized] protected bool mStarted = false;
     [NonSerialized] protected float mDelayLeft = 0f;
-
-    /// <summary>0 at `from`, 1 at `to`.</summary>
-    public float tweenFactor { get { return mFactor; } set { mFactor = Math.Clamp(value, 0f, 1f); } }
-    public float amountPerDelta { get { return duration > 0f ? mDirection / duration : 1000f * mDirection; } }
-    public bool isForward { get { return mDirection > 0f; } }
 
     protected virtual void Update()
     {
@@ -64,10 +55,7 @@ public abstract class UITweener : MonoBehaviour
             Sample(mFactor, true);
             enabled = false;
             mStarted = false;
-            UITweener prev = current;
-            current = this;
-            try { EventDelegate.Execute(onFinished); }
-            finally { current = prev; }
+            EventDelegate.Execute(onFinished);
         }
         else Sample(mFactor, false);
     }
@@ -95,32 +83,6 @@ public abstract class UITweener : MonoBehaviour
         Sample(mFactor, false);
     }
 
-    /// <summary>Plays the other way.</summary>
-    public void Toggle()
-    {
-        if (mFactor > 0f) mDirection = -mDirection; else mDirection = 1f;
-        enabled = true;
-    }
-
-    public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-    public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-    public void RemoveOnFinished(EventDelegate del) { EventDelegate.Remove(onFinished, del); }
-
-    /// <summary>Adds (or reuses) a tween of type T on go, set to run from its current state over duration.</summary>
-    public static T Begin<T>(GameObject go, float duration, float delay = 0f) where T : UITweener
-    {
-        T comp = go.GetComponent<T>();
-        if (comp == null) comp = go.AddComponent<T>();
-        comp.mStarted = false;
-        comp.mFactor = 0f;
-        comp.mDirection = 1f;
-        comp.duration = duration;
-        comp.delay = delay;
-        comp.style = Style.Once;
-        comp.enabled = true;
-        return comp;
-    }
-
     protected static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 }
 
@@ -140,15 +102,6 @@ public class TweenAlpha : UITweener
     }
 
     protected override void OnUpdate(float factor, bool isFinished) { value = Lerp(from, to, factor); }
-
-    public static TweenAlpha Begin(GameObject go, float duration, float alpha, float delay = 0f)
-    {
-        TweenAlpha comp = Begin<TweenAlpha>(go, duration, delay);
-        comp.from = comp.value;
-        comp.to = alpha;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
 }
 
 public class TweenPosition : UITweener
@@ -164,16 +117,6 @@ public class TweenPosition : UITweener
     }
 
     protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
-
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace = false)
-    {
-        TweenPosition comp = Begin<TweenPosition>(go, duration);
-        comp.worldSpace = worldSpace;
-        comp.from = comp.value;
-        comp.to = pos;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
 }
 
 public class TweenScale : UITweener
@@ -184,42 +127,4 @@ public class TweenScale : UITweener
     public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
     protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
-
-    public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-    {
-        TweenScale comp = Begin<TweenScale>(go, duration);
-        comp.from = comp.value;
-        comp.to = scale;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
-}
-
-public class TweenColor : UITweener
-{
-    public Color from = Color.white;
-    public Color to = Color.white;
-
-    [NonSerialized] UIWidget mWidget;
-    UIWidget widget { get { if (mWidget == null) mWidget = GetComponent<UIWidget>(); return mWidget; } }
-
-    public Color value
-    {
-        get { return widget != null ? widget.color : Color.white; }
-        set { if (widget != null) widget.color = value; }
-    }
-
-    protected override void OnUpdate(float factor, bool isFinished)
-    {
-        value = new Color(Lerp(from.r, to.r, factor), Lerp(from.g, to.g, factor), Lerp(from.b, to.b, factor), Lerp(from.a, to.a, factor));
-    }
-
-    public static TweenColor Begin(GameObject go, float duration, Color color)
-    {
-        TweenColor comp = Begin<TweenColor>(go, duration);
-        comp.from = comp.value;
-        comp.to = color;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
 }

@@ -16,13 +16,11 @@ public class UIWidget : UIRect
     [SerializeField] protected Color mColor = Color.white;
     [SerializeField] protected int mWidth = 100;
     [SerializeField] protected int mHeight = 100;
-    [SerializeField] protected int mDepth;
 
     public Color color { get { return mColor; } set { mColor = value; } }
     public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
     public int width { get { return mWidth; } set { mWidth = value; } }
     public int height { get { return mHeight; } set { mHeight = value; } }
-    public int depth { get { return mDepth; } set { mDepth = value; } }
 
     /// <summary>The draw call this widget is batched into; none here (nothing is drawn).</summary>
     public UIDrawCall drawCall { get; set; }
@@ -34,8 +32,6 @@ public class UIWidget : UIRect
 public abstract class UIBasicSprite : UIWidget
 {
     public bool applyGradient;
-    public Color gradientTop = Color.white;
-    public Color gradientBottom = new Color(0.7f, 0.7f, 0.7f, 1f);
 }
 
 public class UILabel : UIWidget
@@ -69,10 +65,8 @@ public class UIPanel : UIRect
 {
     [SerializeField] protected float mAlpha = 1f;
     [SerializeField] protected Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
-    [SerializeField] protected int mDepth;
     public override float alpha { get { return mAlpha; } set { mAlpha = Math.Clamp(value, 0f, 1f); } }
     public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
-    public int depth { get { return mDepth; } set { mDepth = value; } }
 }
 
 public class UIDrawCall : MonoBehaviour
@@ -96,10 +90,7 @@ public class UIProgressBar : UIWidgetContainer
 public class UISpriteAnimation : MonoBehaviour
 {
     [SerializeField] protected bool mActive = true;
-    public bool loop = true;
-    public bool isPlaying { get { return enabled && mActive; } }
     public void Play() { mActive = true; }
-    public void Pause() { mActive = false; }
     public void ResetToBeginning() { mActive = true; }
 }
 

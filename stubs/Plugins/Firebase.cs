@@ -1,6 +1,6 @@
 // Stands in for the Firebase Unity SDK: Firebase.Auth (sign-in) and Firebase.Analytics (Firebase.Messaging is in Unused.cs).
 // Auth is local: CurrentUser is a signed-in local user whose UserId is SystemInfo.deviceUniqueIdentifier,
-// TokenAsync returns an already completed task with a token; SignOut clears the user (of that data folder) until SignInAnonymouslyAsync.
+// TokenAsync returns an already completed task with a token; SignOut clears the user (of that data folder).
 // Analytics does nothing.
 using System.Threading.Tasks;
 using UnityEngine;
@@ -38,16 +38,6 @@ namespace Firebase.Auth
         }
 
         public void SignOut() { user = null; signedOutPath = Application.persistentDataPath; }
-
-        /// <summary>Signs the local user in again.</summary>
-        public Task<FirebaseUser> SignInAnonymouslyAsync()
-        {
-            signedOutPath = null;
-            return Task.FromResult(CurrentUser);
-        }
-
-        /// <summary>Test hook: forget the instance (the next DefaultInstance is signed in).</summary>
-        public static void ResetForTests() { instance = null; }
     }
 }
 
@@ -65,8 +55,6 @@ namespace Firebase.Analytics
         public static string EventAppOpen => "app_open";
         public static void LogEvent(string name) { }
         public static void LogEvent(string name, string parameterName, long parameterValue) { }
-        public static void LogEvent(string name, string parameterName, double parameterValue) { }
-        public static void LogEvent(string name, string parameterName, string parameterValue) { }
         public static void LogEvent(string name, params Parameter[] parameters) { }
     }
 }

@@ -123,10 +123,6 @@ namespace SimpleSQL
             lock (sync) return Conn.Query<T>(query, args ?? new object[0]);
         }
 
-        public void BeginTransaction() { lock (sync) Conn.BeginTransaction(); }
-        public void Commit() { lock (sync) Conn.Commit(); }
-        public void Rollback() { lock (sync) Conn.Rollback(); }
-
         /// <summary>Rows with their values by column position and name (long, double, string, byte[] or null).</summary>
         public SimpleDataTable QueryGeneric(string query, params object[] args)
         {

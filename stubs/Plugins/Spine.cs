@@ -8,7 +8,6 @@ namespace Spine.Unity
     public class SkeletonDataAsset : ScriptableObject
     {
         public SkeletonDataAsset() { }
-        public SkeletonDataAsset(string assetName) { name = assetName; }
 
         /// <summary>Drops the loaded skeleton data; nothing is loaded here.</summary>
         public void Clear() { }
@@ -18,8 +17,6 @@ namespace Spine.Unity
     {
         public SkeletonDataAsset skeletonDataAsset;
         public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
-        public string initialSkinName;
-        public bool valid { get { return skeletonDataAsset != null; } }
 
         /// <summary>Rebuilds the skeleton from skeletonDataAsset; nothing to build here.</summary>
         public virtual void Initialize(bool overwrite) { }
@@ -28,13 +25,5 @@ namespace Spine.Unity
     /// <summary>Spine skeleton driven by a Unity Animator on the same object.</summary>
     public class SkeletonAnimator : SkeletonRenderer
     {
-    }
-
-    /// <summary>Spine skeleton driven by its own animation state.</summary>
-    public class SkeletonAnimation : SkeletonRenderer
-    {
-        public string AnimationName;
-        public bool loop;
-        public float timeScale = 1f;
     }
 }

@@ -19,8 +19,6 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 30f;
-        public bool isLooping { get; set; }
         public AnimationClip() { }
         public AnimationClip(string clipName, float clipLength) { name = clipName; length = clipLength; }
     }
@@ -124,25 +122,8 @@ namespace UnityEngine
         internal bool _loop;
 
         public bool IsName(string name) => name != null && (name == _name || name == "Base Layer." + _name);
-        public bool IsTag(string tag) => false;
-        public int shortNameHash => Animator.StringToHash(_name ?? "");
-        public int fullPathHash => Animator.StringToHash("Base Layer." + _name);
-        public int nameHash => fullPathHash;
-        public float normalizedTime => _length > 0f ? _time / _length : 0f;
-        public float length => _length;
-        public bool loop => _loop;
-        public float speed => 1f;
-        public float speedMultiplier => 1f;
-        public int tagHash => 0;
     }
 
-    public struct AnimatorTransitionInfo
-    {
-        internal float _normalizedTime;
-        public float normalizedTime => _normalizedTime;
-    }
-
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     public class Animator : Behaviour
@@ -152,8 +133,6 @@ namespace UnityEngine
 
         RuntimeAnimatorController _controller;
         readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
-        readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-        readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         readonly HashSet<string> _triggers = new HashSet<string>();
 
         // the one layer: current state, and the destination while in transition
@@ -161,8 +140,6 @@ namespace UnityEngine
         string _next; float _nextTime, _nextFired, _transTime, _transDur; int _transFrames;
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
 
@@ -174,78 +151,26 @@ namespace UnityEngine
 
         RuntimeAnimatorController Ctl => _controller != null ? _controller : RuntimeAnimatorController.Empty;
 
-        public bool isInitialized => _cur != null;
-        public bool hasBoundPlayables => _controller != null;
-        public int layerCount => 1;
-
-        public static int StringToHash(string name)
-        {
-            unchecked
-            {
-                uint h = 2166136261;
-                foreach (char ch in name) h = (h ^ ch) * 16777619;
-                return (int)h;
-            }
-        }
-
         // ---- parameters ---------------------------------------------------------------------------
         public void SetInteger(string name, int value) => _ints[name] = value;
-        public int GetInteger(string name) => _ints.TryGetValue(name, out var v) ? v : 0;
-        public void SetFloat(string name, float value) => _floats[name] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => _floats[name] = value;
-        public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetBool(string name, bool value) => _bools[name] = value;
-        public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
         public void SetTrigger(string name) => _triggers.Add(name);
-        public void ResetTrigger(string name) => _triggers.Remove(name);
 
         // ---- state queries ------------------------------------------------------------------------
         public bool IsInTransition(int layerIndex) { EnsureState(); return _next != null; }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            EnsureState();
-            return Info(_cur, _curTime);
-        }
-
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
             => _next != null ? Info(_next, _nextTime) : default;
-
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
-            => new AnimatorTransitionInfo { _normalizedTime = _next != null && _transDur > 0f ? _transTime / _transDur : 0f };
 
         AnimatorStateInfo Info(string state, float time)
             => new AnimatorStateInfo { _name = state, _time = Math.Max(0f, time), _length = Ctl.LengthOf(state), _loop = Ctl.Loops(state) };
 
         // ---- direct control -----------------------------------------------------------------------
-        public void Play(string stateName) => Play(stateName, 0, 0f);
-        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            Enter(stateName);
-            if (normalizedTime > 0f && !float.IsInfinity(normalizedTime)) _curTime = _curFired = normalizedTime * Ctl.LengthOf(stateName);
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration) => CrossFade(stateName, normalizedTransitionDuration, 0);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer)
-        {
-            EnsureState();
-            StartTransition(stateName, normalizedTransitionDuration * Ctl.LengthOf(_cur));
-        }
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration)
-        {
-            EnsureState();
-            StartTransition(stateName, fixedTransitionDuration);
-        }
-
         /// <summary>Restarts the state machine in the state the parameters select (parameters are kept).</summary>
         public void Rebind()
         {
             _triggers.Clear();
             ResetLayer();
         }
-
-        public void StopPlayback() { }
 
         void ResetLayer()
         {

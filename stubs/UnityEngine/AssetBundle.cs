@@ -48,11 +48,8 @@ namespace UnityEngine
         readonly Dictionary<string, Object> _made = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         string _path;
 
-        public bool isStreamedSceneAssetBundle => false;
-
         /// <summary>Null when the file is missing, or when the same file is already open (as Unity does).</summary>
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
-        public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
 
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
         {
@@ -119,7 +116,6 @@ namespace UnityEngine
         // ---- loading ------------------------------------------------------------------------------
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
 
         public Object LoadAsset(string name, Type type)
         {
@@ -146,16 +142,6 @@ namespace UnityEngine
             var a = LoadAsset(name, type);
             return a != null ? new[] { a } : new Object[0];
         }
-
-        public T[] LoadAllAssets<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var e in _entries)
-                if (e.name != "*" && LoadAsset(e.name, typeof(T)) is T t) list.Add(t);
-            return list.ToArray();
-        }
-
-        public bool Contains(string name) => Find(name, typeof(Object), out _) != null;
 
         /// <summary>The named assets as Unity lists them: lower-case paths ("assets/&lt;name&gt;").</summary>
         public string[] GetAllAssetNames()

@@ -70,8 +70,6 @@ namespace UnityEngine
             dst._activeSelf = src._activeSelf;
             dst.layer = src.layer;
             dst.tag = src.tag;
-            dst.isStatic = src.isStatic;
-            dst.hideFlags = src.hideFlags;
             dst._transform.CopyLocalFrom(src._transform);
 
             foreach (var c in src._components)

@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines: Coroutine, the yield instructions (WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, CustomYieldInstruction, WaitUntil/WaitWhile,
+// WaitForSecondsRealtime, WaitForEndOfFrame, CustomYieldInstruction,
 // AsyncOperation) and the scheduler EngineLoop.Frame runs.
 using System;
 using System.Collections;
@@ -36,8 +36,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     /// <summary>A yield value that keeps the coroutine waiting while keepWaiting is true (checked each frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -69,20 +67,6 @@ namespace UnityEngine
         public override void Reset() => m_WaitUntil = -1;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     /// <summary>An operation a coroutine can wait on until isDone. Subclasses (UnityWebRequest's)
     /// override isDone or set it; InvokeCompleted fires the completed event.</summary>
     public class AsyncOperation : YieldInstruction
@@ -91,9 +75,6 @@ namespace UnityEngine
         bool m_CompletedFired;
 
         public virtual bool isDone { get; protected set; }
-        public virtual float progress => isDone ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         /// <summary>Raised once when done; a handler added after that runs at once.</summary>
         public event Action<AsyncOperation> completed
@@ -252,17 +233,6 @@ namespace UnityEngine
         {
             co.done = true;
             if (co.child != null && co.child.nested && !co.child.done) Kill(co.child);
-        }
-
-        internal static void Stop(Component owner, Coroutine routine)
-        {
-            if (routine != null && routine.owner == (object)owner) Kill(routine);
-        }
-
-        internal static void Stop(Component owner, IEnumerator routine)
-        {
-            foreach (var co in s_all)
-                if (!co.done && co.owner == (object)owner && co.routine == routine) Kill(co);
         }
 
         internal static void StopAll(Component owner)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Debug: log lines go to standard error (and to Application.logMessageReceived).
+// Stand-in for Unity's Debug: log lines go to standard error.
 using System;
 
 namespace UnityEngine
@@ -24,17 +24,11 @@ namespace UnityEngine
     {
         static readonly Logger s_logger = new Logger();
         public static Logger unityLogger => s_logger;
-        public static bool isDebugBuild => true;
 
         public static void Log(object message) => Write(LogType.Log, message, null);
-        public static void Log(object message, Object context) => Write(LogType.Log, message, context);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
         public static void LogWarning(object message) => Write(LogType.Warning, message, null);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
         public static void LogError(object message) => Write(LogType.Error, message, null);
         public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
         public static void LogException(Exception exception) => LogException(exception, null);
 
         public static void LogException(Exception exception, Object context)
@@ -58,12 +52,6 @@ namespace UnityEngine
             return sb.ToString().TrimEnd('\n');
         }
 
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
-
         static void Write(LogType type, object message, Object context)
         {
             string text = message == null ? "Null" : message.ToString();
@@ -80,7 +68,6 @@ namespace UnityEngine
         static void Emit(LogType type, string condition, string stackTrace, string line)
         {
             if (s_logger.Passes(type)) Console.Error.WriteLine(line);
-            Application.RaiseLog(condition, stackTrace, type);
         }
     }
 }

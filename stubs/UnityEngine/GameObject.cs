@@ -21,11 +21,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, false) { }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
         internal GameObject(string name, bool constructing)
         {
             this.name = name;
@@ -40,7 +35,6 @@ namespace UnityEngine
         public Transform transform => _transform;
 
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public string tag
         {
@@ -118,41 +112,12 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in _components)
                 if (c is T t && !c._destroyed) list.Add(t);
             return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in _components)
-                if (type.IsInstanceOfType(c) && !c._destroyed) list.Add(c);
-            return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list, true);
-            return list.Count > 0 ? list[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -164,13 +129,6 @@ namespace UnityEngine
             var result = new T[list.Count];
             for (int i = 0; i < list.Count; i++) result[i] = (T)(object)list[i];
             return result;
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list, false);
-            return list.ToArray();
         }
 
         static bool CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> into, bool firstOnly)
@@ -189,32 +147,9 @@ namespace UnityEngine
             return false;
         }
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (var t = _transform; t != null; t = t._parent)
-            {
-                if (!includeInactive && !t._gameObject.activeInHierarchy) continue;
-                var c = t._gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = _transform; t != null; t = t._parent)
-                if (includeInactive || t._gameObject.activeInHierarchy) list.AddRange(t._gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
         // ---- messages by name ---------------------------------------------------------------------
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         /// <summary>Calls the method (any visibility, with the value or no argument) on every component here.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -224,74 +159,6 @@ namespace UnityEngine
                 if (!c._destroyed && c._gameObject == this) received |= EngineLoop.SendByName(c, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        /// <summary>SendMessage on this object and every active descendant.</summary>
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = Broadcast(this, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        static bool Broadcast(GameObject go, string methodName, object parameter)
-        {
-            if (!go.activeInHierarchy) return false;
-            bool received = false;
-            foreach (var c in go._components.ToArray())
-                if (!c._destroyed) received |= EngineLoop.SendByName(c, methodName, parameter);
-            foreach (var child in go._transform._children.ToArray())
-                received |= Broadcast(child._gameObject, methodName, parameter);
-            return received;
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (var t = _transform; t != null; t = t._parent)
-                foreach (var c in t._gameObject._components.ToArray())
-                    if (!c._destroyed) received |= EngineLoop.SendByName(c, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-        }
-
-        // ---- static look-ups ----------------------------------------------------------------------
-
-        /// <summary>The first active GameObject with this name (or "a/b" path of names).</summary>
-        public static GameObject Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            var parts = name.Trim('/').Split('/');
-            foreach (var go in EngineLoop.SnapshotObjects())
-            {
-                if (!go.activeInHierarchy || go.name != parts[0]) continue;
-                if (parts.Length > 1 && name.StartsWith("/") && go._transform._parent != null) continue;
-                if (parts.Length == 1) return go;
-                var t = go._transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-                if (t != null && t._gameObject.activeInHierarchy) return t._gameObject;
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in EngineLoop.SnapshotObjects())
-                if (go.activeInHierarchy && go._tag == tag) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in EngineLoop.SnapshotObjects())
-                if (go.activeInHierarchy && go._tag == tag) list.Add(go);
-            return list.ToArray();
         }
     }
 }

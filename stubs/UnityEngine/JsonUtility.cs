@@ -112,15 +112,6 @@ namespace UnityEngine
             return Populate(json, target, type);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json)) return;
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (objectToOverwrite.GetType().IsValueType)
-                throw new ArgumentException("Cannot overwrite a value type; it would be a copy.");
-            Populate(json, objectToOverwrite, objectToOverwrite.GetType());
-        }
-
         static object Populate(string json, object target, Type type)
         {
             JsonDocument doc;

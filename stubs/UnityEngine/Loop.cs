@@ -36,7 +36,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Makes Input.GetKeyDown(key)/GetKey(key) true during the next Frame only.</summary>
+        /// <summary>Makes Input.GetKeyDown(key) true during the next Frame only.</summary>
         public static void PressKey(KeyCode key) => Input.Press(key);
 
         // ---- frames -------------------------------------------------------------------------------
@@ -336,13 +336,6 @@ namespace UnityEngine
             foreach (var e in s_invokes)
                 if (e.owner == (object)mb && (name == null || e.name == name)) e.cancelled = true;
             s_invokes.RemoveAll(e => e.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            foreach (var e in s_invokes)
-                if (!e.cancelled && e.owner == (object)mb && (name == null || e.name == name)) return true;
-            return false;
         }
 
         static void RunInvokes()

@@ -6,10 +6,6 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) => Debug.Log(message);
-
         // ---- coroutines ---------------------------------------------------------------------------
 
         /// <summary>Runs the routine at once up to its first yield; null (with an error logged) if the
@@ -29,8 +25,6 @@ namespace UnityEngine
             return CoroutineScheduler.Start(this, routine, false);
         }
 
-        public void StopCoroutine(Coroutine routine) => CoroutineScheduler.Stop(this, routine);
-        public void StopCoroutine(IEnumerator routine) => CoroutineScheduler.Stop(this, routine);
         public void StopAllCoroutines() => CoroutineScheduler.StopAll(this);
 
         // ---- Invoke -------------------------------------------------------------------------------
@@ -39,12 +33,6 @@ namespace UnityEngine
         /// <paramref name="time"/> seconds of game time.</summary>
         public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
 
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-            => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => EngineLoop.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvokes(this, methodName ?? "");
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName ?? "");
     }
 }

@@ -4,8 +4,8 @@
 // timeout), so the simulated frames never outrun the network: game time is not a wall clock.
 // Setting GAME_SERVER_URL (e.g. http://127.0.0.1:5080) replaces every request's scheme, host and port,
 // keeping path and query, so the game's placeholder hosts reach the stand-in server on this machine.
-// Without it requests go where the URL says, with a short timeout. isError/isNetworkError mean a
-// transport failure (as in Unity 5.x); an HTTP error status only sets isHttpError and responseCode.
+// Without it requests go where the URL says, with a short timeout. isError means a
+// transport failure (as in Unity 5.x); an HTTP error status only sets responseCode.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -28,7 +28,6 @@ namespace UnityEngine.Networking
     public class DownloadHandlerBuffer : DownloadHandler
     {
         public DownloadHandlerBuffer() { }
-        public static string GetContent(UnityWebRequest www) => www?.downloadHandler?.text;
     }
 
     public class UploadHandler : IDisposable
@@ -62,11 +61,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         /// <summary>Seconds a request may take when its own timeout is 0 (and no local server is set).</summary>
         public static int DefaultTimeoutSeconds = 10;
@@ -87,12 +82,8 @@ namespace UnityEngine.Networking
         UnityWebRequestAsyncOperation _op;
 
         public string url { get; set; }
-        public Uri uri { get => url == null ? null : new Uri(url); set => url = value?.ToString(); }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
-        public int redirectLimit { get; set; } = 32;
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public UploadHandler uploadHandler { get; set; }
@@ -100,19 +91,11 @@ namespace UnityEngine.Networking
 
         public bool isDone { get { _task?.Wait(); return _done; } }
         public bool isError => _done && error != null && !_httpErrorOnly;
-        public bool isNetworkError => isError;
-        public bool isHttpError => _done && responseCode >= 400;
-        public bool isModifiable => !_sent;
         public string error { get; private set; }
         bool _httpErrorOnly;
         public long responseCode { get; private set; }
-        public float downloadProgress => _done ? 1f : 0f;
-        public float uploadProgress => _done ? 1f : 0f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
-        public ulong uploadedBytes => (ulong)(uploadHandler?.data?.Length ?? 0);
 
         public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
@@ -122,15 +105,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri)
             => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = "application/x-www-form-urlencoded" });
-            return r;
-        }
-
         public static UnityWebRequest Post(string uri, WWWForm form)
         {
             var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
@@ -138,23 +112,13 @@ namespace UnityEngine.Networking
             return r;
         }
 
-        public static UnityWebRequest Put(string uri, byte[] bodyData)
-            => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
-
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
-
         public void SetRequestHeader(string name, string value)
         {
             if (string.IsNullOrEmpty(name)) throw new ArgumentException("Cannot set a request header with a null or empty name");
             _headers[name] = value ?? "";
         }
 
-        public string GetRequestHeader(string name) => _headers.TryGetValue(name, out var v) ? v : null;
         public string GetResponseHeader(string name) { lock (_responseHeaders) return _responseHeaders.TryGetValue(name, out var v) ? v : null; }
-        public Dictionary<string, string> GetResponseHeaders() { lock (_responseHeaders) return new Dictionary<string, string>(_responseHeaders); }
 
         /// <summary>The old (pre-2017.2) name of SendWebRequest.</summary>
         public AsyncOperation Send() => SendWebRequest();
@@ -258,9 +222,6 @@ namespace UnityEngine
         readonly Dictionary<string, string> _headers = new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 
         public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public void AddBinaryData(string fieldName, byte[] contents) => AddField(fieldName, Convert.ToBase64String(contents ?? new byte[0]));
-        public Dictionary<string, string> headers => new Dictionary<string, string>(_headers);
 
         public byte[] data
         {
@@ -294,24 +255,11 @@ namespace UnityEngine
             _req.SendWebRequest();
         }
 
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers = null)
-        {
-            _req = postData == null ? UnityWebRequest.Get(url)
-                : new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(postData));
-            if (headers != null) foreach (var h in headers) _req.SetRequestHeader(h.Key, h.Value);
-            _req.SendWebRequest();
-        }
-
         public override bool keepWaiting => !_req.isDone;
         public bool isDone => _req.isDone;
         /// <summary>Null on success; the transport or HTTP error otherwise.</summary>
         public string error => _req.isDone ? _req.error : null;
         public string text => _req.isDone ? _req.downloadHandler?.text ?? "" : "";
-        public byte[] bytes => _req.isDone ? _req.downloadHandler?.data ?? new byte[0] : new byte[0];
-        public string url => _req.url;
-        public float progress => _req.isDone ? 1f : 0f;
-        public Dictionary<string, string> responseHeaders => _req.GetResponseHeaders();
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
         public void Dispose() => _req.Dispose();
     }
 }

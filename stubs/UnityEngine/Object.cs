@@ -30,8 +30,6 @@ namespace UnityEngine
         internal virtual string GetNameInternal() => _name ?? "";
         internal virtual void SetNameInternal(string value) => _name = value;
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => _instanceId;
 
         internal static bool IsAlive(Object o) => !(o is null) && !o._destroyed;
@@ -64,22 +62,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
             => (T)ObjectCloner.Clone(original, parent, false);
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-            => (T)ObjectCloner.Clone(original, parent, instantiateInWorldSpace);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)ObjectCloner.Clone(original, null, false, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)ObjectCloner.Clone(original, parent, false, position, rotation);
-
-        public static Object Instantiate(Object original) => ObjectCloner.Clone(original, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => ObjectCloner.Clone(original, parent, false);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-            => ObjectCloner.Clone(original, null, false, position, rotation);
 
         // ---- Destroy ------------------------------------------------------------------------------
 
@@ -121,8 +103,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(FindAll(type, false)).ToArray();
-
         static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
             foreach (var go in EngineLoop.SnapshotObjects())
@@ -133,12 +113,5 @@ namespace UnityEngine
                     if (!c._destroyed && type.IsInstanceOfType(c)) yield return c;
             }
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
     }
 }

@@ -9,11 +9,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public static class PlayerPrefs
     {
         public const string FileName = "PlayerPrefs.json";
@@ -24,24 +19,8 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value ?? "");
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key) is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key) is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Get(key) is string s ? s : defaultValue;
-
-        public static bool HasKey(string key)
-        {
-            lock (s_lock) return key != null && Values().ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_lock)
-            {
-                if (key != null && Values().Remove(key)) Write();
-            }
-        }
 
         public static void DeleteAll()
         {

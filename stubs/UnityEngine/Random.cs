@@ -9,11 +9,6 @@ namespace UnityEngine
         static System.Random s_rng = new System.Random();
         static readonly object s_lock = new object();
 
-        public static void InitState(int seed)
-        {
-            lock (s_lock) s_rng = new System.Random(seed);
-        }
-
         /// <summary>min inclusive, max exclusive; min when they are equal.</summary>
         public static int Range(int min, int max)
         {
@@ -37,27 +32,5 @@ namespace UnityEngine
                 lock (s_lock) return s_rng.Next(steps + 1) / (float)steps;
             }
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float ang = value * 2f * Mathf.PI, rad = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(ang) * rad, Mathf.Sin(ang) * rad);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float zz = Range(-1f, 1f), ang = value * 2f * Mathf.PI, rr = Mathf.Sqrt(1f - zz * zz);
-                return new Vector3(Mathf.Cos(ang) * rr, Mathf.Sin(ang) * rr, zz);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
         }
 
         public byte[] bytes => m_Bytes ??= Encoding.UTF8.GetBytes(m_Text ?? "");
-        public long dataSize => bytes.Length;
 
         public override string ToString() => text;
     }
@@ -77,18 +76,12 @@ namespace UnityEngine
             }
         }
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();
             op.SetDone();
             return op;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         internal static void Forget()
         {
@@ -129,16 +122,5 @@ namespace UnityEngine
             }
             return null;
         }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal ResourceRequest(Object asset)
-        {
-            this.asset = asset;
-            SetDone();
-        }
-
-        public Object asset { get; }
     }
 }

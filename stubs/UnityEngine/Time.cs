@@ -11,20 +11,11 @@ namespace UnityEngine
         public static float time => (float)s_time;
         public static double timeAsDouble => s_time;
         public static float deltaTime => s_deltaTime;
-        public static float unscaledTime => (float)s_unscaled;
         public static double unscaledTimeAsDouble => s_unscaled;
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
         /// <summary>Loop time ignoring timeScale (the loop's "real" time).</summary>
         public static float realtimeSinceStartup => (float)s_realtime;
-        public static double realtimeSinceStartupAsDouble => s_realtime;
-        public static float timeSinceLevelLoad => (float)s_time;
-        public static float smoothDeltaTime => s_deltaTime;
         public static int frameCount => s_frameCount;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)s_time;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int captureFramerate { get; set; }
 
         public static float timeScale
         {
@@ -49,7 +40,6 @@ namespace UnityEngine
             s_deltaTime = s_unscaledDeltaTime = 0f;
             s_timeScale = 1f;
             s_frameCount = 0;
-            fixedDeltaTime = 0.02f;
         }
     }
 }
