@@ -94,14 +94,14 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("PvpMgr.BtnJoinPressed");
 		Assert.True(Play.Until(() => Go(ui, "goPanelPvpPlay").activeSelf, 5f), "no PvP panel");
 		Assert.Equal("4/5", Screen.Text(pvp, "lblJoinCnt"));
-		Assert.Equal("3:00", Screen.Text(pvp, "lblPvpPlayTime"));
+		Assert.Matches("^(3:00|2:5[0-9])$", Screen.Text(pvp, "lblPvpPlayTime"));	// the 180 s clock runs
 		Assert.True(Play.Until(() => Go(ui, "goPopupPvpResult").activeSelf, 190f), "no PvP result");
 		Assert.Equal(1, DataMgr.playData.PvpCount);
 		Assert.True(Go(pvp, "groupResultWin").activeSelf || Go(pvp, "groupResultDraw").activeSelf || Go(pvp, "groupResultLose").activeSelf);
 		Assert.StartsWith("랭킹 ", Screen.Text(pvp, "lblResultRank"));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
-		// No ticket: 100 diamonds, then leaving early.
+		// No ticket: 100 diamonds; then leaving early, and a fight that runs out of time.
 		DataMgr.playData.PvpJoin = 0;
 		scene.Tap("PvpMgr.BtnJoinPressed");
 		Assert.True(Go(ui, "goPopupUseDia").activeSelf);
@@ -112,6 +112,14 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("PvpMgr.BtnPvpFinishPressed");
 		scene.Tap("GameUIMgr.BtnPopup2YesPressed");
 		Assert.True(Go(ui, "goPopupPvpResult").activeSelf);
+		scene.Tap("GameUIMgr.BtnBackPressed");
+		SceneBuilder.Wait(5f);
+		DataMgr.playData.PvpJoin = 1;
+		scene.Tap("PvpMgr.BtnJoinPressed");
+		Assert.True(Play.Until(() => Go(ui, "goPanelPvpPlay").activeSelf, 5f));
+		typeof(PvpMgr).GetField("iPvpTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(pvp, 2);	// the last 2 s of 180
+		Assert.True(Play.Until(() => Go(ui, "goPopupPvpResult").activeSelf, 10f), "no result at time over");
+		Assert.Equal("0:00", Screen.Text(pvp, "lblPvpPlayTime"));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		// A ticket every 600 s.
