@@ -19,7 +19,7 @@ public class CharRosterTests : ServerTest
 		scene.Tap("GameUIMgr.BtnBackPressed");		// the attendance popup
 
 		scene.Tap("CharMgr.BtnSetNonePressedAt", 0);	// 3 in battle: none may leave
-		Assert.Equal(string.Format(LocalizationText.GetText("msg_minbattle"), 3), Popup1(ui));
+		Assert.Equal(string.Format(LocalizationText.GetText("msg_minbattle"), 3), Screen.Popup1(ui));
 		Assert.Equal(1, DataMgr.Instance.charDataList[0].CharState);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
@@ -27,7 +27,7 @@ public class CharRosterTests : ServerTest
 		scene.Tap("CharMgr.BtnSetBattlePressedAt", a);
 		Assert.Equal("4 / 4", Screen.Text(chars, "lblBattleCnt"));
 		scene.Tap("CharMgr.BtnSetBattlePressedAt", b);	// the 4 slots are full
-		Assert.Equal(LocalizationText.GetText("msg_nocharslot"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_nocharslot"), Screen.Popup1(ui));
 		Assert.Equal(0, DataMgr.Instance.charDataList[b].CharState);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
@@ -95,10 +95,10 @@ public class CharRosterTests : ServerTest
 
 		int owned = DataMgr.Instance.iHaveCharCnt;
 		scene.Tap("CharMgr.GachaNSummons");
-		Assert.Equal(LocalizationText.GetText("msg_nonsummon"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_nonsummon"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("CharMgr.GachaSSummons");
-		Assert.Equal(LocalizationText.GetText("msg_nossummon"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_nossummon"), Screen.Popup1(ui));
 		SceneBuilder.Wait(2f);
 		Assert.Equal(owned, DataMgr.Instance.iHaveCharCnt);
 		Assert.Equal("550", Screen.Text(ui, "lblDia"));
@@ -164,7 +164,7 @@ public class CharRosterTests : ServerTest
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		scene.Tap("CharMgr.GetCompChar", 5);				// already received
-		Assert.True(Play.Until(() => Popup1(ui) == LocalizationText.GetText("error_invalidrequest"), 10f), "no refusal shown");
+		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_invalidrequest"), 10f), "no refusal shown");
 		Assert.Equal(0, DataMgr.Instance.charDataList[5].CharCount);
 		Assert.Equal(1, Saved(scene, 5).Level);
 		Assert.Equal(0, Saved(scene, 5).CharCount);
@@ -227,11 +227,6 @@ public class CharRosterTests : ServerTest
 		return index;
 	}
 
-	static string Popup1(GameUIMgr ui)
-	{
-		var open = Screen.Field<IVPp1Button[]>(ui, "arPopup1Button").LastOrDefault(p => p.IsOpen());
-		return open == null ? null : Screen.Text(open, "lblMsg");
-	}
 
 	static CharData Saved(SceneBuilder scene, int index) =>
 		scene.Get<ConnectDBMgr>().GetCharData().Single(c => c.ID == DataMgr.Instance.charDataList[index].ID);

@@ -66,7 +66,7 @@ public class CharUpgradeTests : ServerTest
 		scene.Tap("CharMgr.BtnCharInfoPressed", 0);
 
 		scene.Tap("CharMgr.BtnCharInfoReinResetPressed");	// nothing to reset yet
-		Assert.Equal(LocalizationText.GetText("msg_noreset"), Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg"));
+		Assert.Equal(LocalizationText.GetText("msg_noreset"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		scene.Tap("CharMgr.ReinUp1");
@@ -107,7 +107,7 @@ public class CharUpgradeTests : ServerTest
 		Assert.True(Screen.Field<GameObject>(ui, "goPopupCharStarUp").activeSelf);
 		Assert.Equal("0/2", Screen.Text(chars, "lblCharStarUpCnt"));
 		scene.Tap("CharMgr.BtnStarUpOKPressed");
-		Assert.Equal(LocalizationText.GetText("msg_noprom"), Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg"));
+		Assert.Equal(LocalizationText.GetText("msg_noprom"), Screen.Popup1(ui));
 		Assert.Equal(1, DataMgr.Instance.charDataList[0].CurStar);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("GameUIMgr.BtnBackPressed");
@@ -171,7 +171,7 @@ public class CharUpgradeTests : ServerTest
 		Assert.Equal("1A", Screen.Text(ui, "lblReinPoint"));
 		Assert.Equal("450", Screen.Text(ui, "lblDia"));
 		scene.Tap("CharMgr.BtnCharInfoAbilResetPressed");	// nothing left to reset
-		Assert.Equal(LocalizationText.GetText("msg_noreset"), Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg"));
+		Assert.Equal(LocalizationText.GetText("msg_noreset"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		scene.Tap("CharMgr.BtnAbilUpPressed", 4);			// 450 dia, the fifth costs 500
@@ -206,7 +206,7 @@ public class CharUpgradeTests : ServerTest
 		Assert.True(Screen.Field<GameObject>(ui, "goPopupGearSelect").activeSelf);
 		Assert.True(Screen.Field<GameObject>(storage, "goGearSelectEmpty").activeSelf);
 		scene.Tap("StorageMgr.BtnGearSelectPressed", 0);
-		Assert.Equal(LocalizationText.GetText("msg_nogears"), Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg"));
+		Assert.Equal(LocalizationText.GetText("msg_nogears"), Screen.Popup1(ui));
 		Assert.Equal(-1, DataMgr.Instance.charDataList[0].arEquipLevel[0]);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("GameUIMgr.BtnBackPressed");

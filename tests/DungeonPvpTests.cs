@@ -40,7 +40,7 @@ public class DungeonPvpTests : ServerTest
 		// No ticket left: refused; a ticket that comes back later (1200 s) can be used.
 		DataMgr.playData.DgJoin = 0;
 		scene.Tap("DungeonMgr.BtnDgDiffPressed", 0);
-		Assert.Equal(LocalizationText.GetText("msg_nojoin"), Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg"));
+		Assert.Equal(LocalizationText.GetText("msg_nojoin"), Screen.Popup1(ui));
 		Assert.False(Go(ui, "goPanelDgPlay").activeSelf);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		DataMgr.playData.DgJoin = 1;
@@ -83,7 +83,7 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("GameUIMgr.BtnBackPressed");	// attendance
 
 		scene.Tap("PvpMgr.BtnPvpMenuPressed");
-		Assert.Equal(LocalizationText.GetText("msg_needreturn"), Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg"));
+		Assert.Equal(LocalizationText.GetText("msg_needreturn"), Screen.Popup1(ui));
 		Assert.False(menus[3].activeSelf);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 

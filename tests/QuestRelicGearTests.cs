@@ -58,7 +58,7 @@ public class QuestRelicGearTests : ServerTest
 		var db = scene.Get<ConnectDBMgr>();
 
 		scene.Tap("QuestMgr.BuyQuestAutoGold");	// the first quest is not unlocked yet
-		Assert.Equal(LocalizationText.GetText("msg_questneed"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_questneed"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Get<GameMgr>().AddGold(100);
 		scene.Tap("QuestMgr.LvUpGold", 0);
@@ -77,7 +77,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.True(DataMgr.playData.GameGold > gold, "the auto quest paid nothing");
 
 		scene.Tap("QuestMgr.BuyQuestAutoDia");	// the second quest is not unlocked yet
-		Assert.Equal(LocalizationText.GetText("msg_questneed"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_questneed"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Get<GameMgr>().AddGold(200);
 		scene.Tap("QuestMgr.LvUpGold", 1);
@@ -105,7 +105,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.Equal("x0", Screen.Text(boxes[6], "lblCount"));
 		Assert.False(Screen.Field<UIButtonIV>(storage, "btnEquipOpen").IsEnabled);
 		scene.Tap("StorageMgr.BtnOpenEBoxPressed");
-		Assert.True(Play.Until(() => Popup1(ui) == LocalizationText.GetText("error_invalidrequest"), 5f), "opening no box was not refused");
+		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_invalidrequest"), 5f), "opening no box was not refused");
 		Assert.False(Screen.Field<GameObject>(ui, "goPopupEquipGet").activeSelf);
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("GameUIMgr.BtnBackPressed");
@@ -139,7 +139,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.True(Screen.Field<GameObject>(ui, "goPopupStorage").activeSelf);
 		Assert.True(Screen.Field<GameObject>(storage, "goGearEmpty").activeSelf);
 		scene.Tap("StorageMgr.BtnComposePressed", Index(17));	// a silver tank necklace needs 3 bronze ones
-		Assert.Equal(LocalizationText.GetText("msg_nomaterials"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_nomaterials"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
@@ -183,7 +183,7 @@ public class QuestRelicGearTests : ServerTest
 		var price = DataMgr.Instance.bootyDataList[relic].CurPrice;
 		Assert.Equal(price.ToStringFormat(), Screen.Text(offers[offer], "lblPriceArtf"));
 		scene.Tap("BootyMgr.BuyNewBooty", offer);	// no relic points yet
-		Assert.Equal(LocalizationText.GetText("msg_noartf"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_noartf"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		scene.Get<GameMgr>().AddArtfPoint(price);	// what the dungeons paid
@@ -208,7 +208,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.Equal("4 / 4", Screen.Text(booty, "lblBootyCnt"));
 		scene.Tap("BootyMgr.BtnRefreshPressed");	// the free refresh brings new offers
 		scene.Tap("BootyMgr.BuyNewBooty", 0);
-		Assert.Equal(LocalizationText.GetText("msg_noartfslot"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_noartfslot"), Screen.Popup1(ui));
 		Assert.Equal(4, DataMgr.Instance.iHaveBootyList.Count);
 	}
 
@@ -222,7 +222,7 @@ public class QuestRelicGearTests : ServerTest
 		var data = DataMgr.Instance.bootyDataList[relic];
 
 		scene.Tap("BootyMgr.LvUpItem", 0);	// no relic points left
-		Assert.Equal(LocalizationText.GetText("msg_noartf"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_noartf"), Screen.Popup1(ui));
 		Assert.Equal("Lv.1", Screen.Text(item, "lblLevel"));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
@@ -241,7 +241,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.True(Screen.Field<GameObject>(item, "goMaxLevel").activeSelf);
 
 		scene.Tap("BootyMgr.LvUpItem", 0);	// at its max level
-		Assert.Equal(LocalizationText.GetText("msg_maxlv"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_maxlv"), Screen.Popup1(ui));
 		Assert.Equal(data.MaxLevel, data.Level);
 		Assert.True(Play.Until(() => scene.Get<ConnectDBMgr>().GetBootyData().First(b => b.ID == data.ID).Level == data.MaxLevel, 2f));
 	}
@@ -419,7 +419,4 @@ public class QuestRelicGearTests : ServerTest
 		}
 	}
 
-	/// <summary>The message of the topmost one-button popup, or null.</summary>
-	static string Popup1(GameUIMgr ui) =>
-		Screen.Field<IVPp1Button[]>(ui, "arPopup1Button").LastOrDefault(p => p.IsOpen()) is IVPp1Button p ? Screen.Text(p, "lblMsg") : null;
 }

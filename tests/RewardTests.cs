@@ -142,7 +142,7 @@ public class RewardTests : ServerTest
 		Assert.Equal(2, scene.Get<ConnectDBMgr>().GetDailyQuestData().First(d => d.ID == DataMgr.Instance.dailyQuestDataList[3].ID).IHave);
 
 		scene.Tap("DailyQuestMgr.BtnGetRewPressed", 3);	// the server refuses a second claim the same day
-		Assert.True(Play.Until(() => Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg") == LocalizationText.GetText("error_detaildata"), 5f));
+		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_detaildata"), 5f));
 		Assert.Equal("2/1", Screen.Text(scene.Get<CharMgr>(), "lblNSummons"));
 
 		server.ClockOffset = TimeSpan.FromDays(1);	// the next day the quest starts over

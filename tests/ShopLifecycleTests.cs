@@ -8,7 +8,6 @@ using Xunit;
 public class ShopLifecycleTests : ServerTest
 {
 	static GameObject Go(Component owner, string field) => Screen.Field<GameObject>(owner, field);
-	static string Popup1(GameUIMgr ui) => Screen.Text(Screen.Field<IVPp1Button[]>(ui, "arPopup1Button")[0], "lblMsg");
 
 	[Fact]
 	public void ShopSellsForDiamondsAndAdsRefusesUnpaidCashAndReplaysBoughtEffects()
@@ -41,7 +40,7 @@ public class ShopLifecycleTests : ServerTest
 
 		// 60 Diamonds (row 6) is cash: the store answers unpaid
 		scene.Tap("ShopItem[6].BtnBuyShopPressed");
-		Assert.Equal(LocalizationText.GetText("msg_failbuy"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_failbuy"), Screen.Popup1(ui));
 		Assert.Equal("250", Screen.Text(ui, "lblDia"));
 
 		// The next start replays the bought bonus and keeps the rebuy timer
@@ -208,7 +207,7 @@ public class ShopLifecycleTests : ServerTest
 
 		DataMgr.CheckMessageDataS("exit", "");	// the final upload, then the game closes
 		Assert.True(Play.Until(() => { lock (log) return log.Any(l => l.Contains("/rein/maindaily") && l.Contains("\"Stage\"")); }, 10f));
-		Assert.Equal(LocalizationText.GetText("msg_exitforce"), Popup1(ui));
+		Assert.Equal(LocalizationText.GetText("msg_exitforce"), Screen.Popup1(ui));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		Assert.True(EngineLoop.QuitRequested);
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,10 @@ public static class Screen
 		var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
 		return (T)f.GetValue(owner);
 	}
+
+	/// <summary>The message of the topmost open one-button popup, or null.</summary>
+	public static string Popup1(GameUIMgr ui) =>
+		Field<IVPp1Button[]>(ui, "arPopup1Button").LastOrDefault(p => p.IsOpen()) is IVPp1Button p ? Text(p, "lblMsg") : null;
 
 	/// <summary>The text of a UILabel that a component holds in a serialized field.</summary>
 	public static string Text(Component owner, string field) => Field<UILabel>(owner, field).text;
