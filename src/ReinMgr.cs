@@ -4,9 +4,9 @@ using ScottGarland;
 
 /// <summary>
 /// Rebirth at the end of a world. When the last stage of a world is won (or an offline run passes
-/// it), GameMgr either rebirths at once (auto rebirth on) or asks here for the worldmap prompt.
-/// A rebirth grants rebirth points for the stage reached, sets the world and starts it again from
-/// stage 1.
+/// it), GameMgr either rebirths at once (auto rebirth on) or asks here for the worldmap prompt;
+/// the rebirth menu button opens the same prompt at any stage. A rebirth grants rebirth points for
+/// the stage reached, sets the world and starts it again from stage 1.
 /// </summary>
 public class ReinMgr : MonoBehaviour
 {
@@ -68,6 +68,14 @@ public class ReinMgr : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The rebirth menu button: the worldmap prompt before the end of a world too.
+	/// </summary>
+	public void BtnReinMenuPressed()
+	{
+		SetWorldmapPlay(true);
+	}
+
+	/// <summary>
 	/// Auto rebirth into the same world (a world below the highest one reached is replayed).
 	/// </summary>
 	public void CurWorldmapPlay()
@@ -126,11 +134,13 @@ public class ReinMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The highest world reached leads on to the next one; any other world is replayed.
+	/// The highest world reached leads on to the next one once its MaxStage is reached; any other
+	/// world, or a rebirth before the world's last stage, is replayed.
 	/// </summary>
 	protected int GetReinWorldmap()
 	{
-		if (DataMgr.playData.CurWorldmap == DataMgr.playData.MaxWorldmap)
+		if (DataMgr.playData.CurWorldmap == DataMgr.playData.MaxWorldmap
+			&& DataMgr.playData.Stage >= DataMgr.Instance.worldDataList[DataMgr.playData.CurWorldmap - 1].MaxStage)
 		{
 			return GetNextWorldmap();
 		}

@@ -53,7 +53,7 @@ public class ShopLifecycleTests : ServerTest
 	}
 
 	[Fact]
-	public void LastStageOfAWorldRebirthsIntoTheNextWorldByPromptOrAutomatically()
+	public void RebirthFromTheMenuReplaysTheWorldAndTheLastStageLeadsToTheNextByPromptOrAutomatically()
 	{
 		var scene = SceneBuilder.Start();
 		var game = scene.Get<GameMgr>();
@@ -67,6 +67,16 @@ public class ShopLifecycleTests : ServerTest
 		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
 		Assert.Equal(0, DataMgr.playData.ReinCount);
 
+		// the menu opens the prompt there too: 5 points, the same world again
+		scene.Tap("ReinMgr.BtnReinMenuPressed");
+		Assert.Equal("EP1", Screen.Text(rein, "lblWorldmap"));
+		Assert.Equal("5", Screen.Text(rein, "lblReinPoint"));
+		scene.Tap("ReinMgr.BtnReinPressed");
+		Assert.Equal(1, DataMgr.playData.ReinCount);
+		Assert.Equal("5", DataMgr.playData.GameReinPoint.ToString());
+		Assert.Equal(1, DataMgr.playData.CurWorldmap);
+		Assert.True(Play.Until(() => Screen.Text(game, "lblStage") == "STAGE 1", 10f));
+
 		Play.Until(() => !Screen.Field<bool>(game, "bStageChange"), 10f);
 		DataMgr.playData.Stage = 500;	// world 1's last stage
 		game.FriendlyWin();
@@ -74,9 +84,9 @@ public class ShopLifecycleTests : ServerTest
 		Assert.Equal("EP2", Screen.Text(rein, "lblWorldmap"));
 		scene.Tap("ReinMgr.BtnReinPressed");
 		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
-		Assert.Equal(1, DataMgr.playData.ReinCount);
+		Assert.Equal(2, DataMgr.playData.ReinCount);
 		Assert.Equal(2, DataMgr.playData.CurWorldmap);
-		Assert.True(DataMgr.playData.GameReinPoint > 0);
+		Assert.True(DataMgr.playData.GameReinPoint > 5);
 		Assert.Equal(DataMgr.playData.GameReinPoint.ToStringFormat(), Screen.Text(scene.Get<GameUIMgr>(), "lblReinPoint"));
 		Assert.True(Play.Until(() => Screen.Text(game, "lblStage") == "STAGE 1", 10f));
 		Assert.Equal(2, scene.Get<ConnectDBMgr>().GetPlayData().CurWorldmap);
@@ -87,7 +97,7 @@ public class ShopLifecycleTests : ServerTest
 		DataMgr.playData.Stage = 1000;	// world 2's last stage
 		game.FriendlyWin();
 		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
-		Assert.Equal(2, DataMgr.playData.ReinCount);
+		Assert.Equal(3, DataMgr.playData.ReinCount);
 		Assert.Equal(3, DataMgr.playData.CurWorldmap);
 	}
 
