@@ -2,8 +2,8 @@
 // This file: the HTTP plumbing (Kestrel on 127.0.0.1, one route per path whatever the host name),
 // the per-player state kept in memory by the Device-ID header, the master tables read from
 // Resources/Xml, the balance constants the client uses (JsonConstData.LocalJsonConstData), and the
-// JSON pieces shared by the replies. The endpoint handlers are in Handlers.Chars.cs and
-// Handlers.Goods.cs. Every reply is computed from the request and the stored state.
+// JSON pieces shared by the replies. The endpoint handlers are in Handlers.Chars.cs,
+// Handlers.Goods.cs and Handlers.Shop.cs. Every reply is computed from the request and the stored state.
 //
 // Start in-process:  using var server = GameServer.Start(0, resourcesPath);  // server.Port, server.Url
 // Start as a program: dotnet run --project stubs/GameServer -- --port 5080 [--resources PATH]
@@ -245,6 +245,9 @@ public sealed partial class GameServer : IDisposable
         r["/api/v1/data/kano/buyslot"] = KanoBuySlot;
         r["/api/v1/data/kano/kano"] = KanoSet;
         r["/api/v1/data/kano/sayo"] = KanoSayo;
+        // Shop.
+        r["/api/v1/data/shop/buy"] = ShopBuy;
+        r["/api/v1/data/shop/confirm"] = ShopConfirm;
         return r;
     }
 
@@ -522,6 +525,10 @@ sealed class Player
     public readonly bool[] ShopBought = new bool[2];
     public DateTime ShopDay;
     public bool ShopNew;
+    // The shop's entries: times bought and the last purchase, by ShopData ID.
+    public readonly Dictionary<int, int> ShopBuys = new Dictionary<int, int>();
+    public readonly Dictionary<int, DateTime> ShopBuyAt = new Dictionary<int, DateTime>();
+    public int NextShopLogId = 1;
 
     // From the last maindaily save.
     public bool HasSave;
@@ -560,6 +567,7 @@ sealed class Mail
 sealed class CharRow { public int ID, Rairity, BaseStar; public long Level; }
 sealed class RewRow { public int ID, CondType, RewType, SubType, MaxLevel; public long RewCnt, CondCnt; }
 sealed class GearRow { public int ID, GType, MaterialID; }
+sealed class ShopRow { public int ID, ItemType, SubType, BuyMulti, ReBuyTime, BuyType; public long Price, ItemCount1; }
 
 sealed class Tables
 {
@@ -571,6 +579,7 @@ sealed class Tables
     public Dictionary<int, GearRow> Gears = new Dictionary<int, GearRow>();
     public Dictionary<int, int> BootyMaxLevel = new Dictionary<int, int>();
     public HashSet<int> Quests = new HashSet<int>();
+    public Dictionary<int, ShopRow> Shop = new Dictionary<int, ShopRow>();
     public List<string> Missing = new List<string>();
 
     public static Tables Load(string resourcesPath)
@@ -595,6 +604,10 @@ sealed class Tables
             t.BootyMaxLevel[(int)N(d, "ID")] = (int)N(d, "MaxLevel");
         foreach (var d in t.Rows(dir, "QuestData"))
             t.Quests.Add((int)N(d, "ID"));
+        foreach (var d in t.Rows(dir, "ShopData"))
+            t.Shop[(int)N(d, "ID")] = new ShopRow { ID = (int)N(d, "ID"), ItemType = (int)N(d, "ItemType"), SubType = (int)N(d, "SubType"),
+                BuyMulti = (int)N(d, "BuyMulti"), ReBuyTime = (int)N(d, "ReBuyTime"), BuyType = (int)N(d, "BuyType"),
+                Price = N(d, "BuyPrice"), ItemCount1 = N(d, "ItemCount1") };
         t.Chars.Sort((a, b) => a.ID.CompareTo(b.ID));
         return t;
     }
