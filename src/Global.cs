@@ -301,6 +301,10 @@ public class Global
 	// Beside .../dungeon/join (GameMgr).
 	public const string STR_API_V1_DUNGEON_CLEAR = "https://game.example/api/v1/data/dungeon/clear";
 
+	// The shop (ShopMgr): a diamond or ad entry, and the confirmation of a paid store entry.
+	public const string STR_API_V1_SHOP_BUY = "https://game.example/api/v1/data/shop/buy";
+	public const string STR_API_V1_SHOP_CONFIRM = "https://game.example/api/v1/data/shop/confirm";
+
 	// Background sprite of the PvP field (DataMgr.GetSpriteBG).
 	public const string STR_BGPvp = "pvp";
 	#endregion

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 using System.Collections;
 using ScottGarland;
 using UnityEngine.Purchasing;
@@ -7,6 +8,9 @@ using UnityEngine.Purchasing;
 /// The shop: one ShopItem row per visible entry of DataMgr.shopDataWList (ShopData.xml), bought
 /// with diamonds (BuyType 1), by watching an ad (2) or with cash (4). An entry with a ReBuyTime
 /// waits that many seconds before it can be bought again; its timer is a LeftTimeData row.
+/// The server takes every diamond, ad and cash purchase: it charges the diamonds and keeps what
+/// belongs to it (diamonds, promotion points, summon tickets, equipment boxes); the rest is given
+/// on the device.
 /// </summary>
 public class ShopMgr : MonoBehaviour, IStoreListener
 {
@@ -26,17 +30,13 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 
 	// ItemType of ShopData: what a purchase gives.
 	protected const int I_ITEM_GOLD = 0;
-	protected const int I_ITEM_DIA = 1;
 	protected const int I_ITEM_REINPOINT = 3;
-	protected const int I_ITEM_PROMPOINT = 5;
 	protected const int I_ITEM_BOOST = 6;
 	protected const int I_ITEM_EQUIPBOX = 9;
 	protected const int I_ITEM_EFC = 10;
 	protected const int I_ITEM_SPECIAL = 11;
 	protected const int I_ITEM_DGJOIN = 12;
 	protected const int I_ITEM_ARTFPOINT = 13;
-	protected const int I_ITEM_NSUMMONS = 14;
-	protected const int I_ITEM_SSUMMONS = 15;
 
 	/// <summary>
 	/// Reward type AdsMgr reports back for a shop ad (ShopAdsComplete / ShopBuyFail).
@@ -46,6 +46,8 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 	/// LeftTimeData.TYPE of the rebuy timers; NUM is the shop entry's ID.
 	/// </summary>
 	protected const int I_LTD_SHOP = 100;
+
+	protected const int I_RETRY = 3;
 
 	#region "Manager Component"
 	[Header("Manager Component")]
@@ -251,19 +253,22 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 			return;
 		}
 
-		gameMgr.SubDia(biprice);
-		AnalyticsMgr.EventUseDia("Shop", biprice);
-		BuyComplete(ishoptype, ishopindex, false);
-	}
-
-	public void ShopAdsComplete(int ishoptype, int ishopindex)
-	{
-		BuyComplete(ishoptype, ishopindex, true);
-		bLoading = false;
+		bLoading = true;
+		StartCoroutine(SvPostShopBuy(Global.STR_API_V1_SHOP_BUY, new SelroLin.jIdLvBody(data.ID), ishoptype, ishopindex, false));
 	}
 
 	/// <summary>
-	/// The ad was skipped or failed: nothing is given and the row's buttons are set again.
+	/// The ad was watched: the server gives the entry.
+	/// </summary>
+	public void ShopAdsComplete(int ishoptype, int ishopindex)
+	{
+		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[ishoptype][ishopindex];
+		StartCoroutine(SvPostShopBuy(Global.STR_API_V1_SHOP_BUY, new SelroLin.jIdLvBody(data.ID), ishoptype, ishopindex, true));
+	}
+
+	/// <summary>
+	/// The ad was skipped or failed, or the server did not take the purchase: nothing is given and
+	/// the row's buttons are set again.
 	/// </summary>
 	public void ShopBuyFail(int ishoptype, int ishopindex)
 	{
@@ -277,14 +282,15 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 	}
 
 	/// <summary>
-	/// The store was paid for the cash entry being bought: it is given as a purchase.
+	/// The store was paid for the cash entry being bought: the server confirms it with the store's
+	/// product and receipt, and gives it. logId is 0: the server has no log of it before.
 	/// </summary>
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
 	{
 		SelroLin.sShopData data = DataMgr.Instance.shopDataWList[iCashShopType][iCashShopIndex];
 		AnalyticsMgr.EventUseCash(data.ItemSKU, (decimal)data.BuyPrice, "USD", e.purchasedProduct.receipt, null, e.purchasedProduct.transactionID);
-		BuyComplete(iCashShopType, iCashShopIndex, false);
-		bLoading = false;
+		StartCoroutine(SvPostShopBuy(Global.STR_API_V1_SHOP_CONFIRM,
+			new SelroLin.jShopConfirmBody(data.ID, 0, e.purchasedProduct.definition.id, e.purchasedProduct.receipt, null), iCashShopType, iCashShopIndex, false));
 		return PurchaseProcessingResult.Complete;
 	}
 
@@ -298,7 +304,146 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 	}
 
 	/// <summary>
-	/// Gives the entry, counts the purchase and starts its rebuy timer.
+	/// Sends a purchase to the server: it charges the diamonds or refuses (7: not enough, 9: no
+	/// such entry, 10: past the buy limit or before the rebuy time), and answers the wallet and
+	/// boxes with what it gave. The device's part is then given by BuyComplete.
+	/// </summary>
+	protected IEnumerator SvPostShopBuy(string strurl, object body, int ishoptype, int ishopindex, bool bads)
+	{
+		CoverMgr.CoverHold();
+		gameUIMgr.CheckNetwork();
+		while (Application.internetReachability == NetworkReachability.NotReachable)
+		{
+			yield return YieldInstructionCache.WaitForSeconds(0.5f);
+		}
+
+		// -1 while the token refresh runs; any other value but 0 is a failure.
+		DataMgr.Instance.RefreshUserToken();
+		while (DataMgr.Instance.iRefreshUserToken == -1)
+		{
+			yield return YieldInstructionCache.WaitForSeconds(0.1f);
+		}
+
+		SelroLin.JsonShopBuyData recvdata = null;
+		for (int i = 0; i <= I_RETRY; i++)
+		{
+			string straccesstoken = DataMgr.Instance.GetAccessToken();
+			if (DataMgr.Instance.iRefreshUserToken != 0 || string.IsNullOrEmpty(straccesstoken))
+			{
+				gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_invaliduser"));
+				CoverMgr.CoverRelease();
+				ShopBuyFail(ishoptype, ishopindex);
+				yield break;
+			}
+
+			UnityWebRequest request = new UnityWebRequest(strurl, "POST");
+			request.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(body)));
+			request.downloadHandler = new DownloadHandlerBuffer();
+			request.SetRequestHeader("Device-ID", SystemInfo.deviceUniqueIdentifier);
+			request.SetRequestHeader("Access-Token", straccesstoken);
+			request.SetRequestHeader("Content-Type", "application/json");
+
+			yield return request.Send();
+
+			// A transport error or an empty body uses one retry.
+			if (!request.isDone || request.isError || string.IsNullOrEmpty(request.downloadHandler.text))
+			{
+				request.Dispose();
+				if (i < I_RETRY)
+				{
+					continue;
+				}
+				gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_networkrestart"));
+				CoverMgr.CoverRelease();
+				ShopBuyFail(ishoptype, ishopindex);
+				yield break;
+			}
+
+			string strresult = request.downloadHandler.text.Trim();
+			request.Dispose();
+
+			SelroLin.ReqError error = null;
+			try
+			{
+				error = JsonUtility.FromJson<SelroLin.ReqError>(strresult);
+			}
+			catch { }
+
+			if (error != null && error.errors != null && error.errors.code != (int)ECODE.SUCC)
+			{
+				switch (error.errors.code)
+				{
+					// Signed in elsewhere: signed out, and the popup ends the game.
+					case (int)ECODE.MULTICON:
+						SignOut();
+						gameUIMgr.OpenPopup1Button(LocalizationText.GetText("error_multicon"), -1, LocalizationText.GetText("all_ok"), gameUIMgr.GameFinish);
+						CoverMgr.CoverRelease();
+						yield break;
+					case (int)ECODE.NODIA:
+						gameUIMgr.OpenPopup2Button(LocalizationText.GetText("msg_nodia"), (int)ESHOPTYPE.DIA,
+							LocalizationText.GetText("all_buydia"), LocalizationText.GetText("all_cancel"), gameUIMgr.GoToShopDia);
+						break;
+					case (int)ECODE.INVALIDDATA:
+						gameUIMgr.OpenPopup1Button(LocalizationText.GetText("error_noshop"));
+						break;
+					case (int)ECODE.DETAILDATA:
+						gameUIMgr.OpenPopup1Button(LocalizationText.GetText("error_detaildata"));
+						break;
+					// Any other code is retried, like a network failure.
+					default:
+						if (i < I_RETRY)
+						{
+							continue;
+						}
+						gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_loaddatarestart"));
+						break;
+				}
+				CoverMgr.CoverRelease();
+				ShopBuyFail(ishoptype, ishopindex);
+				yield break;
+			}
+
+			try
+			{
+				recvdata = JsonUtility.FromJson<SelroLin.JsonShopBuyData>(strresult);
+			}
+			catch { }
+
+			// A reply without the wallet or the boxes is retried.
+			if (recvdata == null || recvdata.goods == null || string.IsNullOrEmpty(recvdata.goods._GameDia) || recvdata.equipData == null)
+			{
+				if (i < I_RETRY)
+				{
+					continue;
+				}
+				gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_loaddatarestart"));
+				CoverMgr.CoverRelease();
+				ShopBuyFail(ishoptype, ishopindex);
+				yield break;
+			}
+			break;
+		}
+
+		gameMgr.SetGoods(recvdata.goods);
+		gameMgr.SetEquipBox(recvdata.equipData);
+		BuyComplete(ishoptype, ishopindex, bads);
+		CoverMgr.CoverRelease();
+		bLoading = false;
+	}
+
+	protected void SignOut()
+	{
+		Firebase.Auth.FirebaseAuth auth = Firebase.Auth.FirebaseAuth.DefaultInstance;
+		if (auth != null)
+		{
+			auth.SignOut();
+		}
+		Global.ResetPrefs();
+	}
+
+	/// <summary>
+	/// Gives the device's part of the entry (the server's part came with its reply), counts the
+	/// purchase and starts its rebuy timer.
 	/// </summary>
 	protected void BuyComplete(int ishoptype, int ishopindex, bool bads)
 	{
@@ -312,20 +457,15 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 			case I_ITEM_GOLD:
 				gameMgr.AddGold(GetGoldAmount(data));
 				break;
-			case I_ITEM_DIA:
-				gameMgr.AddDia(data.ItemCount1);
-				break;
 			case I_ITEM_REINPOINT:
 				gameMgr.AddReinPoint(data.ItemCount1);
-				break;
-			case I_ITEM_PROMPOINT:
-				gameMgr.AddPromPoint(data.ItemCount1);
 				break;
 			case I_ITEM_BOOST:
 				useTimeMgr.SetBoostTime(data.SubType, (int)data.ItemCount1, bads);
 				break;
+			// The boxes came with the server's reply; their running total is the device's.
 			case I_ITEM_EQUIPBOX:
-				gameMgr.AddEquipBox(data.SubType, (int)data.ItemCount1);
+				gameMgr.AddEquipBoxAccum(data.ItemCount1);
 				break;
 			case I_ITEM_EFC:
 				DataMgr.Instance.SetEfcShop(data.SubType, data.BuyCount, data.ItemCount1);
@@ -340,12 +480,6 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 			case I_ITEM_ARTFPOINT:
 				gameMgr.AddArtfPoint(data.ItemCount1);
 				break;
-			case I_ITEM_NSUMMONS:
-				gameMgr.AddNSummons((int)data.ItemCount1);
-				break;
-			case I_ITEM_SSUMMONS:
-				gameMgr.AddSSummons((int)data.ItemCount1);
-				break;
 			default:
 				break;
 		}
@@ -357,6 +491,10 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 			connectDBMgr.UpdateLeftTimeData(lt);
 		}
 
+		if (data.BuyType == I_BUY_DIA)
+		{
+			AnalyticsMgr.EventUseDia("Shop", GetDiaPrice(data));
+		}
 		AnalyticsMgr.EventBuyShop(data.ID);
 
 		ReInitItem(ishoptype, ishopindex);

@@ -161,6 +161,7 @@ public class KanoAdsBoostTests : ServerTest
 		{
 			scene.Tap("ShopItem[" + row + "].BtnBuyShopPressed");
 			scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
+			Play.Until(() => !Screen.Field<bool>(scene.Get<ShopMgr>(), "bLoading"), 2f);	// the server's reply
 		}
 		Assert.Equal("50", DataMgr.playData.GameDia.ToString());
 		Assert.Equal("x3", Screen.Text(boost, "lblBtime"));

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>Shop, rebirth, scenario and tutorial, offline earnings, settings, save and push, logout.</summary>
@@ -10,46 +11,56 @@ public class ShopLifecycleTests : ServerTest
 	static GameObject Go(Component owner, string field) => Screen.Field<GameObject>(owner, field);
 
 	[Fact]
-	public void ShopSellsForDiamondsAndAdsRefusesUnpaidCashAndReplaysBoughtEffects()
+	public void ShopSellsThroughTheServerForDiamondsAdsAndPaidCashAndReplaysBoughtEffects()
 	{
 		var scene = SceneBuilder.Start();
 		var ui = scene.Get<GameUIMgr>();
 		Assert.True(Play.Until(() => DataMgr.playData.GameDia.ToString() == "550", 5f));
 		SceneBuilder.Wait(2f);	// the ads load
+		// Each purchase waits for the server's reply: the diamonds are then the server's wallet.
+		void Buy(int row, string dia)
+		{
+			scene.Tap("ShopItem[" + row + "].BtnBuyShopPressed");
+			if (Screen.Field<GameObject>(ui, "goPopupUseDia").activeSelf) scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
+			Assert.True(Play.Until(() => DataMgr.playData.GameDia.ToString() == dia, 5f), "row " + row + ": " + DataMgr.playData.GameDia);
+		}
 
-		// Rebirth Bonus (row 0): 300 diamonds, confirmed
-		scene.Tap("ShopItem[0].BtnBuyShopPressed");
-		scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
-		Assert.Equal("250", Screen.Text(ui, "lblDia"));
+		Buy(0, "250");	// Rebirth Bonus: 300 diamonds, confirmed
 		Assert.Equal(1, scene.Get<ConnectDBMgr>().GetShopData().First(d => d.ID == 1).BuyCount);
+		Buy(29, "260");	// Free Diamonds: an ad, then its rebuy timer refuses a second one
+		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyTxtAds"));
+		Buy(29, "260");
+		Buy(20, "160");	// an Equipment Box, which the server lets open
+		scene.Tap("StorageMgr.BtnEBoxPressed");
+		scene.Tap("StorageMgr.BtnOpenEBoxPressed");
+		Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupEquipGet").activeSelf, 5f), "the box did not open");
 		// Dungeon Ticket (row 5) costs 1000: refused with the not-enough-diamonds popup
 		scene.Tap("ShopItem[5].BtnBuyShopPressed");
 		Assert.Equal(LocalizationText.GetText("msg_nodia"), Screen.Text(ui, "lblPopup2Msg"));
 		scene.Tap("GameUIMgr.BtnPopup2NoPressed");
 
-		// Free Gold (row 30): an ad, then its rebuy timer refuses a second one
-		var gold = DataMgr.playData.GameGold;
-		scene.Tap("ShopItem[30].BtnBuyShopPressed");
-		Assert.True(Play.Until(() => DataMgr.playData.GameGold > gold, 5f));
-		var row = Object.FindObjectsOfType<ShopItem>()[30];
-		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(row, "lblBuyTxtAds"));
-		gold = DataMgr.playData.GameGold;
-		scene.Tap("ShopItem[30].BtnBuyShopPressed");
-		SceneBuilder.Wait(1f);
-		Assert.Equal(gold, DataMgr.playData.GameGold);
-
-		// 60 Diamonds (row 6) is cash: the store answers unpaid
-		scene.Tap("ShopItem[6].BtnBuyShopPressed");
+		// 7000 Diamonds (row 11) is cash: the store answers unpaid; a paid one is confirmed by the server
+		scene.Tap("ShopItem[11].BtnBuyShopPressed");
 		Assert.Equal(LocalizationText.GetText("msg_failbuy"), Screen.Popup1(ui));
-		Assert.Equal("250", Screen.Text(ui, "lblDia"));
+		scene.Tap("GameUIMgr.BtnBackPressed");
+		scene.Get<ShopMgr>().ProcessPurchase(new PurchaseEventArgs(new Product { definition = new ProductDefinition("dia_pack_6"), receipt = "paid", transactionID = "1" }));
+		Assert.True(Play.Until(() => DataMgr.playData.GameDia.ToString() == "7160", 5f));
+		// Dungeon Ticket can be bought 3 times; the server refuses a 4th even when the device lost its count
+		Buy(5, "6160"); Buy(5, "5160"); Buy(5, "4160");
+		DataMgr.Instance.shopDataWList[0][5].BuyCount = 0;
+		scene.Tap("ShopItem[5].BtnBuyShopPressed");
+		scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
+		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_detaildata"), 5f), "a 4th ticket was not refused");
+		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
 
-		// The next start replays the bought bonus and keeps the rebuy timer
+		// The next start replays the bought bonus, keeps the rebuy timer and shows the server's diamonds
 		float bonus = Singleton<ReinPointMgr>.Instance.GetTotalPercent();
 		Assert.Equal(1.1f, bonus, 3);
 		scene = Restart();
 		SceneBuilder.Wait(2f);
 		Assert.Equal(bonus, Singleton<ReinPointMgr>.Instance.GetTotalPercent());
-		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[30], "lblBuyTxtAds"));
+		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyTxtAds"));
+		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
 	}
 
 	[Fact]
