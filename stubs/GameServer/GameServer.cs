@@ -44,7 +44,7 @@ public sealed partial class GameServer : IDisposable
     public int Port { get; }
     /// <summary>http://127.0.0.1:Port — the value for GAME_SERVER_URL.</summary>
     public string Url => "http://127.0.0.1:" + Port.ToString(CultureInfo.InvariantCulture);
-    /// <summary>Added to the wall clock for every date the server uses (attendance day, daily
+    /// <summary>Added to the UTC wall clock for every date the server uses (attendance day, daily
     /// claims, serverTime, mail dates, the Date header the game's clock reads). Tests move it forward
     /// to reach the next day.</summary>
     public TimeSpan ClockOffset { get; set; }
@@ -191,7 +191,7 @@ public sealed partial class GameServer : IDisposable
 
         Log?.Invoke(ctx.Request.Method + " " + path + " [" + device + "] " + body + " -> " + reply);
         ctx.Response.StatusCode = status;
-        ctx.Response.Headers.Date = Now().ToUniversalTime().ToString("r", CultureInfo.InvariantCulture);   // TimeUtils' network time
+        ctx.Response.Headers.Date = Now().ToString("r", CultureInfo.InvariantCulture);   // TimeUtils' network time
         ctx.Response.ContentType = "application/json; charset=utf-8";
         await ctx.Response.WriteAsync(reply, Encoding.UTF8);
     }
@@ -250,7 +250,7 @@ public sealed partial class GameServer : IDisposable
 
     // ---- clock -------------------------------------------------------------------------------------
 
-    DateTime Now() => DateTime.Now + ClockOffset;
+    DateTime Now() => DateTime.UtcNow + ClockOffset;
     static string Stamp(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
     // ---- body readers (JsonUtility field names; numbers may also come as strings) --------------------
