@@ -1,22 +1,27 @@
 // Stand-in for the game's server (shared/gaps/server.md, shared/DESIGN.md "The stand-in game server").
 // This file: the HTTP plumbing (Kestrel on 127.0.0.1, one route per path whatever the host name),
-// the per-player state kept in memory by the Device-ID header, the master tables read from
-// Resources/Xml, the balance constants the client uses (JsonConstData.LocalJsonConstData), and the
-// JSON pieces shared by the replies. The endpoint handlers are in Handlers.Chars.cs and
-// Handlers.Goods.cs. Every reply is computed from the request and the stored state.
+// the per-player state kept by the Device-ID header (in memory, and in DATA/players.json when a data
+// folder is given: loaded at the start, written after each request that changed it), the master
+// tables read from Resources/Xml, the balance constants the client uses
+// (JsonConstData.LocalJsonConstData), and the JSON pieces shared by the replies. The endpoint
+// handlers are in Handlers.Chars.cs and Handlers.Goods.cs. Every reply is computed from the request
+// and the stored state.
 //
 // Start in-process:  using var server = GameServer.Start(0, resourcesPath);  // server.Port, server.Url
-// Start as a program: dotnet run --project stubs/GameServer -- --port 5080 [--resources PATH]
+//                     (in memory; GameServer.Start(0, resourcesPath, seed, dataPath) keeps the players)
+// Start as a program: dotnet run --project stubs/GameServer -- --port 5080 [--resources PATH] [--data DATA]
 //                     (PATH defaults to GAME_RESOURCES_PATH, then Resources/ beside the binary or in
-//                     the working folder).
+//                     the working folder; without DATA the players are kept in memory only).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -39,6 +44,8 @@ public sealed partial class GameServer : IDisposable
     readonly Dictionary<string, Func<Player, JsonElement, object>> routes;
     readonly Tables tables;
     readonly Random rng;
+    readonly string playersFile;   // null: in memory only
+    string saved;                  // what playersFile holds
 
     /// <summary>The loopback port the server listens on.</summary>
     public int Port { get; }
@@ -56,15 +63,23 @@ public sealed partial class GameServer : IDisposable
     public int PlayerCount { get { lock (gate) return players.Count; } }
 
     /// <summary>Starts the server on 127.0.0.1:port (0 = a free port) with the master tables from
-    /// resourcesPath (the Resources folder, holding Xml/*.xml). seed fixes the summon rolls.</summary>
-    public static GameServer Start(int port, string resourcesPath, int? seed = null)
+    /// resourcesPath (the Resources folder, holding Xml/*.xml). seed fixes the summon rolls.
+    /// dataPath, if given, is the folder that keeps the players across restarts.</summary>
+    public static GameServer Start(int port, string resourcesPath, int? seed = null, string dataPath = null)
     {
-        return new GameServer(port, resourcesPath, seed, false);
+        return new GameServer(port, resourcesPath, seed, false, dataPath);
     }
 
-    GameServer(int port, string resourcesPath, int? seed, bool program)
+    GameServer(int port, string resourcesPath, int? seed, bool program, string dataPath)
     {
         tables = Tables.Load(resourcesPath);
+        if (dataPath != null)
+        {
+            Directory.CreateDirectory(dataPath);
+            playersFile = Path.Combine(dataPath, "players.json");
+            if (File.Exists(playersFile))
+                players = JsonSerializer.Deserialize<Dictionary<string, Player>>(saved = File.ReadAllText(playersFile), Saved);
+        }
         rng = seed.HasValue ? new Random(seed.Value) : new Random();
         routes = BuildRoutes();
 
@@ -96,20 +111,21 @@ public sealed partial class GameServer : IDisposable
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         int port = 5080;
-        string res = Environment.GetEnvironmentVariable("GAME_RESOURCES_PATH");
+        string res = Environment.GetEnvironmentVariable("GAME_RESOURCES_PATH"), data = null;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--port" && i + 1 < args.Length) port = int.Parse(args[++i], CultureInfo.InvariantCulture);
             else if (args[i] == "--resources" && i + 1 < args.Length) res = args[++i];
-            else { Console.Error.WriteLine("usage: GameServer [--port N] [--resources PATH]"); return 2; }
+            else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else { Console.Error.WriteLine("usage: GameServer [--port N] [--resources PATH] [--data PATH]"); return 2; }
         }
         if (string.IsNullOrEmpty(res))
         {
             res = Path.Combine(AppContext.BaseDirectory, "Resources");
             if (!Directory.Exists(res)) res = Path.GetFullPath("Resources");
         }
-        using var server = new GameServer(port, res, null, true) { Log = Console.Error.WriteLine };
-        Console.WriteLine("GameServer listening on " + server.Url + " (resources: " + res + ")");
+        using var server = new GameServer(port, res, null, true, data) { Log = Console.Error.WriteLine };
+        Console.WriteLine("GameServer listening on " + server.Url + " (resources: " + res + ", players: " + (data ?? "in memory") + ")");
         foreach (string name in server.MissingTables) Console.Error.WriteLine("GameServer: no Xml/" + name + ".xml, table left empty");
         server.app.WaitForShutdownAsync().GetAwaiter().GetResult();   // Ctrl+C or SIGTERM
         return 0;
@@ -185,6 +201,7 @@ public sealed partial class GameServer : IDisposable
                         result = Err(6, e.GetType().Name + ": " + e.Message);
                     }
                     reply = Json(result);
+                    Save();
                 }
             }
         }
@@ -197,6 +214,28 @@ public sealed partial class GameServer : IDisposable
     }
 
     static string Json(object o) => JsonSerializer.Serialize(o, o.GetType());
+
+    /// <summary>The players' file: every public field of Player and its records, readonly ones too
+    /// (set through reflection), so a field added later is kept without more code.</summary>
+    static readonly JsonSerializerOptions Saved = new JsonSerializerOptions
+    {
+        IncludeFields = true,
+        IgnoreReadOnlyProperties = true,
+        TypeInfoResolver = new DefaultJsonTypeInfoResolver
+        {
+            Modifiers = { t => { foreach (var m in t.Properties) if (m.AttributeProvider is FieldInfo f) m.Set = f.SetValue; } },
+        },
+    };
+
+    /// <summary>Writes the players to the data folder, if one was given, when a request changed them.</summary>
+    void Save()
+    {
+        if (playersFile == null) return;
+        string json = JsonSerializer.Serialize(players, Saved);
+        if (json == saved) return;
+        File.WriteAllText(playersFile, json);
+        saved = json;
+    }
 
     Dictionary<string, Func<Player, JsonElement, object>> BuildRoutes()
     {
@@ -463,7 +502,7 @@ public sealed partial class GameServer : IDisposable
 
 sealed class Player
 {
-    public Player(string device) { DeviceId = device; }
+    public Player(string deviceId) { DeviceId = deviceId; }
     public readonly string DeviceId;
     public DateTime Created;
 
@@ -531,6 +570,7 @@ sealed class Player
 
 sealed class CharRec
 {
+    [System.Text.Json.Serialization.JsonConstructor] CharRec() { }   // the players' file
     public CharRec(CharRow row)
     {
         ID = row.ID; Rairity = row.Rairity; BaseStar = row.BaseStar; Level = row.Level;
