@@ -471,7 +471,7 @@ public class GameUIMgr : MonoBehaviour
 		if (bReturnMail)
 		{
 			bReturnMail = false;
-			OpenPopupMailOnly();
+			mailMgr.OnCloseCharSel();
 		}
 	}
 	public void ClosePopupCharSelOnly()			{	ClosePanel(goPopupCharSel);		}
@@ -599,6 +599,7 @@ public class GameUIMgr : MonoBehaviour
 	[SerializeField]	protected GameMgr			gameMgr;
 	[SerializeField]	protected CharMgr			charMgr;
 	[SerializeField]	protected StorageMgr		storageMgr;
+	[SerializeField]	protected MailMgr			mailMgr;
 	[SerializeField]	protected FlyRewMgr			flyRewMgr;
 	[Space(5f)]
 	[Header("Popup")]

@@ -67,11 +67,11 @@ public class RewardTests : ServerTest
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		int owned = Owned();
-		for (int i = 0; i < 2; i++)	// a character of a grade, then one of a fixed set
+		foreach (int sel in new[] { 3, 1 })	// the 4th character of a grade, then one of a fixed set of 3
 		{
 			scene.Tap("MailMgr.GetMailItem", 0);
 			Assert.True(Screen.Field<GameObject>(ui, "goPopupCharSel").activeSelf);
-			scene.Tap("MailMgr.CharSelected", i);
+			scene.Tap("MailMgr.CharSelected", sel);
 			scene.Tap("GameUIMgr.BtnBackPressed");	// the chosen character's info, back to the choice
 			scene.Tap("MailMgr.BtnCharSelOKPressed");
 			Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupCharNew").activeSelf, 5f), "no character shown");
