@@ -65,6 +65,7 @@ namespace Host
         public static readonly Dictionary<string, (string cell, int count)> ReuseGridCells = new Dictionary<string, (string cell, int count)>
         {
             ["StorageMgr.rgridCompose"] = ("ComposeItem", 15),                          // 15 fit unscrolled (svCompose)
+            ["DungeonMgr.rgridDgDiff"] = ("DgDiffItem", 15),                            // a dungeon's 15 levels
         };
 
         /// <summary>Scene objects the scene saves inactive, which the code shows itself ("Owner.field"; an
@@ -301,12 +302,14 @@ namespace Host
         }
 
         /// <summary>The object a Transform field trfX shares with the component field x, made for whichever
-        /// of the two came first (trfTblCharBattle and tblCharBattle: the table whose children are the rows).</summary>
+        /// of the two came first (trfTblCharBattle and tblCharBattle: the table whose children are the rows;
+        /// trfTblDgDiff and the reuse grid rgridDgDiff).</summary>
         static GameObject Twin(Component owner, string name)
         {
             bool trf = name.Length > 3 && name.StartsWith("trf");
             string other = trf ? char.ToLowerInvariant(name[3]) + name.Substring(4) : "trf" + char.ToUpperInvariant(name[0]) + name.Substring(1);
-            var f = SerializedFields(owner.GetType()).FirstOrDefault(x => x.Name == other);
+            string grid = name.StartsWith("trfTbl") ? "rgrid" + name.Substring(6) : name.StartsWith("rgrid") ? "trfTbl" + name.Substring(5) : null;
+            var f = SerializedFields(owner.GetType()).FirstOrDefault(x => x.Name == other || x.Name == grid);
             if (f == null || (trf ? f.FieldType == typeof(Transform) || !typeof(Component).IsAssignableFrom(f.FieldType) : f.FieldType != typeof(Transform))) return null;
             return f.GetValue(owner) is Component c && c ? c.gameObject : null;
         }

@@ -26,7 +26,8 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("DungeonMgr.BtnDgMenuPressed");
 		scene.Tap("DungeonMgr.BtnJoinPressed", 0);
 		Assert.True(Go(ui, "goPopupDgDiff").activeSelf);
-		scene.Tap("DungeonMgr.BtnDgDiffPressed", 0);
+		Assert.True(Go(Screen.Field<DgDiffItem[]>(dg, "arDgDiffItem")[1], "goLock").activeSelf);	// level 2 waits for a clear
+		scene.Tap("DgDiffItem[0].BtnStartPressed");
 		Assert.True(Play.Until(() => Go(ui, "goPanelDgPlay").activeSelf, 10f), "no dungeon play panel");
 		Assert.Equal("4/5", Screen.Text(dg, "lblJoinCnt"));
 		Assert.True(Play.Until(() => Go(ui, "goPopupDgResult").activeSelf, 90f), "no dungeon result");
