@@ -66,6 +66,7 @@ namespace Host
         {
             ["StorageMgr.rgridCompose"] = ("ComposeItem", 15),                          // 15 fit unscrolled (svCompose)
             ["DungeonMgr.rgridDgDiff"] = ("DgDiffItem", 15),                            // a dungeon's 15 levels
+            ["RankingMgr.rgridRank"] = ("RankItem", 12),                                // 12 fit unscrolled (TabMyRanking stops svRank)
         };
 
         /// <summary>Scene objects the scene saves inactive, which the code shows itself ("Owner.field"; an

@@ -142,10 +142,15 @@ public class DungeonPvpTests : ServerTest
 		Assert.True(Go(ui, "goPopupRanking").activeSelf);
 		Assert.Equal("PVP", Screen.Text(rank, "lblRankTitle"));
 		Assert.Equal(50, grid.DataList.Count);
+		var rows = grid.CellListData;
+		var first = (SelroLin.sRankData)grid.DataList[0];
+		Assert.Equal(first.Rank.ToString("#,0"), Screen.Text(rows[0], "lblRank"));
+		Assert.Equal(first.PlayerName, Screen.Text(rows[0], "lblName"));
+		Assert.Equal(first.Score.ToString("#,0"), Screen.Text(rows[0], "lblScore"));
 		Assert.True(Go(rank, "goBtnMy").activeSelf);
 		scene.Tap("RankingMgr.TabMyRanking");
 		Assert.Equal(12, grid.DataList.Count);
-		Assert.True(((SelroLin.sRankData)grid.DataList[6]).MyData);
+		Assert.True(Go(rows[6], "goMy").activeSelf && !Go(rows[5], "goMy").activeSelf);	// the player's own row
 		Assert.True(Go(rank, "goBtnTop").activeSelf);
 
 		scene.Tap("RankingMgr.OpenDailyRanking");
