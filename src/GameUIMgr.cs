@@ -359,6 +359,13 @@ public class GameUIMgr : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 
+	// In-game skill button : the air strike, only while the battle allows it
+	public void BtnPlayerSkillPressed()
+	{
+		if (battleMgr.IsAvailPlayerSkill())
+			battleMgr.UseSkillPlayerHeli();
+	}
+
 	// Where closing the character info returns to
 	public void SetReturnIndex(bool b)		{	bReturnIndex = b;		}
 	public void SetReturnCharBuy(bool b)	{	bReturnCharBuy = b;		}
@@ -597,6 +604,7 @@ public class GameUIMgr : MonoBehaviour
 	// Unity Inspector ----------------------------------
 	[Header("Manager Component")]
 	[SerializeField]	protected GameMgr			gameMgr;
+	[SerializeField]	protected BattleMgr			battleMgr;
 	[SerializeField]	protected CharMgr			charMgr;
 	[SerializeField]	protected StorageMgr		storageMgr;
 	[SerializeField]	protected MailMgr			mailMgr;

@@ -198,10 +198,14 @@ public class KanoAdsBoostTests : ServerTest
 		var scene = SceneBuilder.Start();
 		var battle = scene.Get<BattleMgr>();
 		Assert.True(Play.Until(() => battle.IsAvailPlayerSkill() && EnemyHits().Any(), 15f));
+		scene.Get<GameMgr>().EnemyWin();	// a lost stage: no strike until the next battle
+		scene.Tap("GameUIMgr.BtnPlayerSkillPressed");
+		Assert.DoesNotContain(Screen.Field<SkillController[]>(battle, "skillPlayer"), s => s.IsPlaying());
+		Assert.True(Play.Until(() => battle.IsAvailPlayerSkill() && EnemyHits().Any(), 15f));
 		BigInteger atk = battle.GetTeamHighAtk(Global.TEAM_FRIENDLY);
 		var before = EnemyHits().ToDictionary(l => l, l => l.text);
 
-		scene.Tap("BattleMgr.UseSkillPlayerHeli");
+		scene.Tap("GameUIMgr.BtnPlayerSkillPressed");
 		SceneBuilder.Wait(1f);
 		// a plain hit is at most a critical one (x1.6); the strike is x3 less the defence
 		var hits = EnemyHits().Where(l => !before.TryGetValue(l, out var t) || t != l.text).Select(l => new BigInteger(l.text)).ToList();
