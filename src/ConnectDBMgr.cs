@@ -517,11 +517,12 @@ public class ConnectDBMgr : MonoBehaviour {
             yield return new WaitForSecondsRealtime(30f);
         }
 
-        // The time away was counted (as nothing) before the clock came from the network: once it
-        // does, it is counted again, which rechecks attendance too.
+        // Once network time is available, attendance is rechecked when the first attendance was
+        // not flagged.
+        if(!attendMgr.GetFirstAttend()) {
+            StartCoroutine(CheckLatestConnect(true));
+        }
         bCheckTime = false;
-        bCalc = false;
-        CalcApplicationTime();
     }
 
     protected virtual IEnumerator CheckConnectContinuous() {

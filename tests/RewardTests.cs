@@ -26,8 +26,10 @@ public class RewardTests : ServerTest
 
 		DataMgr.dailyData.CharGacha = 1;	// a counter of the day
 		server.ClockOffset = TimeSpan.FromDays(1);
-		EngineLoop.ApplicationPause(true);
-		EngineLoop.ApplicationPause(false);
+		scene = Play.Restart();	// started again the next day
+		Assert.True(TimeUtils.IsNetworkTime());	// before ConnectDBMgr.Start checks the attendance
+		ui = scene.Get<GameUIMgr>();
+		items = Screen.Field<AttendItem[]>(scene.Get<AttendMgr>(), "arAttendItem");
 		Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupAttend").activeSelf, 10f), "no attendance popup on the new day");
 		Assert.Equal(2, DataMgr.playData.AttendCount);
 		Assert.Equal(2, DataMgr.playData.AttendContCount);	// a day after the last one

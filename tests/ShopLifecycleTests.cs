@@ -46,7 +46,7 @@ public class ShopLifecycleTests : ServerTest
 		// The next start replays the bought bonus and keeps the rebuy timer
 		float bonus = Singleton<ReinPointMgr>.Instance.GetTotalPercent();
 		Assert.Equal(1.1f, bonus, 3);
-		scene = Restart();
+		scene = Play.Restart();
 		SceneBuilder.Wait(2f);
 		Assert.Equal(bonus, Singleton<ReinPointMgr>.Instance.GetTotalPercent());
 		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[30], "lblBuyTxtAds"));
@@ -146,7 +146,7 @@ public class ShopLifecycleTests : ServerTest
 		Assert.Equal((DataMgr.playData.GameGold - gold).ToStringFormat(), Screen.Text(ui, "lblMsgTimeGold"));
 
 		// closed, the last connect set back an hour, started again
-		scene = Restart(() =>
+		scene = Play.Restart(() =>
 		{
 			DataMgr.playData.LatestConnect = DataMgr.playData.LatestConnectN = System.DateTime.UtcNow.AddHours(-1);
 			scene.Get<ConnectDBMgr>().UpdatePlayData(DataMgr.playData, true);
@@ -154,15 +154,6 @@ public class ShopLifecycleTests : ServerTest
 		ui = scene.Get<GameUIMgr>();
 		Assert.True(Play.Until(() => Go(ui, "goPopupMsgTime").activeSelf, 5f));
 		Assert.Matches("^(00:59:5.|01:00:0.)$", Screen.Text(ui, "lblMsgTimeTime"));
-	}
-
-	// The program closed (going to the background first) and started again, in a new process
-	static SceneBuilder Restart(System.Action whileClosed = null)
-	{
-		EngineLoop.ApplicationPause(true);
-		whileClosed?.Invoke();
-		EngineLoop.Reset();
-		return SceneBuilder.Start();
 	}
 
 	[Fact]
@@ -183,7 +174,7 @@ public class ShopLifecycleTests : ServerTest
 		scene.Tap("SettingsMgr.BtnBgmMutePressed");
 		scene.Tap("SettingsMgr.BtnSeMutePressed");
 		scene.Tap("SettingsMgr.BtnNotificationPressed");
-		scene = Restart();
+		scene = Play.Restart();
 		Assert.Equal(1, PlayerPrefs.GetInt("bgmmute", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("semute", 0));
 		Assert.False(Global.bNotification);

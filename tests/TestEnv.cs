@@ -74,4 +74,13 @@ public static class Play
 			Host.SceneBuilder.Wait(0.25f);
 		return condition();
 	}
+
+	/// <summary>The program closed (going to the background first) and started again, in a new process.</summary>
+	public static Host.SceneBuilder Restart(System.Action whileClosed = null)
+	{
+		EngineLoop.ApplicationPause(true);
+		whileClosed?.Invoke();
+		EngineLoop.Reset();
+		return Host.SceneBuilder.Start();
+	}
 }
