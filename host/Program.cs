@@ -1,8 +1,10 @@
 // The host program: builds and wakes the game scene, then reads typed commands on standard input
-// (tap <Component>.<Method> [int], wait <seconds>, pause, resume, quit) and prints after each what
-// changed on screen. Settings: GAME_DATA_PATH, GAME_SERVER_URL, GAME_RESOURCES_PATH.
+// (tap <Component>.<Method> [int], wait <seconds>, push <key> [text], scene <name>, pause, resume,
+// quit) and prints after each what changed on screen. Settings: GAME_DATA_PATH, GAME_SERVER_URL,
+// GAME_RESOURCES_PATH.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -45,10 +47,20 @@ namespace Host
                             if (paused) EngineLoop.PassBackgroundTime(secs);   // in the background: no frames
                             else SceneBuilder.Wait(secs);
                             break;
+                        case "push":   // a message of the push service, as its handler hands it on
+                            if (parts.Length < 2) { Console.WriteLine("usage: push <key> [text]"); continue; }
+                            DataMgr.CheckMessageDataS(parts[1], string.Join(" ", parts.Skip(2)));
+                            EngineLoop.Frame();
+                            break;
+                        case "scene":
+                            if (parts.Length < 2) { Console.WriteLine("usage: scene <name>"); continue; }
+                            scene.LoadScene(parts[1]);
+                            EngineLoop.Frame();
+                            break;
                         case "pause": EngineLoop.ApplicationPause(true); paused = true; break;
                         case "resume": paused = false; EngineLoop.ApplicationPause(false); EngineLoop.Frame(); break;
-                        case "quit": EngineLoop.QuitRequested = true; break;
-                        default: Console.WriteLine("commands: tap <Component>.<Method> [int] | wait <seconds> | pause | resume | quit"); continue;
+                        case "quit": if (!paused) EngineLoop.ApplicationPause(true); EngineLoop.QuitRequested = true; break;   // to the background first, as a phone closes an app
+                        default: Console.WriteLine("commands: tap <Component>.<Method> [int] | wait <seconds> | push <key> [text] | scene <name> | pause | resume | quit"); continue;
                     }
                 }
                 catch (Exception e) when (e is FormatException || e is OverflowException || (e is ArgumentException && e.TargetSite?.DeclaringType == typeof(SceneBuilder)))

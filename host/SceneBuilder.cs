@@ -181,13 +181,17 @@ namespace Host
             }
         }
 
-        /// <summary>A component of another scene (e.g. the logout scene's LogoutMgr), made inactive and wired
-        /// as Build wires the managers; SetActive(true) wakes it.</summary>
-        public T Add<T>() where T : Component
+        /// <summary>Loads another scene ("Logout"): the game scene unloads (its managers are disabled, which
+        /// saves; DataMgr stays), then that scene's start (LogoutMgr), wired as Build wires the managers, wakes.</summary>
+        public Component LoadScene(string name)
         {
-            var c = Manager(typeof(T));
-            Fill(c, c.gameObject.name, 0, new List<Type> { typeof(T) });
-            return (T)c;
+            var t = FindType(name + "Mgr");
+            if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) throw new ArgumentException("no scene " + name);
+            foreach (var m in Managers) if (!(m is DataMgr)) m.gameObject.SetActive(false);
+            var c = Manager(t);
+            Fill(c, c.gameObject.name, 0, new List<Type> { t });
+            c.gameObject.SetActive(true);
+            return c;
         }
 
         static IEnumerable<FieldInfo> SerializedFields(Type t)

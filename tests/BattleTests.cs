@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Host;
 using ScottGarland;
 using UnityEngine;
@@ -28,5 +30,21 @@ public class BattleTests : GameTest
 		game.EnemyWin();	// a lost stage goes back one
 		Assert.Equal(stage - 1, DataMgr.playData.Stage);
 		Assert.True(Play.Until(() => Screen.Text(game, "lblStage") == "STAGE " + (stage - 1), 10f));
+	}
+
+	[Fact]
+	public void TheHostsQuitGoesToTheBackgroundFirstSoTheNextStartKeepsTheStageBest()
+	{
+		var (stdin, stdout) = (Console.In, Console.Out);
+		Console.SetIn(new StringReader("wait 50\nquit\n"));	// before the minute save
+		Console.SetOut(TextWriter.Null);
+		try { Program.Main(new string[0]); }
+		finally { Console.SetIn(stdin); Console.SetOut(stdout); }
+		long best = DataMgr.playData.StageBest;
+		Assert.True(best >= 2, "no stage won in 50 s");
+
+		EngineLoop.Reset();
+		SceneBuilder.Start();
+		Assert.Equal(best, DataMgr.stageDatas[0].StageBest);
 	}
 }

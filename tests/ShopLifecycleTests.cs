@@ -211,8 +211,7 @@ public class ShopLifecycleTests : ServerTest
 		var db = scene.Get<ConnectDBMgr>();
 		Assert.NotEmpty(db.GetShopData());
 
-		var logout = scene.Add<LogoutMgr>();
-		logout.gameObject.SetActive(true);
+		var logout = (LogoutMgr)scene.LoadScene("Logout");
 		SceneBuilder.Wait(0.2f);
 		Assert.Equal(LocalizationText.GetText("msg_logoutnow"), Screen.Text(logout, "lblLogout"));
 		SceneBuilder.Wait(2f);
@@ -223,5 +222,7 @@ public class ShopLifecycleTests : ServerTest
 		Assert.Equal(LocalizationText.GetText("msg_logoutfinish"), Screen.Text(popup, "lblMsg"));
 		popup.BtnYesPressed();
 		Assert.True(EngineLoop.QuitRequested);
+		EngineLoop.ApplicationQuit();
+		Assert.Equal(0, db.GetPlayData().PlayTime);	// the table stays new: the game scene's last save came before
 	}
 }
