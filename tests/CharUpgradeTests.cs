@@ -257,7 +257,7 @@ public class CharUpgradeTests : ServerTest
 	{
 		var ui = scene.Get<GameUIMgr>();
 		scene.Tap("MailMgr.LoadMail");
-		SceneBuilder.Wait(2f);
+		Assert.True(Play.Until(() => !scene.Get<MailMgr>().IsLoading(), 5f));
 		scene.Tap("MailMgr.GetMailItemAll");
 		Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupMailGet").activeSelf, 10f), "mail not claimed");
 		scene.Tap("GameUIMgr.BtnBackPressed");

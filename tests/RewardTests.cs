@@ -104,7 +104,7 @@ public class RewardTests : ServerTest
 		Assert.False(Screen.Field<UIButtonIV>(item, "btnReward").IsEnabled);	// not reached
 
 		scene.Tap("MailMgr.LoadMail");
-		Assert.True(Play.Until(() => DataMgr.Instance.mailDataList.Count == 7, 5f));
+		Assert.True(Play.Until(() => !scene.Get<MailMgr>().IsLoading(), 5f));
 		scene.Tap("MailMgr.GetMailItem", 4);	// 100 rebirth points
 		Assert.True(Play.Until(() => Screen.Text(item, "lblCurCond") == "100 / 100", 5f), "no progress");
 		Assert.True(Screen.Field<UIButtonIV>(item, "btnReward").IsEnabled);
