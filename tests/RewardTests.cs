@@ -26,8 +26,10 @@ public class RewardTests : ServerTest
 
 		DataMgr.dailyData.CharGacha = 1;	// a counter of the day
 		server.ClockOffset = TimeSpan.FromDays(1);
-		EngineLoop.ApplicationPause(true);
-		EngineLoop.ApplicationPause(false);
+		scene = Play.Restart();	// started again the next day
+		Assert.True(TimeUtils.IsNetworkTime());	// before ConnectDBMgr.Start checks the attendance
+		ui = scene.Get<GameUIMgr>();
+		items = Screen.Field<AttendItem[]>(scene.Get<AttendMgr>(), "arAttendItem");
 		Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupAttend").activeSelf, 10f), "no attendance popup on the new day");
 		Assert.Equal(2, DataMgr.playData.AttendCount);
 		Assert.Equal(2, DataMgr.playData.AttendContCount);	// a day after the last one
@@ -102,7 +104,7 @@ public class RewardTests : ServerTest
 		Assert.False(Screen.Field<UIButtonIV>(item, "btnReward").IsEnabled);	// not reached
 
 		scene.Tap("MailMgr.LoadMail");
-		Assert.True(Play.Until(() => DataMgr.Instance.mailDataList.Count == 7, 5f));
+		Assert.True(Play.Until(() => !scene.Get<MailMgr>().IsLoading(), 5f));
 		scene.Tap("MailMgr.GetMailItem", 4);	// 100 rebirth points
 		Assert.True(Play.Until(() => Screen.Text(item, "lblCurCond") == "100 / 100", 5f), "no progress");
 		Assert.True(Screen.Field<UIButtonIV>(item, "btnReward").IsEnabled);

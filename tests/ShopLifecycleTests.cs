@@ -56,7 +56,7 @@ public class ShopLifecycleTests : ServerTest
 		// The next start replays the bought bonus, keeps the rebuy timer and shows the server's diamonds
 		float bonus = Singleton<ReinPointMgr>.Instance.GetTotalPercent();
 		Assert.Equal(1.1f, bonus, 3);
-		scene = Restart();
+		scene = Play.Restart();
 		SceneBuilder.Wait(2f);
 		Assert.Equal(bonus, Singleton<ReinPointMgr>.Instance.GetTotalPercent());
 		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyTxtAds"));
@@ -167,7 +167,7 @@ public class ShopLifecycleTests : ServerTest
 		Assert.Equal((DataMgr.playData.GameGold - gold).ToStringFormat(), Screen.Text(ui, "lblMsgTimeGold"));
 
 		// closed, the last connect set back an hour, started again
-		scene = Restart(() =>
+		scene = Play.Restart(() =>
 		{
 			DataMgr.playData.LatestConnect = DataMgr.playData.LatestConnectN = System.DateTime.UtcNow.AddHours(-1);
 			scene.Get<ConnectDBMgr>().UpdatePlayData(DataMgr.playData, true);
@@ -175,15 +175,6 @@ public class ShopLifecycleTests : ServerTest
 		ui = scene.Get<GameUIMgr>();
 		Assert.True(Play.Until(() => Go(ui, "goPopupMsgTime").activeSelf, 5f));
 		Assert.Matches("^(00:59:5.|01:00:0.)$", Screen.Text(ui, "lblMsgTimeTime"));
-	}
-
-	// The program closed (going to the background first) and started again, in a new process
-	static SceneBuilder Restart(System.Action whileClosed = null)
-	{
-		EngineLoop.ApplicationPause(true);
-		whileClosed?.Invoke();
-		EngineLoop.Reset();
-		return SceneBuilder.Start();
 	}
 
 	[Fact]
@@ -204,7 +195,7 @@ public class ShopLifecycleTests : ServerTest
 		scene.Tap("SettingsMgr.BtnBgmMutePressed");
 		scene.Tap("SettingsMgr.BtnSeMutePressed");
 		scene.Tap("SettingsMgr.BtnNotificationPressed");
-		scene = Restart();
+		scene = Play.Restart();
 		Assert.Equal(1, PlayerPrefs.GetInt("bgmmute", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("semute", 0));
 		Assert.False(Global.bNotification);
@@ -241,8 +232,7 @@ public class ShopLifecycleTests : ServerTest
 		var db = scene.Get<ConnectDBMgr>();
 		Assert.NotEmpty(db.GetShopData());
 
-		var logout = scene.Add<LogoutMgr>();
-		logout.gameObject.SetActive(true);
+		var logout = (LogoutMgr)scene.LoadScene("Logout");
 		SceneBuilder.Wait(0.2f);
 		Assert.Equal(LocalizationText.GetText("msg_logoutnow"), Screen.Text(logout, "lblLogout"));
 		SceneBuilder.Wait(2f);
@@ -253,5 +243,7 @@ public class ShopLifecycleTests : ServerTest
 		Assert.Equal(LocalizationText.GetText("msg_logoutfinish"), Screen.Text(popup, "lblMsg"));
 		popup.BtnYesPressed();
 		Assert.True(EngineLoop.QuitRequested);
+		EngineLoop.ApplicationQuit();
+		Assert.Equal(0, db.GetPlayData().PlayTime);	// the table stays new: the game scene's last save came before
 	}
 }
