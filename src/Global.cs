@@ -309,11 +309,11 @@ public class Global
 	// Indexes into DataMgr.skillDataList (the XML/server skill order). Passives sit in 0..23,
 	// 57..62 and 70..76, actives in 24..56, 63..69 and 77..89; the numbers written as literals in
 	// CharFSM (2, 4, 5, 7, 9, 12, 15, 19, 21, 22, 26, 36, 57, 70..72, 74) have no name here.
-	public const int SKILLNAME_CRTRATE			= 0;
-	public const int SKILLNAME_AVDRATE			= 1;
+	public const int SKILLNAME_IMPHYSIC			= 0;
+	public const int SKILLNAME_IMMAGIC			= 1;
 	public const int SKILLNAME_SNIPER			= 3;
-	public const int SKILLNAME_IMPHYSIC			= 6;
-	public const int SKILLNAME_IMMAGIC			= 8;
+	public const int SKILLNAME_CRTRATE			= 6;
+	public const int SKILLNAME_AVDRATE			= 8;
 	public const int SKILLNAME_DARKEN			= 10;
 	public const int SKILLNAME_DEFDOWN			= 11;
 	public const int SKILLNAME_HORSELORD		= 13;

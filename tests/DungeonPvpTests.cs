@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -29,6 +30,9 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("DungeonMgr.BtnDgDiffPressed", 0);
 		Assert.True(Play.Until(() => Go(ui, "goPanelDgPlay").activeSelf, 10f), "no dungeon play panel");
 		Assert.Equal("4/5", Screen.Text(dg, "lblJoinCnt"));
+		// Level 0 (SubType 0) is immune to physical: its enemies wear that ward.
+		var enemies = Screen.Field<CharFSM[]>(scene.Get<BattleMgr>(), "arEnemyChar");
+		Assert.True(Play.Until(() => enemies.Any(e => e.gameObject.activeSelf && Go(Screen.Field<SkillController>(e, "skillImPhysic"), "goSkill").activeSelf), 10f), "no physical ward");
 		Assert.True(Play.Until(() => Go(ui, "goPopupDgResult").activeSelf, 90f), "no dungeon result");
 		Assert.True(Go(dg, "groupResultSucc").activeSelf);
 		Assert.True(Play.Until(() => DataMgr.equipData.WeaponBox == 3, 5f), "no clear reward boxes");
