@@ -237,6 +237,8 @@ public class QuestRelicGearTests : ServerTest
 			Assert.Equal("Lv." + lv, Screen.Text(item, "lblLevel"));
 		}
 		Assert.NotEqual(efc, Screen.Text(item, "lblEfc"));
+		// the label shows the effect the relic adds (a fraction: 4 is +400%) as a percent
+		Assert.EndsWith((data.arCurEfc[0] * 100).ToString("0.##") + "%", Screen.Text(item, "lblEfc").Split('\n')[0]);
 		Assert.Equal("0", DataMgr.playData.GameArtfPoint.ToString());
 		Assert.True(Screen.Field<GameObject>(item, "goMaxLevel").activeSelf);
 
