@@ -495,6 +495,11 @@ public partial class DataMgr : MonoBehaviour {
 			}
 		}
 		
+		// 신규 데이터 Insert
+		if (newdataList.Count>0) {
+			connectDBMgr.InsertCharData(newdataList);
+		}
+
 		// The party is filled to three from the front of the none list, in charDataList order. It
 		// stops early when no idle owned characters remain.
 		while (iCharBattleList.Count<3) {
@@ -507,11 +512,6 @@ public partial class DataMgr : MonoBehaviour {
 			connectDBMgr.UpdateCharDataState(charDataList[i].ID, 1, false);
 		}
 		
-		// 신규 데이터 Insert
-		if (newdataList.Count>0) {
-			connectDBMgr.InsertCharData(newdataList);
-		}
-
 		// Kano 캐릭터 정보	
 		kanoCharDic.Clear();
 		// The slot array ends at its first negative entry. A duplicate ID is added only once, and
@@ -740,6 +740,11 @@ public partial class DataMgr : MonoBehaviour {
 			}
 		}
 		
+		// 신규 데이터 Insert
+		if (newdataList.Count>0) {
+			connectDBMgr.InsertCharData(newdataList);
+		}
+
 		// No per-character database write here; the full update below stores the changed states.
 		while (iCharBattleList.Count<3) {
 			if (iCharNoneList.Count<=0)		break;
@@ -748,11 +753,6 @@ public partial class DataMgr : MonoBehaviour {
 			iCharNoneList.RemoveAt(0);
 			iCharBattleList.Add(i);
 			charDataList[i].CharState = 1;
-		}
-		
-		// 신규 데이터 Insert
-		if (newdataList.Count>0) {
-			connectDBMgr.InsertCharData(newdataList);
 		}
 		
 		// 서버 데이터로 Update

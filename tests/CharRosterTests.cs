@@ -21,6 +21,7 @@ public class CharRosterTests : ServerTest
 		scene.Tap("CharMgr.BtnSetNonePressedAt", 0);	// 3 in battle: none may leave
 		Assert.Equal(string.Format(LocalizationText.GetText("msg_minbattle"), 3), Screen.Popup1(ui));
 		Assert.Equal(1, DataMgr.Instance.charDataList[0].CharState);
+		Assert.All(DataMgr.Instance.iCharBattleList, i => Assert.Equal(1, Saved(scene, i).CharState));	// saved in battle too
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		int a = Summon(scene, "CharMgr.GachaNSummons"), b = Summon(scene, "CharMgr.GachaSSummons");
