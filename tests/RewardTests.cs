@@ -168,7 +168,8 @@ public class RewardTests : ServerTest
 		Assert.Equal("550", Screen.Text(ui, "lblDia"));
 		Assert.Equal(0, DataMgr.Instance.goalDataList[0].IHave);
 
-		DataMgr.playData.StageBest = 25;	// as after a long play; the goal is checked when the next stage starts
+		SceneBuilder.Wait(300f, 1f);	// a long play: the periodic upload (every 300 s) saves the stage best so far
+		DataMgr.playData.StageBest = 25;	// then stage 25, before the next upload; the goal is checked when the next stage starts
 		Assert.True(Play.Until(() => Screen.Field<GameObject>(goal, "goGoalBadgeIndex").activeSelf, 90f), "goal not reached");
 		Assert.True(Screen.Field<UIButtonIV>(goal, "btnCompIndex").IsEnabled);
 

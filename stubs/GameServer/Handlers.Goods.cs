@@ -291,13 +291,13 @@ public sealed partial class GameServer
         return EBoxGoods(p);
     }
 
-    /// <summary>E31: a goal's reward, once; a stage goal (CondType 17) needs the saved stage best.</summary>
+    /// <summary>E31: a goal's reward, once. The client claims a goal it has reached; the stage best of
+    /// the last periodic save may be minutes old, so the claim is not checked against it.</summary>
     object RewGoal(Player p, JsonElement b)
     {
         int id = I(b, "dataId");
         if (!tables.Goals.TryGetValue(id, out var row)) return Err(9, "no such goal");
         if (p.GoalClaimed.Contains(id)) return Err(10, "already received");
-        if (row.CondType == 17 && p.HasSave && p.StageBest < row.CondCnt) return Err(9, "stage not reached");
         p.GoalClaimed.Add(id);
         Credit(p, row.RewType, row.SubType, row.RewCnt, new Recv());
         return EBoxGoods(p);
