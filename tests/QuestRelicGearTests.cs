@@ -29,7 +29,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.True(Play.Until(() => row.GetBtnReward(), 5f), "the quest cycle never finished");
 		var before = (BigInteger)DataMgr.playData.GameGold;
 		scene.Tap("QuestItem.BtnRewardPressed");
-		Assert.Equal((before + 5).ToString(), DataMgr.playData.GameGold.ToString());
+		Assert.Equal((before + 6).ToString(), DataMgr.playData.GameGold.ToString());
 		Assert.False(row.GetBtnReward());
 
 		// x10 and x100 from the row's multi panel; the max price is out of reach and is refused
@@ -39,6 +39,10 @@ public class QuestRelicGearTests : ServerTest
 		scene.Tap("QuestItem.BtnLvUp10Pressed");
 		Assert.Equal("Lv.11", Screen.Text(row, "lblLevel"));
 		Assert.Equal(price10, (before - DataMgr.playData.GameGold).ToStringFormat());
+		Assert.True(Play.Until(() => row.GetBtnReward(), 5f), "the quest cycle never finished");
+		before = DataMgr.playData.GameGold;
+		scene.Tap("QuestItem.BtnRewardPressed");	// 10 levels more pay 10 x 1 (6 x 0.1923) more
+		Assert.Equal((before + 16).ToString(), DataMgr.playData.GameGold.ToString());
 		scene.Tap("QuestItem.BtnLvUp100Pressed");
 		Assert.Equal("Lv.111", Screen.Text(row, "lblLevel"));
 		before = DataMgr.playData.GameGold;
@@ -63,11 +67,11 @@ public class QuestRelicGearTests : ServerTest
 		scene.Get<GameMgr>().AddGold(100);
 		scene.Tap("QuestMgr.LvUpGold", 0);
 		var gold = (BigInteger)DataMgr.playData.GameGold;
-		scene.Tap("QuestMgr.BuyQuestAutoGold");	// the price is 2,000 gold
+		scene.Tap("QuestMgr.BuyQuestAutoGold");	// the price is 2,400 gold
 		Assert.False(DataMgr.Instance.questDataList[0].AutoReward);
 		Assert.Equal(gold.ToString(), DataMgr.playData.GameGold.ToString());
 
-		scene.Get<GameMgr>().AddGold(2000);
+		scene.Get<GameMgr>().AddGold(2400);
 		scene.Tap("QuestMgr.BuyQuestAutoGold");
 		Assert.True(DataMgr.Instance.questDataList[0].AutoReward);
 		Assert.Equal(gold.ToString(), DataMgr.playData.GameGold.ToString());
