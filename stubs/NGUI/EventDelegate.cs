@@ -14,8 +14,6 @@ public class EventDelegate
     [SerializeField] string mMethodName;
     /// <summary>Arguments passed to the target method (NGUI's delegate parameters); null for none.</summary>
     public object[] arguments;
-    /// <summary>Removed from its list after the first Execute.</summary>
-    public bool oneShot;
 
     public EventDelegate() { }
     public EventDelegate(MonoBehaviour target, string methodName, params object[] args)
@@ -91,7 +89,6 @@ public class EventDelegate
         {
             if (del == null) continue;
             del.Execute();
-            if (del.oneShot) list.Remove(del);
         }
     }
 }

@@ -7,20 +7,16 @@ using UnityEngine;
 
 public class UITable : UIWidgetContainer
 {
-    public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
-
     /// <summary>Cells per row. NGUI's default is 0 (unlimited); the game divides by it, so 1 here.</summary>
     public int columns = 1;
-    /// <summary>The game names its items so that name order is display order.</summary>
-    public Sorting sorting = Sorting.Alphabetic;
-    public bool hideInactive = true;
     /// <summary>Set to lay the children out on the next update.</summary>
     public bool repositionNow;
 
-    /// <summary>The table's children in display order (inactive ones left out when hideInactive).</summary>
+    /// <summary>The table's active children in display order: the game names its items so that name
+    /// order is display order.</summary>
     public List<Transform> GetChildList()
     {
-        return NGUIChildren.List(transform, hideInactive, sorting == Sorting.Alphabetic);
+        return NGUIChildren.List(transform, true, true);
     }
 
     public virtual void Reposition() { repositionNow = false; }

@@ -1,8 +1,7 @@
 // Stands in for the Google Mobile Ads (AdMob) Unity plug-in's legacy rewarded-video API.
 // No ads are shown: LoadAd makes the ad loaded (raising OnAdLoaded); Show, when loaded, "plays" it at once and
 // raises OnAdOpening, OnAdRewarded (with a Reward) and OnAdClosed in that order, after which it is no longer
-// loaded. Test hooks: RewardBasedVideoAd.TestGrantReward (false = the viewer skips: no OnAdRewarded) and
-// RewardBasedVideoAd.TestRewardAmount.
+// loaded. Test hook: RewardBasedVideoAd.TestGrantReward (false = the viewer skips: no OnAdRewarded).
 using System;
 
 namespace GoogleMobileAds.Api
@@ -40,8 +39,6 @@ namespace GoogleMobileAds.Api
 
         /// <summary>Test hook: whether a shown ad reports a reward (default true).</summary>
         public static bool TestGrantReward = true;
-        /// <summary>Test hook: the amount of the reward a shown ad reports (default 1).</summary>
-        public static double TestRewardAmount = 1;
 
         public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();
 
@@ -65,7 +62,7 @@ namespace GoogleMobileAds.Api
             if (!loaded) return;
             loaded = false;
             OnAdOpening?.Invoke(this, EventArgs.Empty);
-            if (TestGrantReward) OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = TestRewardAmount });
+            if (TestGrantReward) OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -1,5 +1,5 @@
 // Stands in for E7.Introloop (a BGM player that loops a song after its intro). No audio: the player keeps
-// what is playing (IsPlaying true after Play/PlayFade, false after Stop/StopFade) and the mixer group.
+// whether a song plays (IsPlaying true after Play/PlayFade, false after Stop/StopFade).
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -16,12 +16,9 @@ namespace E7.Introloop
         public static IntroloopPlayer Instance => instance ??= new IntroloopPlayer();
 
         public bool IsPlaying { get; private set; }
-        /// <summary>The audio last played (kept after Stop).</summary>
-        public IntroloopAudio CurrentAudio { get; private set; }
-        public AudioMixerGroup MixerGroup { get; private set; }
 
-        public void SetMixerGroup(AudioMixerGroup audioMixerGroup) { MixerGroup = audioMixerGroup; }
-        public void Play(IntroloopAudio audio) { CurrentAudio = audio; IsPlaying = audio != null; }
+        public void SetMixerGroup(AudioMixerGroup audioMixerGroup) { }
+        public void Play(IntroloopAudio audio) { IsPlaying = audio != null; }
         public void PlayFade(IntroloopAudio audio, float fadeLengthSeconds) => Play(audio);
         public void Stop() { IsPlaying = false; }
         public void StopFade(float fadeLengthSeconds) => Stop();

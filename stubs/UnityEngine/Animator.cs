@@ -124,8 +124,6 @@ namespace UnityEngine
         public bool IsName(string name) => name != null && (name == _name || name == "Base Layer." + _name);
     }
 
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-
     public class Animator : Behaviour
     {
         const float TransitionSeconds = 0.1f;
@@ -138,10 +136,6 @@ namespace UnityEngine
         // the one layer: current state, and the destination while in transition
         string _cur; float _curTime = -1f, _curFired = -1f;
         string _next; float _nextTime, _nextFired, _transTime, _transDur; int _transFrames;
-
-        public float speed { get; set; } = 1f;
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -208,14 +202,12 @@ namespace UnityEngine
         // ---- the update, delivered by the engine loop ---------------------------------------------
         void OnEnable()
         {
-            if (!keepAnimatorControllerStateOnDisable) ResetLayer();
+            ResetLayer();
         }
 
         void Update()
         {
-            float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
-            if (dt < 0f) dt = 0f;
-            Step(dt);
+            Step(Time.deltaTime);
         }
 
         void Step(float dt)

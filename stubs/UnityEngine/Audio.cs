@@ -1,6 +1,6 @@
 // Stand-in for Unity's audio (AudioClip, AudioSource) and UnityEngine.Audio (AudioMixer,
 // AudioMixerGroup). No sound: each keeps what is written and reads it back; AudioSource.isPlaying follows
-// Play/Stop/Pause and turns false once a non-looping clip's length of game time has passed.
+// Play/Stop and turns false once a non-looping clip's length of game time has passed.
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
@@ -13,27 +13,25 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        bool _playing, _paused;
+        bool _playing;
         float _playedAt;
 
         public AudioClip clip { get; set; }
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
 
         public bool isPlaying
         {
             get
             {
-                if (!_playing || _paused) return false;
+                if (!_playing) return false;
                 if (clip == null) return false;
-                if (!loop && Time.realtimeSinceStartup - _playedAt >= clip.length / System.Math.Max(System.Math.Abs(pitch), 0.0001f)) _playing = false;
+                if (!loop && Time.realtimeSinceStartup - _playedAt >= clip.length) _playing = false;
                 return _playing;
             }
         }
 
-        public void Play() { _playing = clip != null; _paused = false; _playedAt = Time.realtimeSinceStartup; }
-        public void Stop() { _playing = false; _paused = false; }
-        public void Pause() { if (_playing) _paused = true; }
+        public void Play() { _playing = clip != null; _playedAt = Time.realtimeSinceStartup; }
+        public void Stop() { _playing = false; }
     }
 }
 

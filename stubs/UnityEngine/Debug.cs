@@ -5,26 +5,8 @@ namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    /// <summary>Debug.unityLogger: logEnabled = false silences Debug output; filterLogType keeps only
-    /// messages at least that severe (Log lets everything through, Error keeps errors/exceptions).</summary>
-    public sealed class Logger
-    {
-        public bool logEnabled { get; set; } = true;
-        public LogType filterLogType { get; set; } = LogType.Log;
-
-        internal bool Passes(LogType type)
-        {
-            if (!logEnabled) return false;
-            int Rank(LogType t) => t switch { LogType.Log => 0, LogType.Warning => 1, LogType.Assert => 2, _ => 3 };
-            return Rank(type) >= Rank(filterLogType);
-        }
-    }
-
     public static class Debug
     {
-        static readonly Logger s_logger = new Logger();
-        public static Logger unityLogger => s_logger;
-
         public static void Log(object message) => Write(LogType.Log, message, null);
         public static void LogWarning(object message) => Write(LogType.Warning, message, null);
         public static void LogError(object message) => Write(LogType.Error, message, null);
@@ -34,8 +16,7 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context)
         {
             if (exception == null) return;
-            string head = exception.GetType().Name + ": " + exception.Message;
-            Emit(LogType.Exception, head, exception.StackTrace ?? "", WithoutEngineFrames(exception.ToString()));
+            Console.Error.WriteLine(WithoutEngineFrames(exception.ToString()));
         }
 
         /// <summary>Drops the reflection frames of the stand-in's message dispatch from a trace.</summary>
@@ -62,12 +43,7 @@ namespace UnityEngine
                 LogType.Assert => "Assert: ",
                 _ => ""
             };
-            Emit(type, text, "", prefix + text);
-        }
-
-        static void Emit(LogType type, string condition, string stackTrace, string line)
-        {
-            if (s_logger.Passes(type)) Console.Error.WriteLine(line);
+            Console.Error.WriteLine(prefix + text);
         }
     }
 }

@@ -36,9 +36,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Makes Input.GetKeyDown(key) true during the next Frame only.</summary>
-        public static void PressKey(KeyCode key) => Input.Press(key);
-
         // ---- frames -------------------------------------------------------------------------------
 
         /// <summary>One frame: advance time, pending Starts, Update, invokes and coroutines, LateUpdate,
@@ -46,7 +43,6 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 1f / 30f)
         {
             Time.Advance(deltaTime);
-            Input.BeginFrame();
 
             for (int pass = 0; pass < 16; pass++)
                 if (!RunStarts()) break;
@@ -71,7 +67,6 @@ namespace UnityEngine
                 }
             }
             ProcessDestroyQueue();
-            Input.EndFrame();
             Compact();
         }
 
@@ -115,8 +110,8 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets every object (no messages are sent), coroutine and invoke, resets Time
-        /// (timeScale 1), QuitRequested, InternetReachability and pressed keys, and makes PlayerPrefs
-        /// and Resources read their files again.</summary>
+        /// (timeScale 1), QuitRequested and InternetReachability, and makes PlayerPrefs and Resources
+        /// read their files again.</summary>
         public static void Reset()
         {
             foreach (var go in s_objects)
@@ -131,7 +126,6 @@ namespace UnityEngine
             s_invokes.Clear();
             CoroutineScheduler.Clear();
             Time.Reset();
-            Input.Reset();
             PlayerPrefs.Forget();
             Resources.Forget();
             AssetBundle.UnloadAllAssetBundles(false);

@@ -5,7 +5,7 @@
 // Setting GAME_SERVER_URL (e.g. http://127.0.0.1:5080) replaces every request's scheme, host and port,
 // keeping path and query, so the game's placeholder hosts reach the stand-in server on this machine.
 // Without it requests go where the URL says, with a short timeout. isError means a
-// transport failure (as in Unity 5.x); an HTTP error status only sets responseCode.
+// transport failure (as in Unity 5.x), not an HTTP error status.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -63,7 +63,7 @@ namespace UnityEngine.Networking
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
 
-        /// <summary>Seconds a request may take when its own timeout is 0 (and no local server is set).</summary>
+        /// <summary>Seconds a request may take.</summary>
         public static int DefaultTimeoutSeconds = 10;
 
         static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler
@@ -83,9 +83,6 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
         public string method { get; set; } = kHttpVerbGET;
-        public int timeout { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
 
@@ -93,7 +90,6 @@ namespace UnityEngine.Networking
         public bool isError => _done && error != null && !_httpErrorOnly;
         public string error { get; private set; }
         bool _httpErrorOnly;
-        public long responseCode { get; private set; }
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -104,13 +100,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri)
             => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-
-        public static UnityWebRequest Post(string uri, WWWForm form)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(form?.data ?? new byte[0]) { contentType = "application/x-www-form-urlencoded" });
-            return r;
-        }
 
         public void SetRequestHeader(string name, string value)
         {
@@ -130,23 +119,17 @@ namespace UnityEngine.Networking
             _sent = true;
             _cts = new CancellationTokenSource();
             string target = RedirectUrl(url);
-            int seconds = timeout > 0 ? timeout : DefaultTimeoutSeconds;
-            _cts.CancelAfter(TimeSpan.FromSeconds(seconds));
+            _cts.CancelAfter(TimeSpan.FromSeconds(DefaultTimeoutSeconds));
             var ct = _cts.Token;
             _task = Task.Run(() => Run(target, ct));
             return _op;
         }
 
-        public void Abort()
-        {
-            try { _cts?.Cancel(); } catch (ObjectDisposedException) { }
-        }
-
         public void Dispose()
         {
-            Abort();
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+            try { _cts?.Cancel(); } catch (ObjectDisposedException) { }
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
 
         /// <summary>GAME_SERVER_URL's scheme, host and port, with the request's path and query.</summary>
@@ -184,12 +167,11 @@ namespace UnityEngine.Networking
                     foreach (var h in resp.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
                     foreach (var h in resp.Content.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
                 }
-                responseCode = (long)resp.StatusCode;
                 if (downloadHandler != null) { downloadHandler._data = data; downloadHandler.isDone = true; }
-                if (responseCode >= 400)
+                if ((int)resp.StatusCode >= 400)
                 {
                     _httpErrorOnly = true;
-                    error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
+                    error = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 }
             }
             catch (OperationCanceledException)
@@ -215,30 +197,12 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-    /// <summary>Form fields, sent url-encoded (the game only passes these to WWW).</summary>
+    /// <summary>A form the game only passes to WWW, with no fields added: WWW posts it empty.</summary>
     public class WWWForm
     {
-        readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
-        readonly Dictionary<string, string> _headers = new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
-
-        public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-
-        public byte[] data
-        {
-            get
-            {
-                var sb = new StringBuilder();
-                foreach (var f in _fields)
-                {
-                    if (sb.Length > 0) sb.Append('&');
-                    sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value));
-                }
-                return Encoding.UTF8.GetBytes(sb.ToString());
-            }
-        }
     }
 
-    /// <summary>The legacy WWW: a GET (or a url-encoded POST with a form) a coroutine yields on.</summary>
+    /// <summary>The legacy WWW: a GET (or, with a form, an empty POST) a coroutine yields on.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly UnityWebRequest _req;
@@ -251,7 +215,7 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            _req = form == null ? UnityWebRequest.Get(url) : UnityWebRequest.Post(url, form);
+            _req = new UnityWebRequest(url, form == null ? UnityWebRequest.kHttpVerbGET : UnityWebRequest.kHttpVerbPOST, new DownloadHandlerBuffer(), null);
             _req.SendWebRequest();
         }
 

@@ -23,7 +23,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition;
         public string receipt;
         public string transactionID;
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class PurchaseEventArgs

@@ -50,9 +50,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        Mesh _mesh;
-        public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => _mesh ?? sharedMesh; set => _mesh = value; }
+        public Mesh mesh { get; set; }
     }
 
     public class Light : Behaviour

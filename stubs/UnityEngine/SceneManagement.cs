@@ -2,7 +2,8 @@
 // there is one scene (built by the host), and nothing of SceneManager is called.
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    // Nothing of scene management is used; this keeps the namespace the game imports.
+    internal static class NamespaceAnchor { }
 }
 
 namespace UnityEngine.UI
