@@ -43,6 +43,7 @@ public class KanoAdsBoostTests : ServerTest
 		scene.Tap("CharMgr.BtnCharInfoPressed", 0);
 		scene.Tap("CharMgr.ReinUp1");
 		Assert.Equal(1000, aria.ReinStep);
+		Assert.True(Play.Until(() => (long)OnServer(0).GetType().GetField("ReinStep").GetValue(OnServer(0)) == 1000, 5f));	// the step reached the server
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("KanoMgr.KanoItemPressed", 0);
 		Assert.False(Screen.Field<UILabel>(kano, "lblKanoNoChar").gameObject.activeSelf);
@@ -228,13 +229,17 @@ public class KanoAdsBoostTests : ServerTest
 	}
 
 	/// <summary>The stand-in server's copy of the player's character: six stars (a long grind of copies).</summary>
-	void SixStarOnServer(int id)
+	/// <summary>The server's record of a character of the one player.</summary>
+	object OnServer(int id)
 	{
 		var players = (IDictionary)typeof(GameServer).GetField("players", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
-		foreach (var p in players.Values)
-		{
-			var ch = ((IDictionary)p.GetType().GetField("Chars").GetValue(p))[id];
-			ch.GetType().GetField("CurStar").SetValue(ch, 6);
-		}
+		var p = players.Values.Cast<object>().Single();
+		return ((IDictionary)p.GetType().GetField("Chars").GetValue(p))[id];
+	}
+
+	void SixStarOnServer(int id)
+	{
+		var ch = OnServer(id);
+		ch.GetType().GetField("CurStar").SetValue(ch, 6);
 	}
 }
