@@ -56,6 +56,7 @@ public class KanoAdsBoostTests : ServerTest
 		Assert.NotEqual(NoBonus, Screen.Text(kano, "lblKanoBonus3"));	// attack, defence and HP of the party
 		Assert.Equal("Aria is now your partner!", Screen.Text(kano, "lblKanoEnd"));
 		Assert.True(Screen.Field<GameObject>(ui, "goPopupKanoSayo").activeSelf);
+		EngineLoop.Frame();	// the show takes a skip from its second frame on
 		scene.Tap("KanoMgr.StopKanoSayo");
 		Assert.True(Play.Until(() => !Screen.Field<GameObject>(ui, "goPopupKanoSayo").activeSelf, 5f));
 
@@ -68,6 +69,7 @@ public class KanoAdsBoostTests : ServerTest
 		Assert.Equal("150", Screen.Text(ui, "lblDia"));
 		Assert.Equal(-1, scene.Get<ConnectDBMgr>().GetKanoData().arSlot[0]);
 		Assert.Equal("Aria said goodbye.", Screen.Text(kano, "lblSayoEnd"));
+		EngineLoop.Frame();
 		scene.Tap("KanoMgr.StopKanoSayo");
 		Assert.True(Play.Until(() => !Screen.Field<GameObject>(ui, "goPopupKanoSayo").activeSelf, 5f));
 		scene.Tap("KanoMgr.CheckKano");
