@@ -570,7 +570,6 @@ sealed class Player
     public int NextShopLogId = 1;
 
     // From the last maindaily save.
-    public bool HasSave;
     public long StageBest = 1;
     public string ReinPoint = "0", ArtfPoint = "0";
 }

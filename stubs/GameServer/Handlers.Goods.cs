@@ -102,7 +102,6 @@ public sealed partial class GameServer
         }
         foreach (var q in Items(b, "questItems"))
             if (B(q, "AutoReward")) p.QuestAuto.Add(I(q, "ID"));
-        p.HasSave = true;
         return Ack();
     }
 
