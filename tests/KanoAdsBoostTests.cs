@@ -43,7 +43,7 @@ public class KanoAdsBoostTests : ServerTest
 		scene.Tap("CharMgr.BtnCharInfoPressed", 0);
 		scene.Tap("CharMgr.ReinUp1");
 		Assert.Equal(1000, aria.ReinStep);
-		Assert.True(Play.Until(() => (long)OnServer(0).GetType().GetField("ReinStep").GetValue(OnServer(0)) == 1000, 5f));	// the step reached the server
+		Assert.True(Play.Until(() => OnServer(0) is var ch && (long)ch.GetType().GetField("ReinStep").GetValue(ch) == 1000, 5f));	// the step reached the server
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("KanoMgr.KanoItemPressed", 0);
 		Assert.False(Screen.Field<UILabel>(kano, "lblKanoNoChar").gameObject.activeSelf);
