@@ -525,6 +525,9 @@ public class GameUIMgr : MonoBehaviour
 	public void OpenPopupBook()					{	OpenPanel(goPopupBook);			}
 	public void ClosePopupBook()				{	ClosePanel(goPopupBook);		}
 	public void OpenPopupRanking()				{	OpenPanel(goPopupRanking);		}
+	// ReinMgr's worldmap prompt, which the back key closes as the other panels
+	public void OpenPanelWorldmap(GameObject go)	{	OpenPanel(go);					}
+	public void ClosePanelWorldmap(GameObject go)	{	ClosePanel(go);					}
 
 	/// <summary>
 	/// Offline-return summary: time away, quest gold earned, stage from and to, offline limit.

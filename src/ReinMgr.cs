@@ -26,6 +26,7 @@ public class ReinMgr : MonoBehaviour
 	#region "Manager Component"
 	[Header("Manager Component")]
 	[SerializeField] protected GameMgr gameMgr;
+	[SerializeField] protected GameUIMgr gameUIMgr;
 	[SerializeField] protected ConnectDBMgr connectDBMgr;
 	[SerializeField] protected AdsMgr adsMgr;
 	[SerializeField] protected AchieveMgr achieveMgr;
@@ -57,14 +58,14 @@ public class ReinMgr : MonoBehaviour
 		bLoading = false;
 		if (!bshow)
 		{
-			goPanelWorldmap.SetActive(false);
+			gameUIMgr.ClosePanelWorldmap(goPanelWorldmap);
 			return;
 		}
 
 		lblWorldmap.text = string.Format("EP{0:0}", GetReinWorldmap());
 		lblReinPoint.text = DataMgr.Instance.GetAvailReinPoint(DataMgr.playData.Stage, I_REIN_NORMAL).ToStringFormat();
 		lblReinPointAds.text = DataMgr.Instance.GetAvailReinPoint(DataMgr.playData.Stage, I_REIN_ADS).ToStringFormat();
-		goPanelWorldmap.SetActive(true);
+		gameUIMgr.OpenPanelWorldmap(goPanelWorldmap);
 	}
 
 	/// <summary>
@@ -163,7 +164,7 @@ public class ReinMgr : MonoBehaviour
 	/// </summary>
 	protected void Rein(int ireintype, int iworldmap)
 	{
-		goPanelWorldmap.SetActive(false);
+		gameUIMgr.ClosePanelWorldmap(goPanelWorldmap);
 
 		BigInteger bipoint = DataMgr.Instance.GetAvailReinPoint(DataMgr.playData.Stage, ireintype);
 

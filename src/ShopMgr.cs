@@ -79,6 +79,26 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 	protected int iCashShopType = -1;
 	protected int iCashShopIndex = -1;
 
+	/// <summary>
+	/// The rebuy timers are read here, so that the time away, which ConnectDBMgr.Start hands to
+	/// DecreaseTime before this Start, runs them down.
+	/// </summary>
+	protected void Awake()
+	{
+		arWLeftTime = new LeftTimeData[DataMgr.Instance.shopDataWList.Count][];
+		for (int i = 0; i < DataMgr.Instance.shopDataWList.Count; i++)
+		{
+			arWLeftTime[i] = new LeftTimeData[DataMgr.Instance.shopDataWList[i].Count];
+			for (int j = 0; j < DataMgr.Instance.shopDataWList[i].Count; j++)
+			{
+				if (DataMgr.Instance.shopDataWList[i][j].ReBuyTime > 0)
+				{
+					arWLeftTime[i][j] = connectDBMgr.GetLeftTimeDataOne(I_LTD_SHOP, DataMgr.Instance.shopDataWList[i][j].ID);
+				}
+			}
+		}
+	}
+
 	protected void Start()
 	{
 		UnityPurchasing.Initialize(this);
@@ -93,18 +113,12 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 		int iitem = 0;
 
 		arWShopItem = new ShopItem[DataMgr.Instance.shopDataWList.Count][];
-		arWLeftTime = new LeftTimeData[DataMgr.Instance.shopDataWList.Count][];
 		for (int i = 0; i < DataMgr.Instance.shopDataWList.Count; i++)
 		{
 			arWShopItem[i] = new ShopItem[DataMgr.Instance.shopDataWList[i].Count];
-			arWLeftTime[i] = new LeftTimeData[DataMgr.Instance.shopDataWList[i].Count];
 			for (int j = 0; j < DataMgr.Instance.shopDataWList[i].Count; j++)
 			{
 				SelroLin.sShopData data = DataMgr.Instance.shopDataWList[i][j];
-				if (data.ReBuyTime > 0)
-				{
-					arWLeftTime[i][j] = connectDBMgr.GetLeftTimeDataOne(I_LTD_SHOP, data.ID);
-				}
 				if (!data.IsVisible)
 				{
 					continue;
@@ -142,7 +156,7 @@ public class ShopMgr : MonoBehaviour, IStoreListener
 	/// </summary>
 	protected void ReInitItem(int ishoptype, int ishopindex)
 	{
-		if (arWShopItem[ishoptype][ishopindex] == null)
+		if (arWShopItem == null || arWShopItem[ishoptype][ishopindex] == null)
 		{
 			return;
 		}

@@ -161,6 +161,7 @@ public class CharUpgradeTests : ServerTest
 		scene.Tap("CharMgr.BtnAbilUpPressed", 0);
 		Assert.Equal(1, aria.arAbilLevel[0]);
 		Assert.Equal("Lv.1", Screen.Text(items[0], "lblLevel"));
+		Assert.Matches(@"%\s+Next level: [0-9.]+%$", Screen.Text(items[0], "lblCon"));	// both as percents
 		Assert.Equal("500", Screen.Text(ui, "lblReinPoint"));
 		Assert.False(Screen.Field<UIButtonIV>(items[0], "btnBuyRein").IsEnabled);	// the next level costs 10,000
 

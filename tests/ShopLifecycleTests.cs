@@ -53,13 +53,19 @@ public class ShopLifecycleTests : ServerTest
 		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_detaildata"), 5f), "a 4th ticket was not refused");
 		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
 
-		// The next start replays the bought bonus, keeps the rebuy timer and shows the server's diamonds
+		// The next start, half an hour away, replays the bought bonus, runs the rebuy timer down by the time
+		// away and shows the server's diamonds
 		float bonus = Singleton<ReinPointMgr>.Instance.GetTotalPercent();
 		Assert.Equal(1.1f, bonus, 3);
-		scene = Play.Restart();
+		scene = Play.Restart(() =>
+		{
+			DataMgr.playData.LatestConnect = DataMgr.playData.LatestConnectN = System.DateTime.UtcNow.AddMinutes(-30);
+			scene.Get<ConnectDBMgr>().UpdatePlayData(DataMgr.playData, true);
+		});
 		SceneBuilder.Wait(2f);
 		Assert.Equal(bonus, Singleton<ReinPointMgr>.Instance.GetTotalPercent());
 		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyTxtAds"));
+		Assert.StartsWith("00:2", Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyAdsTime"));
 		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
 	}
 
@@ -79,6 +85,9 @@ public class ShopLifecycleTests : ServerTest
 		Assert.Equal(0, DataMgr.playData.ReinCount);
 
 		// the menu opens the prompt there too: 5 points, the same world again
+		scene.Tap("ReinMgr.BtnReinMenuPressed");
+		scene.Tap("GameUIMgr.BtnBackPressed");	// Back closes it, as the other panels
+		Assert.False(Go(rein, "goPanelWorldmap").activeSelf);
 		scene.Tap("ReinMgr.BtnReinMenuPressed");
 		Assert.Equal("EP1", Screen.Text(rein, "lblWorldmap"));
 		Assert.Equal("5", Screen.Text(rein, "lblReinPoint"));
