@@ -39,7 +39,7 @@ namespace Host
                         case "tap":
                             if (parts.Length < 2) { Console.WriteLine("usage: tap <Component>.<Method> [int]"); continue; }
                             int? arg = parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : (int?)null;
-                            if (!scene.Tap(parts[1], arg)) Console.WriteLine("(nothing to call)");
+                            if (scene.Tap(parts[1], arg) is string why) { Console.WriteLine("(" + why + ")"); continue; }
                             EngineLoop.Frame();
                             break;
                         case "wait":

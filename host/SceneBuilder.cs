@@ -69,6 +69,46 @@ namespace Host
             ["RankingMgr.rgridRank"] = ("RankItem", 12),                                // 12 fit unscrolled (TabMyRanking stops svRank)
         };
 
+        /// <summary>The buttons whose state the game sets (turned off, or hidden), by the call their EventDelegate
+        /// makes: "Component.Method" → the path of fields from that component to its button; [n] is the tap's int
+        /// (a manager's int handler that rows call: row n's button). Where several are named, one that is shown
+        /// and on takes the tap.</summary>
+        public static readonly Dictionary<string, string> Buttons = new Dictionary<string, string>
+        {
+            ["AchieveItem.BtnGetRewPressed"] = "btnReward", ["AchieveMgr.BtnGetRewPressed"] = "achieveItemList[n].btnReward",
+            ["DailyQuestItem.BtnGetRewPressed"] = "btnReward", ["DailyQuestMgr.BtnGetRewPressed"] = "dailyQuestItemList[n].btnReward",
+            ["CharAbilItem.BtnBuyPressed"] = "btnBuyDia btnBuyRein", ["CharMgr.BtnAbilUpPressed"] = "arCharAbilItem[n].btnBuyDia arCharAbilItem[n].btnBuyRein",
+            ["CharEquipItem.BtnSetPressed"] = "btnSet", ["CharMgr.BtnGearSetPressed"] = "arCharEquipItem[n].btnSet",
+            ["CharEquipItem.BtnUnsetPressed"] = "btnUnset", ["CharMgr.BtnGearUnsetPressed"] = "arCharEquipItem[n].btnUnset",
+            ["CharItem.BtnLvUpPressed"] = "btnLvUp", ["CharMgr.LvUpGold"] = "charItemList[n].btnLvUp charNoneItemList[n].btnLvUp",
+            ["CharItem.BtnLvUp10Pressed"] = "btnLvUp10", ["CharMgr.LvUpGold10"] = "charItemList[n].btnLvUp10 charNoneItemList[n].btnLvUp10",
+            ["CharItem.BtnLvUp100Pressed"] = "btnLvUp100", ["CharMgr.LvUpGold100"] = "charItemList[n].btnLvUp100 charNoneItemList[n].btnLvUp100",
+            ["CharItem.BtnSetBattlePressed"] = "btnSetBattle", ["CharMgr.BtnSetBattlePressedAt"] = "charItemList[n].btnSetBattle charNoneItemList[n].btnSetBattle",
+            ["CharItem.BtnSetNonePressed"] = "btnSetNone", ["CharMgr.BtnSetNonePressedAt"] = "charItemList[n].btnSetNone charNoneItemList[n].btnSetNone",
+            ["CharBuyItem.BtnBuyPressed"] = "btnBuy", ["CharMgr.BuyNewChar"] = "arCharBuyItem[n].btnBuy",
+            ["ComposeItem.BtnComposePressed"] = "btnCompose",
+            ["DgDiffItem.BtnStartPressed"] = "btnStart", ["DungeonMgr.BtnDgDiffPressed"] = "arDgDiffItem[n].btnStart",
+            ["DungeonItem.BtnJoinPressed"] = "btnJoin", ["DungeonMgr.BtnJoinPressed"] = "arDgItem[n].btnJoin",
+            ["QuestItem.BtnLvUpPressed"] = "btnLvUp", ["QuestMgr.LvUpGold"] = "questItemList[n].btnLvUp",
+            ["QuestItem.BtnLvUp10Pressed"] = "btnLvUp10", ["QuestMgr.LvUpGold10"] = "questItemList[n].btnLvUp10",
+            ["QuestItem.BtnLvUp100Pressed"] = "btnLvUp100", ["QuestMgr.LvUpGold100"] = "questItemList[n].btnLvUp100",
+            ["QuestItem.BtnLvUpMaxPressed"] = "btnLvUpMax", ["QuestMgr.LvUpGoldMax"] = "questItemList[n].btnLvUpMax",
+            ["QuestItem.BtnRewardPressed"] = "btnReward", ["QuestMgr.GetTimeReward"] = "questItemList[n].btnReward",
+            ["BootyItem.BtnLevelUpPressed"] = "btnLvUp", ["BootyMgr.LvUpItem"] = "bootyItemList[n].btnLvUp",
+            ["ShopItem.BtnBuyShopPressed"] = "btnAds btnCash btnDia",
+            ["CharMgr.LvUpAllChar"] = "btnAllLvUp", ["CharMgr.ReinUp1"] = "btnCharInfoRein", ["CharMgr.ReinUp10"] = "btnCharInfoRein10",
+            ["CharMgr.ReinUp100"] = "btnCharInfoRein100", ["CharMgr.BtnCharInfoStarUpPressed"] = "btnCharInfoStarUp",
+            ["CharMgr.BtnSetNonePressed"] = "btnInfoSetNone", ["CharMgr.BtnSetBattlePressed"] = "btnInfoSetBattle",
+            ["CharMgr.BtnStarUpOKPressed"] = "btnCharStarUpOK", ["GoalMgr.BtnGetRewPressed"] = "btnCompIndex",
+            ["MailMgr.GetMailItemAll"] = "btnMailGetAll", ["MailMgr.BtnCharSelOKPressed"] = "btnCharSel",
+            ["QuestMgr.BuyQuestAutoDia"] = "btnQuestAutoDia", ["QuestMgr.BuyQuestAutoGold"] = "btnQuestAutoGold",
+            ["StorageMgr.BtnTabGearPressed"] = "arBtnTab[0]", ["StorageMgr.BtnTabComposePressed"] = "arBtnTab[1]",
+            ["StorageMgr.BtnTabOSkillPressed"] = "arBtnTab[2]", ["StorageMgr.BtnTabCmpsWPressed"] = "arBtnCmpsTab[0]",
+            ["StorageMgr.BtnTabCmpsAPressed"] = "arBtnCmpsTab[1]", ["StorageMgr.BtnTabCmpsNPressed"] = "arBtnCmpsTab[2]",
+            ["StorageMgr.BtnTabCmpsRPressed"] = "arBtnCmpsTab[3]", ["StorageMgr.BtnTabCmpsEPressed"] = "arBtnCmpsTab[4]",
+            ["StorageMgr.BtnOpenEBoxPressed"] = "btnEquipOpen",
+        };
+
         /// <summary>Scene objects the scene saves inactive, which the code shows itself ("Owner.field"; an
         /// array's elements): the rein-up "+n" label pool picks an inactive label, the x10/x100 panel opens on a third tap,
         /// a one-button popup shows when opened.</summary>
@@ -196,7 +236,7 @@ namespace Host
             return c;
         }
 
-        static IEnumerable<FieldInfo> SerializedFields(Type t)
+        internal static IEnumerable<FieldInfo> SerializedFields(Type t)
         {
             const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
@@ -425,8 +465,10 @@ namespace Host
 
         /// <summary>What an NGUI button's EventDelegate does: calls "Component.Method" (with an int argument)
         /// on the scene's manager of that type, or the first active component of that type; "Component[n].Method"
-        /// picks the n-th active one (a list row, e.g. ShopItem[29]).</summary>
-        public bool Tap(string call, int? arg = null)
+        /// picks the n-th active one (a list row, e.g. ShopItem[29]). A call whose button (Buttons) the game has
+        /// turned off or hidden takes no tap, as NGUI ignores a press there.</summary>
+        /// <returns>null when the call was made; else why not: nothing to call, or the button that is off.</returns>
+        public string Tap(string call, int? arg = null)
         {
             int dot = call.LastIndexOf('.');
             if (dot <= 0) throw new ArgumentException("expected Component.Method: " + call);
@@ -438,8 +480,46 @@ namespace Host
             var target = (br < 0 ? Get(type) as MonoBehaviour : null)
                 ?? Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Name == type).ElementAtOrDefault(nth);
             if (target == null) throw new ArgumentException("no active component " + type);
+            if (OffButton(target, type + "." + method, arg) is string off) return off;
             var ed = arg.HasValue ? new EventDelegate(target, method, arg.Value) : new EventDelegate(target, method);
-            return ed.Execute();
+            return ed.Execute() ? null : "nothing to call";
+        }
+
+        /// <summary>"Owner/button is off" (or hidden) when none of the call's buttons takes a tap; null when one
+        /// does, or the call has none.</summary>
+        string OffButton(Component target, string call, int? arg)
+        {
+            const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (!Buttons.TryGetValue(call, out var spec)) return null;
+            string off = null;
+            foreach (var path in spec.Split(' '))
+            {
+                object v = target;
+                foreach (var seg in path.Split('.'))
+                {
+                    int br = seg.IndexOf('['), k = br < 0 ? -1 : seg[br + 1] == 'n' ? arg ?? -1 : int.Parse(seg.Substring(br + 1, seg.Length - br - 2));
+                    v = v?.GetType().GetField(br < 0 ? seg : seg.Substring(0, br), f).GetValue(v);
+                    if (br >= 0) v = v is Array a && k >= 0 && k < a.Length ? a.GetValue(k) : null;
+                }
+                if (!(v is UIButtonIV btn) || !btn) continue;
+                bool shown = btn.gameObject.activeInHierarchy;
+                if (shown && btn.IsEnabled) return null;
+                if (off == null || shown) off = Name(btn.gameObject) + (shown ? " is off" : " is hidden") + ": the tap does nothing";
+            }
+            return off;
+        }
+
+        /// <summary>"Owner/field" for a scene object, else its path in the hierarchy.</summary>
+        public string Name(GameObject go)
+        {
+            if (bound.TryGetValue(go, out var n)) return n;
+            var sb = new System.Text.StringBuilder(go.name);
+            for (var t = go.transform.parent; t != null; t = t.parent)
+            {
+                if (bound.TryGetValue(t.gameObject, out var pn)) return pn + "/" + sb;
+                sb.Insert(0, t.gameObject.name + "/");
+            }
+            return sb.ToString();
         }
 
         /// <summary>Runs frames until <paramref name="seconds"/> of game (scaled) time have passed; while the

@@ -2,7 +2,6 @@
 // object shown or hidden, and the labels of a popup or toast that opened, as "Owner/field: text".
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 
 namespace Host
@@ -20,8 +19,18 @@ namespace Host
         {
             texts = new Dictionary<UILabel, string>();
             foreach (var l in Labels()) texts[l] = l.text;
-            shown = scene.Bound.Keys.Where(g => g).ToDictionary(g => g, g => g.activeSelf);
+            shown = scene.Bound.Keys.Concat(RowObjects()).Where(g => g).Distinct().ToDictionary(g => g, g => g.activeSelf);
         }
+
+        /// <summary>The objects that list rows (the game's components in a UITable, UIGrid or UIReuseGrid) hold in
+        /// their serialized fields, as the managers' fields hold theirs.</summary>
+        static IEnumerable<GameObject> RowObjects() =>
+            EngineLoop.AllGameObjects.Where(g => g.transform.parent is Transform t && (t.GetComponent<UITable>() || t.GetComponent<UIGrid>() || t.GetComponent<UIReuseGrid>()))
+                .SelectMany(g => g.GetComponents<MonoBehaviour>()).Where(m => m.GetType().Assembly == typeof(DataMgr).Assembly)
+                .SelectMany(m => SceneBuilder.SerializedFields(m.GetType()).SelectMany(f => Held(f.GetValue(m))).Where(g => g && g != m.gameObject && g.transform.IsChildOf(m.transform)));
+
+        static IEnumerable<GameObject> Held(object v) =>
+            v is GameObject g ? new[] { g } : v is Component c && c ? new[] { c.gameObject } : v is System.Array a ? a.Cast<object>().SelectMany(Held) : Enumerable.Empty<GameObject>();
 
         static IEnumerable<UILabel> Labels() =>
             EngineLoop.AllGameObjects.SelectMany(g => g.GetComponents<UILabel>());
@@ -35,7 +44,7 @@ namespace Host
             {
                 var go = kv.Key;
                 if (!go || go.activeSelf == kv.Value) continue;
-                lines.Add(Name(go) + ": " + (go.activeSelf ? "shown" : "hidden"));
+                lines.Add(scene.Name(go) + ": " + (go.activeSelf ? "shown" : "hidden"));
                 if (go.activeSelf && IsPopup(go)) opened.Add(go);
             }
             foreach (var l in Labels())
@@ -44,7 +53,7 @@ namespace Host
                 texts.TryGetValue(l, out var before);
                 bool inOpened = opened.Any(p => l.transform.IsChildOf(p.transform));
                 if (before != l.text || (inOpened && !string.IsNullOrEmpty(l.text)))
-                    lines.Add(Name(l.gameObject) + ": " + OneLine(l.text));
+                    lines.Add(scene.Name(l.gameObject) + ": " + OneLine(l.text));
             }
             Snapshot();
             return lines;
@@ -53,19 +62,6 @@ namespace Host
         static bool IsPopup(GameObject go) =>
             go.name.Contains("Popup") || go.name.Contains("Toast") || go.name.Contains("popup")
             || go.GetComponents<MonoBehaviour>().Any(m => m.GetType().Name.Contains("Popup") || m.GetType().Name == "IVPp1Button");
-
-        /// <summary>"Owner/field" for a scene object, else its path in the hierarchy.</summary>
-        public string Name(GameObject go)
-        {
-            if (scene.Bound.TryGetValue(go, out var n)) return n;
-            var sb = new StringBuilder(go.name);
-            for (var t = go.transform.parent; t != null; t = t.parent)
-            {
-                if (scene.Bound.TryGetValue(t.gameObject, out var pn)) return pn + "/" + sb;
-                sb.Insert(0, t.gameObject.name + "/");
-            }
-            return sb.ToString();
-        }
 
         static string OneLine(string s) => (s ?? "").Replace("\r", "").Replace("\n", "\\n");
     }

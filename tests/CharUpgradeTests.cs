@@ -106,10 +106,8 @@ public class CharUpgradeTests : ServerTest
 		scene.Tap("CharMgr.BtnCharInfoStarUpPressed");
 		Assert.True(Screen.Field<GameObject>(ui, "goPopupCharStarUp").activeSelf);
 		Assert.Equal("0/2", Screen.Text(chars, "lblCharStarUpCnt"));
-		scene.Tap("CharMgr.BtnStarUpOKPressed");
-		Assert.Equal(LocalizationText.GetText("msg_noprom"), Screen.Popup1(ui));
+		Assert.Equal("CharMgr/btnCharStarUpOK is off: the tap does nothing", scene.Tap("CharMgr.BtnStarUpOKPressed"));
 		Assert.Equal(1, DataMgr.Instance.charDataList[0].CurStar);
-		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
@@ -153,7 +151,8 @@ public class CharUpgradeTests : ServerTest
 		var items = Screen.Field<CharAbilItem[]>(chars, "arCharAbilItem");
 		scene.Tap("CharMgr.BtnCharInfoPressed", 0);
 		scene.Tap("CharMgr.BtnCharInfoAbilPressed");
-		Assert.False(Screen.Field<UIButtonIV>(items[0], "btnBuyRein").IsEnabled);	// no rein points: 1,000 needed
+		Assert.Equal("CharMgr/arCharAbilItem[0]/btnBuyRein is off: the tap does nothing", scene.Tap("CharMgr.BtnAbilUpPressed", 0));	// no rein points: 1,000 needed
+		Assert.Equal(0, aria.arAbilLevel[0]);
 
 		scene.Get<GameMgr>().AddReinPoint(new BigInteger(1500L));
 		scene.Tap("CharMgr.BtnCharInfoAbilPressed");

@@ -28,6 +28,8 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("DungeonMgr.BtnJoinPressed", 0);
 		Assert.True(Go(ui, "goPopupDgDiff").activeSelf);
 		Assert.True(Go(Screen.Field<DgDiffItem[]>(dg, "arDgDiffItem")[1], "goLock").activeSelf);	// level 2 waits for a clear
+		Assert.EndsWith("btnStart is off: the tap does nothing", scene.Tap("DgDiffItem[1].BtnStartPressed"));
+		Assert.Equal("5/5", Screen.Text(dg, "lblJoinCnt"));
 		scene.Tap("DgDiffItem[0].BtnStartPressed");
 		Assert.True(Play.Until(() => Go(ui, "goPanelDgPlay").activeSelf, 10f), "no dungeon play panel");
 		Assert.Equal("4/5", Screen.Text(dg, "lblJoinCnt"));

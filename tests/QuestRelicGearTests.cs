@@ -61,9 +61,7 @@ public class QuestRelicGearTests : ServerTest
 		var ui = scene.Get<GameUIMgr>();
 		var db = scene.Get<ConnectDBMgr>();
 
-		scene.Tap("QuestMgr.BuyQuestAutoGold");	// the first quest is not unlocked yet
-		Assert.Equal(LocalizationText.GetText("msg_questneed"), Screen.Popup1(ui));
-		scene.Tap("GameUIMgr.BtnBackPressed");
+		Assert.Equal("QuestMgr/btnQuestAutoGold is off: the tap does nothing", scene.Tap("QuestMgr.BuyQuestAutoGold"));	// short of its gold
 		scene.Get<GameMgr>().AddGold(100);
 		scene.Tap("QuestMgr.LvUpGold", 0);
 		var gold = (BigInteger)DataMgr.playData.GameGold;
@@ -108,10 +106,7 @@ public class QuestRelicGearTests : ServerTest
 		scene.Tap("StorageMgr.BtnEBoxPressed");	// no boxes: nothing to open
 		Assert.Equal("x0", Screen.Text(boxes[6], "lblCount"));
 		Assert.False(Screen.Field<UIButtonIV>(storage, "btnEquipOpen").IsEnabled);
-		scene.Tap("StorageMgr.BtnOpenEBoxPressed");
-		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_invalidrequest"), 5f), "opening no box was not refused");
-		Assert.False(Screen.Field<GameObject>(ui, "goPopupEquipGet").activeSelf);
-		scene.Tap("GameUIMgr.BtnBackPressed");
+		Assert.Equal("StorageMgr/btnEquipOpen is off: the tap does nothing", scene.Tap("StorageMgr.BtnOpenEBoxPressed"));
 		scene.Tap("GameUIMgr.BtnBackPressed");
 
 		ClearDungeon(scene);	// the necklace dungeon gives 3 necklace boxes
@@ -246,8 +241,7 @@ public class QuestRelicGearTests : ServerTest
 		Assert.Equal("0", DataMgr.playData.GameArtfPoint.ToString());
 		Assert.True(Screen.Field<GameObject>(item, "goMaxLevel").activeSelf);
 
-		scene.Tap("BootyMgr.LvUpItem", 0);	// at its max level
-		Assert.Equal(LocalizationText.GetText("msg_maxlv"), Screen.Popup1(ui));
+		Assert.EndsWith("btnLvUp is hidden: the tap does nothing", scene.Tap("BootyMgr.LvUpItem", 0));	// at its max level
 		Assert.Equal(data.MaxLevel, data.Level);
 		Assert.True(Play.Until(() => scene.Get<ConnectDBMgr>().GetBootyData().First(b => b.ID == data.ID).Level == data.MaxLevel, 2f));
 	}

@@ -101,7 +101,8 @@ public class RewardTests : ServerTest
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		var item = Screen.Field<AchieveItem[]>(ach, "achieveItemList")[2];	// rebirth points earned
 		Assert.Equal("0 / 100", Screen.Text(item, "lblCurCond"));
-		Assert.False(Screen.Field<UIButtonIV>(item, "btnReward").IsEnabled);	// not reached
+		Assert.EndsWith("btnReward is off: the tap does nothing", scene.Tap("AchieveMgr.BtnGetRewPressed", 2));	// not reached
+		Assert.Equal("550", Screen.Text(ui, "lblDia"));
 
 		scene.Tap("MailMgr.LoadMail");
 		Assert.True(Play.Until(() => !scene.Get<MailMgr>().IsLoading(), 5f));
@@ -143,6 +144,9 @@ public class RewardTests : ServerTest
 		Assert.False(Screen.Field<UIButtonIV>(item, "btnReward").IsEnabled);
 		Assert.Equal(2, scene.Get<ConnectDBMgr>().GetDailyQuestData().First(d => d.ID == DataMgr.Instance.dailyQuestDataList[3].ID).IHave);
 
+		Assert.EndsWith("btnReward is hidden: the tap does nothing", scene.Tap("DailyQuestMgr.BtnGetRewPressed", 3));	// claimed
+		DataMgr.Instance.dailyQuestDataList[3].IHave = 1;	// a device that lost the claim:
+		dq.ReInitItems();
 		scene.Tap("DailyQuestMgr.BtnGetRewPressed", 3);	// the server refuses a second claim the same day
 		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_detaildata"), 5f));
 		Assert.Equal("2/1", Screen.Text(scene.Get<CharMgr>(), "lblNSummons"));

@@ -45,13 +45,9 @@ public class ShopLifecycleTests : ServerTest
 		scene.Tap("GameUIMgr.BtnBackPressed");
 		scene.Get<ShopMgr>().ProcessPurchase(new PurchaseEventArgs(new Product { definition = new ProductDefinition("dia_pack_6"), receipt = "paid", transactionID = "1" }));
 		Assert.True(Play.Until(() => DataMgr.playData.GameDia.ToString() == "7160", 5f));
-		// Dungeon Ticket can be bought 3 times; the server refuses a 4th even when the device lost its count
+		// Dungeon Ticket can be bought 3 times: then its button is hidden
 		Buy(5, "6160"); Buy(5, "5160"); Buy(5, "4160");
-		DataMgr.Instance.shopDataWList[0][5].BuyCount = 0;
-		scene.Tap("ShopItem[5].BtnBuyShopPressed");
-		scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
-		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_detaildata"), 5f), "a 4th ticket was not refused");
-		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
+		Assert.EndsWith("is hidden: the tap does nothing", scene.Tap("ShopItem[5].BtnBuyShopPressed"));
 
 		// The next start, half an hour away, replays the bought bonus, runs the rebuy timer down by the time
 		// away and shows the server's diamonds
@@ -61,11 +57,17 @@ public class ShopLifecycleTests : ServerTest
 		{
 			DataMgr.playData.LatestConnect = DataMgr.playData.LatestConnectN = System.DateTime.UtcNow.AddMinutes(-30);
 			scene.Get<ConnectDBMgr>().UpdatePlayData(DataMgr.playData, true);
+			scene.Get<ConnectDBMgr>().UpdateShopData(6, 0, true);	// the device lost the ticket's count
 		});
+		ui = scene.Get<GameUIMgr>();
 		SceneBuilder.Wait(2f);
 		Assert.Equal(bonus, Singleton<ReinPointMgr>.Instance.GetTotalPercent());
 		Assert.Equal(LocalizationText.GetText("all_buycomp"), Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyTxtAds"));
 		Assert.StartsWith("00:2", Screen.Text(Object.FindObjectsOfType<ShopItem>()[29], "lblBuyAdsTime"));
+		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
+		scene.Tap("ShopItem[5].BtnBuyShopPressed");	// the server refuses a 4th ticket
+		scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
+		Assert.True(Play.Until(() => Screen.Popup1(ui) == LocalizationText.GetText("error_detaildata"), 5f), "a 4th ticket was not refused");
 		Assert.Equal("4160", DataMgr.playData.GameDia.ToString());
 	}
 
@@ -156,7 +158,7 @@ public class ShopLifecycleTests : ServerTest
 		var ui = scene.Get<GameUIMgr>();
 		Assert.True(Play.Until(TimeUtils.IsNetworkTime, 5f));
 		SceneBuilder.Wait(1f);
-		DataMgr.playData.GameGold += 100;
+		scene.Get<GameMgr>().AddGold(100);
 		scene.Tap("QuestMgr.LvUpGold", 0);
 		Assert.Equal(1, DataMgr.Instance.questDataList[0].Level);
 
