@@ -98,7 +98,7 @@ namespace Host
             ["ShopItem.BtnBuyShopPressed"] = "btnAds btnCash btnDia",
             ["CharMgr.LvUpAllChar"] = "btnAllLvUp", ["CharMgr.ReinUp1"] = "btnCharInfoRein", ["CharMgr.ReinUp10"] = "btnCharInfoRein10",
             ["CharMgr.ReinUp100"] = "btnCharInfoRein100", ["CharMgr.BtnCharInfoStarUpPressed"] = "btnCharInfoStarUp",
-            ["CharMgr.BtnSetNonePressed"] = "btnInfoSetNone", ["CharMgr.BtnSetBattlePressed"] = "btnInfoSetBattle",
+            ["CharMgr.BtnSetNonePressed"] = "goBtnInfoSetNone+btnInfoSetNone", ["CharMgr.BtnSetBattlePressed"] = "goBtnInfoSetBattle+btnInfoSetBattle",
             ["CharMgr.BtnStarUpOKPressed"] = "btnCharStarUpOK", ["GoalMgr.BtnGetRewPressed"] = "btnCompIndex",
             ["MailMgr.GetMailItemAll"] = "btnMailGetAll", ["MailMgr.BtnCharSelOKPressed"] = "btnCharSel",
             ["QuestMgr.BuyQuestAutoDia"] = "btnQuestAutoDia", ["QuestMgr.BuyQuestAutoGold"] = "btnQuestAutoGold",
@@ -107,6 +107,10 @@ namespace Host
             ["StorageMgr.BtnTabCmpsAPressed"] = "arBtnCmpsTab[1]", ["StorageMgr.BtnTabCmpsNPressed"] = "arBtnCmpsTab[2]",
             ["StorageMgr.BtnTabCmpsRPressed"] = "arBtnCmpsTab[3]", ["StorageMgr.BtnTabCmpsEPressed"] = "arBtnCmpsTab[4]",
             ["StorageMgr.BtnOpenEBoxPressed"] = "btnEquipOpen",
+            ["GameUIMgr.BtnFlyRewGetPressed"] = "goBtnFlyRewGet", ["GameUIMgr.BtnFlyRewAdsPressed"] = "goBtnFlyRewAds",
+            ["BootyMgr.BtnSellBootyPressed"] = "goBtnInfoSell", ["CharMgr.BtnCharInfoAbilResetPressed"] = "goBtnCharInfoAbilReset",
+            ["CharMgr.GachaRetryPressed"] = "goBtnCharNewRetry", ["CharMgr.CloseCharAndGoShop"] = "goBtnCharNewShop",
+            ["KanoMgr.BtnKanoPressed"] = "goBtnKanoCurKano", ["KanoMgr.BtnSayoPressed"] = "goBtnKanoCurSayo",
         };
 
         /// <summary>Scene objects the scene saves inactive, which the code shows itself ("Owner.field"; an
@@ -486,25 +490,30 @@ namespace Host
         }
 
         /// <summary>"Owner/button is off" (or hidden) when none of the call's buttons takes a tap; null when one
-        /// does, or the call has none.</summary>
+        /// does, or the call has none. A button joined by '+' to a GameObject field takes a tap only while both are shown.</summary>
         string OffButton(Component target, string call, int? arg)
         {
             const BindingFlags f = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             if (!Buttons.TryGetValue(call, out var spec)) return null;
             string off = null;
-            foreach (var path in spec.Split(' '))
+            foreach (var alt in spec.Split(' '))
             {
-                object v = target;
-                foreach (var seg in path.Split('.'))
+                var parts = alt.Split('+').Select(path =>
                 {
-                    int br = seg.IndexOf('['), k = br < 0 ? -1 : seg[br + 1] == 'n' ? arg ?? -1 : int.Parse(seg.Substring(br + 1, seg.Length - br - 2));
-                    v = v?.GetType().GetField(br < 0 ? seg : seg.Substring(0, br), f).GetValue(v);
-                    if (br >= 0) v = v is Array a && k >= 0 && k < a.Length ? a.GetValue(k) : null;
-                }
-                if (!(v is UIButtonIV btn) || !btn) continue;
-                bool shown = btn.gameObject.activeInHierarchy;
-                if (shown && btn.IsEnabled) return null;
-                if (off == null || shown) off = Name(btn.gameObject) + (shown ? " is off" : " is hidden") + ": the tap does nothing";
+                    object v = target;
+                    foreach (var seg in path.Split('.'))
+                    {
+                        int br = seg.IndexOf('['), k = br < 0 ? -1 : seg[br + 1] == 'n' ? arg ?? -1 : int.Parse(seg.Substring(br + 1, seg.Length - br - 2));
+                        v = v?.GetType().GetField(br < 0 ? seg : seg.Substring(0, br), f).GetValue(v);
+                        if (br >= 0) v = v is Array a && k >= 0 && k < a.Length ? a.GetValue(k) : null;
+                    }
+                    return v is UIButtonIV b && b ? (go: b.gameObject, on: b.IsEnabled) : (go: v as GameObject, on: true);
+                }).ToList();
+                if (parts.Any(p => !p.go)) continue;
+                var (go, on) = parts.FirstOrDefault(p => !p.go.activeInHierarchy || !p.on);
+                if (!go) return null;
+                bool shown = go.activeInHierarchy;
+                if (off == null || shown) off = Name(go) + (shown ? " is off" : " is hidden") + ": the tap does nothing";
             }
             return off;
         }

@@ -1,5 +1,5 @@
 // What changed on screen between two looks: each visible UILabel whose text changed, each scene
-// object shown or hidden, and the labels of a popup or toast that opened, as "Owner/field: text".
+// object shown or hidden (or first seen shown), and the labels of a popup or toast that opened, as "Owner/field: text".
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,12 +15,14 @@ namespace Host
         public ScreenWatch(SceneBuilder scene) { this.scene = scene; Snapshot(); }
 
         /// <summary>Remembers the current screen.</summary>
-        public void Snapshot()
+        public void Snapshot(List<GameObject> objects = null)
         {
             texts = new Dictionary<UILabel, string>();
             foreach (var l in Labels()) texts[l] = l.text;
-            shown = scene.Bound.Keys.Concat(RowObjects()).Where(g => g).Distinct().ToDictionary(g => g, g => g.activeSelf);
+            shown = (objects ?? Objects().ToList()).ToDictionary(g => g, g => g.activeSelf);
         }
+
+        IEnumerable<GameObject> Objects() => scene.Bound.Keys.Concat(RowObjects()).Where(g => g).Distinct();
 
         /// <summary>The objects that list rows (the game's components in a UITable, UIGrid or UIReuseGrid) hold in
         /// their serialized fields, as the managers' fields hold theirs.</summary>
@@ -47,6 +49,9 @@ namespace Host
                 lines.Add(scene.Name(go) + ": " + (go.activeSelf ? "shown" : "hidden"));
                 if (go.activeSelf && IsPopup(go)) opened.Add(go);
             }
+            var now = Objects().ToList();
+            foreach (var go in now.Where(g => !shown.ContainsKey(g) && g.activeInHierarchy && !g.GetComponent<UILabel>()))
+                lines.Add(scene.Name(go) + ": shown"); // a label first seen prints its text below
             foreach (var l in Labels())
             {
                 if (!l.gameObject.activeInHierarchy) continue;
@@ -55,7 +60,7 @@ namespace Host
                 if (before != l.text || (inOpened && !string.IsNullOrEmpty(l.text)))
                     lines.Add(scene.Name(l.gameObject) + ": " + OneLine(l.text));
             }
-            Snapshot();
+            Snapshot(now);
             return lines;
         }
 

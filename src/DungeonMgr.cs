@@ -522,8 +522,7 @@ public class DungeonMgr : MonoBehaviour
         if (iDgTypeIndex != iBefDgTypeIndex)
         {
             iBefDgTypeIndex = iDgTypeIndex;
-            // Rows are added with AddItem and never cleared here, so switching types adds to any
-            // rows already in the grid.
+            rgridDgDiff.ClearItem(false);
             for (int i = 0; i < DataMgr.Instance.dungeonDataWList[iDgTypeIndex].Count; i++)
             {
                 bool blast = (i <= DataMgr.Instance.dgClearList[iDgTypeIndex].DgDiff);

@@ -493,11 +493,11 @@ public class Global
 	public static readonly string[] arStr_IconCTypeDefGray = new string[] { "icon_def_physic_gray", "icon_def_magic_gray" };
 	public static readonly string[] arStr_IconCTypeBg2 = new string[] { "bg_ctype_physic", "bg_ctype_magic" };
 
-	// Effect type (eCharAddType) of each equipment slot: weapon, armor, necklace, ring, ear. Only
-	// the types DataMgr.SetEfcCharEquip handles (ATK, DEF, HP, PRIME, COMB_AATK, COMB_ADEF) work.
+	// Effect type (eCharAddType) of each equipment slot: weapon ATK, armor DEF, necklace HP, ring
+	// team ATK (COMB_AATK), earring team DEF (COMB_ADEF), as the gear info labels them.
 	public static readonly int[] arI_EquipType = new int[]
 	{
-		(int)eCharAddType.ATK, (int)eCharAddType.DEF, (int)eCharAddType.HP, (int)eCharAddType.PRIME, (int)eCharAddType.COMB_AATK,
+		(int)eCharAddType.ATK, (int)eCharAddType.DEF, (int)eCharAddType.HP, (int)eCharAddType.COMB_AATK, (int)eCharAddType.COMB_ADEF,
 	};
 	#endregion
 

@@ -186,6 +186,7 @@ public class CharRosterTests : ServerTest
 		scene.Tap("CharMgr.BtnCharInfoPressed", 1);
 		Assert.True(Screen.Field<GameObject>(ui, "goPanelCharInfo").activeSelf);
 		Assert.Equal("Bram", Screen.Text(chars, "lblCharInfoName"));
+		Assert.Equal("CharMgr/goBtnInfoSetBattle is hidden: the tap does nothing", scene.Tap("CharMgr.BtnSetBattlePressed"));	// already in battle
 
 		scene.Tap("CharMgr.OpenCharStory");
 		Assert.True(Screen.Field<GameObject>(ui, "goPopupStory").activeSelf);

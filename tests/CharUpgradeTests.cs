@@ -242,6 +242,26 @@ public class CharUpgradeTests : ServerTest
 		Assert.Equal(-1, Equipped(Row(scene, ch.ID), gear.GType));
 	}
 
+	[Fact]
+	public void RingRaisesTheTeamsAtkAndEarringItsDef()
+	{
+		var scene = SceneBuilder.Start();
+		SceneBuilder.Wait(1f);
+		var data = DataMgr.Instance;
+		var ch = data.charDataList[0];
+		var ring = data.gearDataList.First(g => g.GType == 3);
+		var ear = data.gearDataList.First(g => g.GType == 4);
+		float atk = AAtkMgr.Instance.GetTotalPercentEquip(), def = ADefMgr.Instance.GetTotalPercentEquip(), own = AAtkMgr.Instance.GetTotalPercentEquip(0);
+
+		ch.arEquipLevel[3] = ring.ID;	// what CharMgr does once the server has set the gear
+		data.SetEfcCharEquip(0, 3);
+		ch.arEquipLevel[4] = ear.ID;
+		data.SetEfcCharEquip(0, 4);
+		Assert.Equal(atk + ring.EfcValue1, AAtkMgr.Instance.GetTotalPercentEquip(), 4);	// "Team ATK" on the slot
+		Assert.Equal(def + ear.EfcValue1, ADefMgr.Instance.GetTotalPercentEquip(), 4);	// "Team DEF"
+		Assert.Equal(own + ring.EfcValue1, AAtkMgr.Instance.GetTotalPercentEquip(0), 4);	// the wearer: its team share only
+	}
+
 	// ---- helpers ----
 
 	static CharData Row(SceneBuilder scene, int id) => scene.Get<ConnectDBMgr>().GetCharData().First(r => r.ID == id);

@@ -43,6 +43,8 @@ public class DungeonPvpTests : ServerTest
 		Assert.Equal(0, DataMgr.Instance.dgClearList[0].DgDiff);
 		Assert.StartsWith("(00:1", Screen.Text(dg, "lblJoinTime"));	// the next ticket in 1200 s
 		scene.Tap("GameUIMgr.BtnBackPressed");
+		scene.Tap("DungeonMgr.BtnJoinPressed", 3);	// another dungeon shows its own levels: its level 2 still waits
+		Assert.EndsWith("btnStart is off: the tap does nothing", scene.Tap("DgDiffItem[1].BtnStartPressed"));
 
 		// No ticket left: refused; a ticket that comes back later (1200 s) can be used.
 		DataMgr.playData.DgJoin = 0;

@@ -100,6 +100,7 @@ public class KanoAdsBoostTests : ServerTest
 		var curio = DataMgr.Instance.curioDataList[Screen.Field<int>(fly, "iCurReward")];
 		bool withAd = Screen.Field<GameObject>(ui, "goBtnFlyRewAds").activeSelf;
 		Assert.Equal(curio.AdsType >= 0, withAd);
+		Assert.EndsWith(" is hidden: the tap does nothing", scene.Tap(withAd ? "GameUIMgr.BtnFlyRewGetPressed" : "GameUIMgr.BtnFlyRewAdsPressed"));
 		scene.Tap(withAd ? "GameUIMgr.BtnFlyRewAdsPressed" : "GameUIMgr.BtnFlyRewGetPressed");
 		Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupFlyRewGet").activeSelf, 5f), "no reward shown");
 		Assert.Equal(Screen.Text(ui, "lblFlyRewCnt"), Screen.Text(ui, "lblFlyRewGetCnt"));
