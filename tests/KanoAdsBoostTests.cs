@@ -231,7 +231,6 @@ public class KanoAdsBoostTests : ServerTest
 			return players.Values.Cast<object>().SelectMany(p => (System.Collections.Generic.List<string>)p.GetType().GetField("Logs").GetValue(p)).ToList();
 	}
 
-	/// <summary>The stand-in server's copy of the player's character: six stars (a long grind of copies).</summary>
 	/// <summary>The server's record of a character of the one player.</summary>
 	object OnServer(int id)
 	{
@@ -240,6 +239,7 @@ public class KanoAdsBoostTests : ServerTest
 		return ((IDictionary)p.GetType().GetField("Chars").GetValue(p))[id];
 	}
 
+	/// <summary>The stand-in server's copy of the player's character: six stars (a long grind of copies).</summary>
 	void SixStarOnServer(int id)
 	{
 		var ch = OnServer(id);
