@@ -160,7 +160,7 @@ public partial class DataMgr : MonoBehaviour
     }
     /// <summary>
     /// Unlike the char, enemy, voice and BGM checks, this acts at once on a single name. There is
-    /// no two-pass grace period here: an entry is dropped as soon as its iRef reaches 0.
+    /// no two-pass grace period here: the unload starts as soon as its iRef reaches 0.
     /// </summary>
     private void CheckAssetCharLargeAnim(string strname)
     {
@@ -179,16 +179,10 @@ public partial class DataMgr : MonoBehaviour
         } else if (assetRefCharLargeDic[strname].iRef == 0) {
             bremove = true;
         }
-        // The lookup entries are removed now, but the bundle itself is unloaded later by the
-        // coroutine. Once removed, a Get call for this name reloads the bundle from disk instead
-        // of using the pending one.
+        // The coroutine unloads the bundle a frame later, dropping the lookup entries with it, and
+        // only if the name's count is still 0. A Get call for this name before then keeps the
+        // pending bundle with its skeleton and controller.
         if (bremove) {
-            if (ctrCharLargeDic.ContainsKey(strname)) {
-                ctrCharLargeDic.Remove(strname);
-            }
-            if (skCharLargeDic.ContainsKey(strname)) {
-                skCharLargeDic.Remove(strname);
-            }
             StartCoroutine(UnloadUnusedAssetCharLargeAnim(strname));
         }
     }
@@ -201,11 +195,13 @@ public partial class DataMgr : MonoBehaviour
         }
 
         bUnloadCharLarge = true;
-        if (assetRefCharLargeDic.ContainsKey(strname)) {
+        if (assetRefCharLargeDic.ContainsKey(strname) && assetRefCharLargeDic[strname].iRef == 0) {
             if (assetRefCharLargeDic[strname].assetBundle != null) {
                 assetRefCharLargeDic[strname].assetBundle.Unload(true);
             }
             assetRefCharLargeDic.Remove(strname);
+            ctrCharLargeDic.Remove(strname);
+            skCharLargeDic.Remove(strname);
         }
         bUnloadCharLarge = false;
     }

@@ -32,6 +32,31 @@ public class SummonTests : ServerTest
 		Assert.True(Screen.Field<GameObject>(ui, "goPopup2Button").activeSelf);
 	}
 
+	[Fact]
+	public void RetryThatDrawsTheShownCharacterShowsItsResultAndTheCoverGoes()
+	{
+		var scene = SceneBuilder.Start();
+		var ui = scene.Get<GameUIMgr>();
+		var chars = scene.Get<CharMgr>();
+		var cover = Screen.Field<GameObject>(scene.Get<CoverMgr>(), "goCover");
+		SceneBuilder.Wait(2f);
+		scene.Tap("GameUIMgr.BtnBackPressed");
+		foreach (object p in Screen.Field<System.Collections.IDictionary>(server, "players").Values)
+			p.GetType().GetField("SSummons").SetValue(p, 30);	// the server's S tickets, as a top-up gives them
+
+		scene.Tap("CharMgr.GachaSSummons");
+		string shown = null;
+		for (int retry = 0; retry < 29; retry++)
+		{
+			Assert.True(Play.Until(() => Screen.Field<GameObject>(ui, "goPopupCharNew").activeSelf && !cover.activeSelf, 10f), "no result, the cover stays up");
+			string drawn = Screen.Text(chars, "lblCharNewName");
+			if (drawn == shown) return;	// a Retry drew the character on screen, and its result opened
+			shown = drawn;
+			scene.Tap("CharMgr.GachaRetryPressed");
+		}
+		Assert.Fail("no Retry drew the character on screen");
+	}
+
 	// characters owned, each new one counting once and each duplicate once more
 	static int Copies() => DataMgr.Instance.charDataList.Sum(c => (c.Level > 0 ? 1 : 0) + c.CharCount);
 }
