@@ -80,6 +80,8 @@ public class AHpMgr : Singleton<AHpMgr>
 
         bBoost = false;
 
+        CalcTotalDgPercent();
+
         CalcBasePercent();
 
         CalcSubPercent();
