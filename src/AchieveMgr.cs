@@ -215,6 +215,8 @@ public class AchieveMgr : MonoBehaviour
                 {
                     DataMgr.Instance.achieveDataList[i].IHave = 0;
                     this.connectDBMgr.UpdateAchieveData(DataMgr.Instance.achieveDataList[i], false);
+                    this.achieveItemList[i].SetBtnAvailable(0);
+                    this.iAvailCount -= 1;
                 }
             }
 
