@@ -180,6 +180,8 @@ public class BGMMgr : MonoBehaviour {
 				}
 				// いらないassetbundleをアンロード
 				UnloadBGM(fadetime);
+				// record
+				iBGMType = TYPE_NONE;
 			}else {
 				// すでに再生されていて、次は無いなら停止
 				if(!string.IsNullOrEmpty(battleBGM)) {
@@ -237,6 +239,8 @@ public class BGMMgr : MonoBehaviour {
 			}
 			// いらないassetbundleをアンロード
 			UnloadBGM(fadetime);
+			// record
+			iBGMType = TYPE_BATTLE;
 			return;
 		}
 		// 再生
