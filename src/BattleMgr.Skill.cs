@@ -423,7 +423,7 @@ public partial class BattleMgr : MonoBehaviour
     {
         float dam = DataMgr.Instance.skillDataList[51].BaseValueF[0]+iskilllevel*DataMgr.Instance.skillDataList[51].IncValueF[0];
         float rate = DataMgr.Instance.skillDataList[51].BaseValueF[1]+iskilllevel*DataMgr.Instance.skillDataList[51].IncValueF[1];
-        float time = DataMgr.Instance.skillDataList[25].BaseTime+iskilllevel*DataMgr.Instance.skillDataList[25].IncTime;
+        float time = DataMgr.Instance.skillDataList[51].BaseTime+iskilllevel*DataMgr.Instance.skillDataList[51].IncTime;
         BigInteger atk = BigInteger.MultiplyFloat(biatk, dam);
 
         for (int i = 0; i < skillElecStorm.Length; i++)
