@@ -38,7 +38,7 @@ public class BookMgr : MonoBehaviour {
 		// Starts on the character tab: the real button is hidden and the fake one marks the
 		// selected tab.
 		goBtnChar.SetActive(false);
-		goBtnSet.SetActive(false);
+		goBtnSet.SetActive(true);
 		goBtnCharFake.SetActive(true);
 		goBtnSetFake.SetActive(false);
 		goGroupChar.SetActive(true);
