@@ -235,7 +235,7 @@ public class CRateMgr : Singleton<CRateMgr> {
 	public bool		IsWithinBound( int icharindex, int icharbase ) {
 		// 플레이어의 캐릭터용
 		if ( icharindex < 0 || icharindex >= iMaxChar ) {
-			return IsWithinBound( icharbase );
+			return IsWithinBound( GetTotalPercent( icharindex, icharbase ) );
 		}
 
 		int		iResult		= GetTotalPercent( icharindex, icharbase );
