@@ -1825,16 +1825,15 @@ public class CharFSM : FSMBase
 		if (iTeam == 0)
 		{
 			fCrtPow = Singleton<CPowMgr>.Instance.GetTotalPercent(iCharIndex, fInitCrtPow);
-			// The manager percent is applied to fCrtPow, which has already been through the
-			// manager on the line above.
-			biAtkCrt = BigInteger.MultiplyFloat(biAtkNormal, Singleton<CPowMgr>.Instance.GetTotalPercent(iCharIndex, fCrtPow));
-			biAtkCrtSyn = BigInteger.MultiplyFloat(biAtkNormalSyn, Singleton<CPowMgr>.Instance.GetTotalPercent(iCharIndex, fCrtPow));
+			// fCrtPow already includes the manager percent from the line above.
+			biAtkCrt = BigInteger.MultiplyFloat(biAtkNormal, fCrtPow);
+			biAtkCrtSyn = BigInteger.MultiplyFloat(biAtkNormalSyn, fCrtPow);
 		}
 		else if (bPvp)
 		{
 			fCrtPow = Singleton<CPowMgr>.Instance.GetTotalPercent(iCharIndex, fInitCrtPow);
-			biAtkCrt = BigInteger.MultiplyFloat(biAtkNormal, Singleton<CPowMgr>.Instance.GetTotalPercent(iCharIndex, fCrtPow));
-			biAtkCrtSyn = BigInteger.MultiplyFloat(biAtkNormalSyn, Singleton<CPowMgr>.Instance.GetTotalPercent(iCharIndex, fCrtPow));
+			biAtkCrt = BigInteger.MultiplyFloat(biAtkNormal, fCrtPow);
+			biAtkCrtSyn = BigInteger.MultiplyFloat(biAtkNormalSyn, fCrtPow);
 		}
 		else
 		{
@@ -1919,7 +1918,7 @@ public class CharFSM : FSMBase
 		}
 		else
 		{
-			ftimerate = 0f;
+			ftimerate = 1f;
 		}
 
 		if (iPassiveLevel >= 0)
@@ -1950,9 +1949,8 @@ public class CharFSM : FSMBase
 
 		ftimerate += fSpdRate + fspdrate;
 
-		// Unlike SetCharInfo this divides by 1 plus the rates; the time manager percent is used
-		// here as a rate rather than as a multiplier.
-		fAtkTime = fInitAtkTime / (1f + ftimerate);
+		// Same as SetCharInfo: the time manager percent (1 for non-managed units) plus the rates.
+		fAtkTime = fInitAtkTime / ftimerate;
 	}
 
 	public void UpdateCharRange()
@@ -2309,6 +2307,12 @@ public class CharFSM : FSMBase
 			{
 				fAddDamPsv = 0f;
 			}
+		}
+
+		if (iPassiveKano == Global.SKILLNAME_CARROT &&
+			(iPassiveLevel < 0 || (iPassiveSkill != Global.SKILLNAME_CARROT && iPassiveSkill != Global.SKILLNAME_CRITIRONBODY)))
+		{
+			fAddDamPsv = 0f;
 		}
 
 		// Adds to any bonus already in place, so both passives stack when both are CARROT.
@@ -3086,9 +3090,10 @@ public class CharFSM : FSMBase
 							break;
 					}
 
-					// Because of the removal, the next shield moves into slot i and is skipped
-					// this hit; the loop does not decrement i.
+					// Because of the removal, the next shield moves into slot i; stepping i back
+					// lets it take the rest of this hit.
 					protectionList.RemoveAt(i);
+					i--;
 
 					bProtection = protectionList.Count > 0;
 
@@ -3393,6 +3398,7 @@ public class CharFSM : FSMBase
 					}
 
 					protectionList.RemoveAt(i);
+					i--;
 
 					bProtection = protectionList.Count > 0;
 
@@ -3667,7 +3673,7 @@ public class CharFSM : FSMBase
 		goHpBar.SetActive(true);
 		hpBar.SetValue(BigInteger.DivideToFloat(biBtlHp, biHp));
 
-		// AddTeamCnt is called twice in this method.
+		// Counts the unit back into its team once.
 		battleMgr.AddTeamCnt(iTeam, iIndex);
 
 		Vector3 targetPos = new Vector3(fposx, trfSelf.position.y, trfSelf.position.z);
@@ -3694,7 +3700,6 @@ public class CharFSM : FSMBase
 				break;
 		}
 
-		battleMgr.AddTeamCnt(iTeam, iIndex);
 		Invoke("FinishRevive", 0.2f);
 	}
 
@@ -4098,6 +4103,12 @@ public class CharFSM : FSMBase
 				{
 					iContractDevilCnt = 0;
 					incContractDevil.fIncRate = 0f;
+
+					CalcIncAtkRate();
+					CalcIncSpdRate();
+
+					UpdateCharAtk();
+					UpdateCharSpd();
 				}
 			}
 			else if (iPassiveKano == Global.SKILLNAME_CONTRACTDEVIL && iContractDevilKanoCnt > 0)
@@ -4107,6 +4118,12 @@ public class CharFSM : FSMBase
 				{
 					iContractDevilKanoCnt = 0;
 					incContractDevilKano.fIncRate = 0f;
+
+					CalcIncAtkRate();
+					CalcIncSpdRate();
+
+					UpdateCharAtk();
+					UpdateCharSpd();
 				}
 			}
 		}
@@ -4657,8 +4674,8 @@ public class CharFSM : FSMBase
 	}
 
 	/// <summary>
-	/// Called 0.7 s after StartBattle outside dungeons and PvP. Despite the name bnon, a successful
-	/// roll skips the shot; it fires only when a roll fails or no sniper passive is learned.
+	/// Called 0.7 s after StartBattle outside dungeons and PvP. A successful roll fires the shot;
+	/// it is skipped when no sniper passive is learned or every roll fails.
 	/// </summary>
 	public void PasvSniper()
 	{
@@ -4671,13 +4688,13 @@ public class CharFSM : FSMBase
 
 		if (iPassiveSkill == Global.SKILLNAME_SNIPER && iPassiveLevel >= 0)
 		{
-			bnon = (UnityEngine.Random.Range(0, 100) < DataMgr.Instance.skillDataList[iPassiveSkill].BaseValueI[1] + iPassiveLevel * DataMgr.Instance.skillDataList[iPassiveSkill].IncValueI[1]);
+			bnon = !(UnityEngine.Random.Range(0, 100) < DataMgr.Instance.skillDataList[iPassiveSkill].BaseValueI[1] + iPassiveLevel * DataMgr.Instance.skillDataList[iPassiveSkill].IncValueI[1]);
 		}
 
 		if (bnon &&
 		    iPassiveKano == Global.SKILLNAME_SNIPER && iKanoLevel >= 0)
 		{
-			bnon = (UnityEngine.Random.Range(0, 100) < DataMgr.Instance.skillDataList[iPassiveKano].BaseValueI[1] + iKanoLevel * DataMgr.Instance.skillDataList[iPassiveKano].IncValueI[1]);
+			bnon = !(UnityEngine.Random.Range(0, 100) < DataMgr.Instance.skillDataList[iPassiveKano].BaseValueI[1] + iKanoLevel * DataMgr.Instance.skillDataList[iPassiveKano].IncValueI[1]);
 		}
 
 		if (bnon)
@@ -4776,10 +4793,10 @@ public class CharFSM : FSMBase
 			incContractDevil.fIncRate = (DataMgr.Instance.skillDataList[iPassiveSkill].BaseValueF[0] + iPassiveLevel * DataMgr.Instance.skillDataList[iPassiveSkill].IncValueF[0]) * iContractDevilCnt;
 
 			CalcIncAtkRate();
-			CalcIncMovRate();
+			CalcIncSpdRate();
 
 			UpdateCharAtk();
-			UpdateCharMov();
+			UpdateCharSpd();
 		}
 
 		if (iPassiveKano == Global.SKILLNAME_CONTRACTDEVIL &&
@@ -4794,10 +4811,10 @@ public class CharFSM : FSMBase
 			incContractDevilKano.fIncRate = (DataMgr.Instance.skillDataList[iPassiveKano].BaseValueF[0] + iKanoLevel * DataMgr.Instance.skillDataList[iPassiveKano].IncValueF[0]) * iContractDevilKanoCnt;
 
 			CalcIncAtkRate();
-			CalcIncMovRate();
+			CalcIncSpdRate();
 
 			UpdateCharAtk();
-			UpdateCharMov();
+			UpdateCharSpd();
 		}
 	}
 
