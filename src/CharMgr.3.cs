@@ -32,9 +32,9 @@ public partial class CharMgr : MonoBehaviour
         BigInteger biconstatd = BigInteger.MultiplyFloat(DataMgr.Instance.CalcCharDef(DataMgr.Instance.charDataList[iCurChar].BaseDef, 1, temppromstep, tempbasestar, tempcurstar), Singleton<ADefMgr>.Instance.GetTotalPercent(iCurChar));
         BigInteger biconstath = BigInteger.MultiplyFloat(DataMgr.Instance.CalcCharHp(DataMgr.Instance.charDataList[iCurChar].BaseHp, 1, temppromstep, tempbasestar, tempcurstar), Singleton<AHpMgr>.Instance.GetTotalPercent(iCurChar));
 
-        lblCharInfoAtk.text = string.Format("{0} (+{1})", biatk.ToStringFormat(), biconstats.ToStringFormat());
-        lblCharInfoDef.text = string.Format("{0} (+{1})", bidef.ToStringFormat(), biconstatd.ToStringFormat());
-        lblCharInfoHp.text = string.Format("{0} (+{1})", bihp.ToStringFormat(), biconstath.ToStringFormat());
+        lblCharInfoAtk.text = string.Format("{0} (+{1})", biatk.ToStringFormat(), (biatk - biconstats).ToStringFormat());
+        lblCharInfoDef.text = string.Format("{0} (+{1})", bidef.ToStringFormat(), (bidef - biconstatd).ToStringFormat());
+        lblCharInfoHp.text = string.Format("{0} (+{1})", bihp.ToStringFormat(), (bihp - biconstath).ToStringFormat());
         lblCharInfoSpd.text = string.Format("{0:#,0.00}", DataMgr.Instance.charDataList[iCurChar].AtkTime * Singleton<ATimeMgr>.Instance.GetTotalPercent(iCurChar));
         lblCharInfoMov.text = string.Format("{0:#,0.00}", DataMgr.Instance.charDataList[iCurChar].MoveSpd * Singleton<AMovMgr>.Instance.GetTotalPercent(iCurChar));
         // Critical rate and avoid rate take the base value as an argument instead of being
@@ -632,6 +632,7 @@ public partial class CharMgr : MonoBehaviour
         if(iCurChar < 0)
         {
             gameUIMgr.ClosePopupCharStarUp();
+            bLoading = false;
             return;
         }
                 
@@ -639,6 +640,7 @@ public partial class CharMgr : MonoBehaviour
         if (DataMgr.Instance.charDataList[iCurChar].CurStar >= 6)
         {
             gameUIMgr.OpenPopup1Button(LocalizationText.GetText("msg_maxstar"));
+            bLoading = false;
             return;
         }
 
