@@ -453,8 +453,8 @@ public partial class DataMgr : MonoBehaviour {
 			}
 			
 			charDataList[i].CurAtk = CalcCharAtk(charDataList[i].BaseAtk, charDataList[i].Level, charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
-			charDataList[i].CurDef = CalcCharHp(charDataList[i].BaseDef, charDataList[i].Level, charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
-			charDataList[i].CurHp = CalcCharDef(charDataList[i].BaseHp, charDataList[i].Level, charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
+			charDataList[i].CurDef = CalcCharDef(charDataList[i].BaseDef, charDataList[i].Level, charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
+			charDataList[i].CurHp = CalcCharHp(charDataList[i].BaseHp, charDataList[i].Level, charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
 			charDataList[i].CurPrice = CalcCharLvUpPrice(charDataList[i].CurStar, charDataList[i].Level);
 			
 			for (int j=0; j<5; j++) {
@@ -509,7 +509,11 @@ public partial class DataMgr : MonoBehaviour {
 			iCharNoneList.RemoveAt(0);
 			iCharBattleList.Add(i);
 			charDataList[i].CharState = 1;
+			charDataList[i].IndexAtState = iCharBattleList.Count - 1;
 			connectDBMgr.UpdateCharDataState(charDataList[i].ID, 1, false);
+		}
+		for (int j=0; j<iCharNoneList.Count; j++) {
+			charDataList[iCharNoneList[j]].IndexAtState = j;
 		}
 		
 		// Kano 캐릭터 정보	
