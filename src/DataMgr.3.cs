@@ -83,9 +83,9 @@ public partial class DataMgr : MonoBehaviour
             // 저장된 데이타에 의해 계산하여 cur 값에 넣어준다
             charDataList[i].CurAtk = CalcCharAtk(charDataList[i].BaseAtk, charDataList[i].Level
                 , charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
-            charDataList[i].CurDef = CalcCharHp(charDataList[i].BaseDef, charDataList[i].Level
+            charDataList[i].CurDef = CalcCharDef(charDataList[i].BaseDef, charDataList[i].Level
                 , charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
-            charDataList[i].CurHp = CalcCharDef(charDataList[i].BaseHp, charDataList[i].Level
+            charDataList[i].CurHp = CalcCharHp(charDataList[i].BaseHp, charDataList[i].Level
                 , charDataList[i].ReinStep, charDataList[i].BaseStar, charDataList[i].CurStar);
 
             charDataList[i].CurPrice = CalcCharLvUpPrice(charDataList[i].CurStar, charDataList[i].Level);
