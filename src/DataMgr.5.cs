@@ -25,6 +25,9 @@ public partial class DataMgr : MonoBehaviour
             LoadXmlGearData();
         }
 
+        // An earlier call leaves the array in display order, so ID order is restored for the merge.
+        Array.Sort(gearDataList, (a, b) => a.ID.CompareTo(b.ID));
+
         List<GearData> lgdata = connectDBMgr.GetGearData();
         List<GearData> linsertlist = new List<GearData>();
         int idbindex = -1;
@@ -104,6 +107,9 @@ public partial class DataMgr : MonoBehaviour
         {
             LoadXmlGearData();
         }
+
+        // An earlier call leaves the array in display order, so ID order is restored for the merge.
+        Array.Sort(gearDataList, (a, b) => a.ID.CompareTo(b.ID));
 
         List<GearData> lgdata = connectDBMgr.GetGearData();
         List<GearData> linsertlist = new List<GearData>();
@@ -301,7 +307,7 @@ public partial class DataMgr : MonoBehaviour
             data.BuyType = int.Parse(dataNodeList[i].SelectSingleNode("BuyType").InnerText);
             // A small epsilon is added to every parsed price. Any code that compares or truncates
             // BuyPrice sees this slightly larger value.
-            data.BuyPrice = float.Parse(dataNodeList[i].SelectSingleNode("BuyPrice").InnerText) + 0.00001f;
+            data.BuyPrice = float.Parse(dataNodeList[i].SelectSingleNode("BuyPrice").InnerText, System.Globalization.CultureInfo.InvariantCulture) + 0.00001f;
             data.ItemCount1 = long.Parse(dataNodeList[i].SelectSingleNode("ItemCount1").InnerText);
             data.ItemCount2 = long.Parse(dataNodeList[i].SelectSingleNode("ItemCount2").InnerText);
             data.ItemCount3 = long.Parse(dataNodeList[i].SelectSingleNode("ItemCount3").InnerText);
