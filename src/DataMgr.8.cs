@@ -539,7 +539,7 @@ public partial class DataMgr : MonoBehaviour
 
         double f2 = (double)istage;
 
-        int iHurdle = 0;
+        int iHurdle = reinDataList.Length - 1;
         for (int i = 1; i < reinDataList.Length; i++)
         {
             if (f2 < reinDataList[i].F_ReinHurdleStage)
