@@ -1377,7 +1377,7 @@ public class GameMgr : MonoBehaviour
 					this.reinMgr.SetWorldmapPlay(true);
 				}
 			}
-			else if (DataMgr.playData.Stage >= (imaxworldmap - 1))
+			else if (DataMgr.playData.Stage >= (imaxworldmap - 2))
 			{
 				this.battleMgr.StopBattleFlag();
 
