@@ -544,8 +544,8 @@ public class KanoMgr : MonoBehaviour
 	
 	/// <summary>
 	/// Each grid entry takes at most one match out of a copy of the slot list, so one assigned ID
-	/// marks only one entry as assigned. The match compares CharIndex against the slot values,
-	/// which are character IDs.
+	/// marks only one entry as assigned. The match compares each entry's character ID against the
+	/// slot values, which are character IDs.
 	/// </summary>
 	void ReInitKanoChar()
 	{
@@ -562,7 +562,7 @@ public class KanoMgr : MonoBehaviour
 			
 			if(listidx.Count > 0)
 			{
-				if(listidx.Remove(iself))
+				if(listidx.Remove(DataMgr.Instance.charDataList[iself].ID))
 					bkano = true;
 			}
 			
@@ -600,7 +600,7 @@ public class KanoMgr : MonoBehaviour
 			// their original order.
 			if(listdata.Count == 0 || listdata[listdata.Count - 1].ReinStep >= reinstep)
 			{
-				bool bJumsu = listidx.Remove(i);
+				bool bJumsu = listidx.Remove(DataMgr.Instance.charDataList[i].ID);
 				
 				listdata.Add(new SelroLin.rKanoCharData(i, isort, DataMgr.Instance.charDataList[i].Path, reinstep, bJumsu, false));
 			}
@@ -614,7 +614,7 @@ public class KanoMgr : MonoBehaviour
 					// which keeps the list in descending order.
 					if(listdata[k].ReinStep < reinstep)
 					{
-						bool bJumsu = listidx.Remove(i);
+						bool bJumsu = listidx.Remove(DataMgr.Instance.charDataList[i].ID);
 						
 						listdata.Insert(k, new SelroLin.rKanoCharData(i, isort, DataMgr.Instance.charDataList[i].Path, reinstep, bJumsu, false));
 						badd = true;
@@ -625,7 +625,7 @@ public class KanoMgr : MonoBehaviour
 				
 				if(!badd)
 				{
-					bool bJumsu = listidx.Remove(i);
+					bool bJumsu = listidx.Remove(DataMgr.Instance.charDataList[i].ID);
 					
 					listdata.Add(new SelroLin.rKanoCharData(i, isort, DataMgr.Instance.charDataList[i].Path, reinstep, bJumsu, false));
 				}
