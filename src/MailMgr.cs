@@ -609,8 +609,9 @@ public class MailMgr : MonoBehaviour
                 bMailLoading = false;
                 yield break;
             }
-            // This check does not look at mailDatas, yet items[0] is read further down.
-            if ((jsonRecvGoodsData == null) || (jsonRecvGoodsData.goods == null) || (jsonRecvGoodsData.recvGoods == null) || (jsonRecvGoodsData.goods.GameDia == null))
+            // This check also covers mailDatas, because items[0] is read further down.
+            if ((jsonRecvGoodsData == null) || (jsonRecvGoodsData.goods == null) || (jsonRecvGoodsData.recvGoods == null) || (jsonRecvGoodsData.goods.GameDia == null) ||
+                (jsonRecvGoodsData.mailDatas == null) || (jsonRecvGoodsData.mailDatas.items == null) || (jsonRecvGoodsData.mailDatas.items.Length <= 0))
             {
                 if (i < I_RETRY)
                 {
