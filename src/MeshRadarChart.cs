@@ -83,6 +83,12 @@ public class MeshRadarChart : MonoBehaviour
 		// iCorner
 		if( ivalues.Length != iCorner )		return;
 		
+		if( bAutoMaxValue )
+		{
+			fMax	= Mathf.Max( ivalues );
+		}
+		float frange		= fMax - iMinValue;
+		
 		
 		for( int k=0; k<iCorner; k++ )
 		{
@@ -93,8 +99,9 @@ public class MeshRadarChart : MonoBehaviour
 			if( fangle >= 360 )		fangle	-= 360;
 			fangle				*= Mathf.Deg2Rad;
 			
-			float fx			= fRadius * Mathf.Cos( fangle );
-			float fy			= fRadius * Mathf.Sin( fangle );
+			float frate			= frange > 0 ? ( ivalues[k] - iMinValue ) / frange : 0;
+			float fx			= fRadius * frate * Mathf.Cos( fangle );
+			float fy			= fRadius * frate * Mathf.Sin( fangle );
 			vertices[k].x		= fx;
 			vertices[k].y		= fy;
 			
