@@ -108,7 +108,7 @@ public class PvpMgr : MonoBehaviour
     /// Applies elapsed seconds (itime) to ticket regeneration, one ticket per 600 seconds, never
     /// beyond PVPMaxJoin. Example: max 5, current 2 gives itmp 3 and ifullsec 1800. With itime 2000
     /// the tickets are filled to 5 and the timer stops at 0. With itime 1300 two tickets are added
-    /// and LeftTime drops by 1200.
+    /// and LeftTime drops by the remaining 100, with one more ticket if that runs it out.
     /// </summary>
     public void DecreaseTime(int itime)
     {
@@ -139,14 +139,19 @@ public class PvpMgr : MonoBehaviour
                     // Only whole 600-second periods grant a ticket; the remainder is taken off the
                     // running countdown.
                     int icnt = itime / 600;
+                    ltPvpJoinTime.LeftTime -= itime - (600 * icnt);
+                    // If the countdown went to zero or below while tickets are still missing, one
+                    // more ticket is granted and the leftover carries into the next period.
+                    if (ltPvpJoinTime.LeftTime < 1)
+                    {
+                        icnt++;
+                        ltPvpJoinTime.LeftTime += 600;
+                    }
                     DataMgr.playData.PvpJoin += icnt;
                     if (DataMgr.playData.PvpJoin > DataMgr.Instance.PVPMaxJoin)
                     {
                         DataMgr.playData.PvpJoin = DataMgr.Instance.PVPMaxJoin;
                     }
-                    ltPvpJoinTime.LeftTime -= (600 * icnt);
-                    // If the countdown went to zero or below while tickets are still missing, a
-                    // fresh 600-second period starts.
                     if(ltPvpJoinTime.LeftTime < 1)
                     {
                         ltPvpJoinTime.LeftTime = 600;
@@ -558,7 +563,7 @@ public class PvpMgr : MonoBehaviour
         // to the next slot, and whatever falls off the last slot is dropped. Example with 3 slots
         // holding [90, 50, 20]: a new 60 becomes [90, 60, 50]. Ties keep the earlier character
         // ahead.
-        for (var i = 0; i < arPvpCharItem.Length; i++)
+        for (var i = 0; i < arPvpCharItem.Length && i < pvpCharList.Count; i++)
         {
             float fDeal = arPvpCharItem[i].GetDealFloat();
             int itmpi = i;
