@@ -1313,6 +1313,8 @@ public class QuestMgr : MonoBehaviour
     /// </summary>
     protected void LvUpQuest(int index, long iaddlv)
     {
+        long iprevlv = DataMgr.Instance.questDataList[index].Level;
+
         if (iaddlv < 0)
         {
             gameMgr.SubGold(biPriceMaxList[index]);
@@ -1402,9 +1404,9 @@ public class QuestMgr : MonoBehaviour
 
         questItemList[index].ShowLvUpEfc();
 
-        // On the first level-up (level 1) the quest's timer starts, with the last argument true.
+        // On the first level-up (from level 0) the quest's timer starts, with the last argument true.
         // Later levels leave the running timer alone.
-        if(DataMgr.Instance.questDataList[index].Level <= 1)
+        if(iprevlv < 1)
         {
             questItemgrList[index].SetTime((DataMgr.Instance.questDataList[index].Level > 0), fQuestTimeList[index], true);
         }
