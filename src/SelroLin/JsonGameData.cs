@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace SelroLin
@@ -32,11 +33,11 @@ namespace SelroLin
 
         public void OnBeforeSerialize()
         {
-            // Writes with a fixed 24-hour pattern. TryParse reads the value back using the current
+            // Writes with a fixed 24-hour pattern. TryParse reads the value back using the invariant
             // culture.
-            inspectStart = inspectStartAt.ToString("yyyy-MM-dd HH:mm:ss");
-            inspectEnd = inspectEndAt.ToString("yyyy-MM-dd HH:mm:ss");
-            serverTime = serverTimeNow.ToString("yyyy-MM-dd HH:mm:ss");
+            inspectStart = inspectStartAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            inspectEnd = inspectEndAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            serverTime = serverTimeNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
@@ -46,7 +47,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(inspectStart))
             {
                 DateTime cur = new DateTime();
-                if (DateTime.TryParse(inspectStart, out cur))
+                if (DateTime.TryParse(inspectStart, CultureInfo.InvariantCulture, DateTimeStyles.None, out cur))
                 {
                     inspectStartAt = cur;
                 }
@@ -55,7 +56,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(inspectEnd))
             {
                 DateTime cur = new DateTime();
-                if (DateTime.TryParse(inspectEnd, out cur))
+                if (DateTime.TryParse(inspectEnd, CultureInfo.InvariantCulture, DateTimeStyles.None, out cur))
                 {
                     inspectEndAt = cur;
                 }
@@ -71,7 +72,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(serverTime))
             {
                 DateTime cur = new DateTime();
-                if (DateTime.TryParse(serverTime, out cur))
+                if (DateTime.TryParse(serverTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out cur))
                 {
                     serverTimeNow = cur;
                 }
