@@ -32,6 +32,7 @@ public class ShopItem : MonoBehaviour
 
 	// Var
 	private bool bLoading = false;
+	private float fBuyPrice = 0f;
 
 	// Mng - 
 	private ShopMgr shopMgr;
@@ -95,6 +96,7 @@ public class ShopItem : MonoBehaviour
 
 	public void SetPrice(float buyprice)
 	{
+		fBuyPrice = buyprice;
 		// Cash shows two decimals with thousands separators; gems round half up, e.g. 2.5 gives 3
 		// and 1234.4 gives "1,234".
 		lblBuyCashTime.text = string.Format("${0:#,0.00}", buyprice);
@@ -151,7 +153,7 @@ public class ShopItem : MonoBehaviour
 		}
 
 		// Visibility must be set first, because SetBuyTime acts only on the active button.
-		SetBuyTime(irebuytime, ilefttime, 0f);
+		SetBuyTime(irebuytime, ilefttime, fBuyPrice);
 
 		bLoading = false;
 	}
