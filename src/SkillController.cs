@@ -689,6 +689,7 @@ public class SkillController : MonoBehaviour {
 	/// is played again. Buffs and sub effects do not check this flag.
 	/// </summary>
 	public void StopSkill(){
+		CancelInvoke("PlaySkillNow");
 		goSkill.SetActive(false);
 		bPlaying = false;
 	}
