@@ -18,7 +18,7 @@ public class SpineDepthController : MonoBehaviour
             return;
         }
         // Already above the widget, so nothing to change.
-        if( target.drawCall.sortingOrder > mRend.sortingOrder)
+        if( mRend.sortingOrder > target.drawCall.sortingOrder)
         {
             return;
         }
