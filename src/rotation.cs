@@ -151,8 +151,8 @@ public class rotation : MonoBehaviour {
 
 			if (invert) {
 				
-				x = (Mathf.Sin (timeCounter  * Time.deltaTime) * Width);	//changes the x value of the position
-				y = (Mathf.Cos (timeCounter  * Time.deltaTime) * Height);	// , the y value of the position
+				x = (Mathf.Sin (timeCounter) * Width);	//changes the x value of the position
+				y = (Mathf.Cos (timeCounter) * Height);	// , the y value of the position
 				// SpiralModeF runs after x and y are computed, so a new size takes effect from the
 				// next frame.
 				SpiralModeF (); // changes the width and height of the rotation
