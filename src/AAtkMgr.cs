@@ -69,6 +69,8 @@ public class AAtkMgr : Singleton<AAtkMgr>
 
         bBoost = false;
 
+        CalcTotalDgPercent();
+
         CalcBasePercent();
         CalcSubPercent();
     }

@@ -64,7 +64,7 @@ public class ADefMgr : Singleton<ADefMgr>
 
     /// <summary>
     /// Per-character lists are emptied rather than removed, so iMaxChar and the slot count stay as
-    /// they were. CalcSubPercent runs second and recomputes the totals with the cleared values;
+    /// they were. CalcSubPercent runs last and recomputes the totals with the cleared values;
     /// every character is refreshed.
     /// </summary>
     public void ResetAll()
@@ -87,6 +87,8 @@ public class ADefMgr : Singleton<ADefMgr>
         }
 
         bBoost = false;
+
+        CalcTotalDgPercent();
 
         CalcBasePercent();
 
