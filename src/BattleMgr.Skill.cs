@@ -530,7 +530,7 @@ public partial class BattleMgr : MonoBehaviour
     public void UseSkillContFiring(int iteam, int ifrom, int ictype, int icrtrate, float fcrtpow, float fdefign, BigInteger biatk, int iskilllevel, Vector3 v3pos, int itarget)
     {
         float dam = DataMgr.Instance.skillDataList[63].BaseValueF[0]+iskilllevel*DataMgr.Instance.skillDataList[63].IncValueF[0];
-        int count = DataMgr.Instance.skillDataList[68].BaseValueI[0]+iskilllevel*DataMgr.Instance.skillDataList[68].IncValueI[0];
+        int count = DataMgr.Instance.skillDataList[63].BaseValueI[0]+iskilllevel*DataMgr.Instance.skillDataList[63].IncValueI[0];
         BigInteger atk = BigInteger.MultiplyFloat(biatk, dam);
         // One is taken off so the shot delays run down to zero. For example, count 3 becomes 2,
         // and the three instances start at 0.3s, 0.15s and 0s.
