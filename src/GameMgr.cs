@@ -2250,7 +2250,7 @@ public class GameMgr : MonoBehaviour
 
 			data.CurAtk = DataMgr.Instance.CalcCharAtk(data.BaseAtk, 1, data.ReinStep, data.BaseStar, data.CurStar);
 			data.CurDef = DataMgr.Instance.CalcCharDef(data.BaseDef, 1, data.ReinStep, data.BaseStar, data.CurStar);
-			data.CurHp = DataMgr.Instance.CalcCharDef(data.BaseHp, 1, data.ReinStep, data.BaseStar, data.CurStar);
+			data.CurHp = DataMgr.Instance.CalcCharHp(data.BaseHp, 1, data.ReinStep, data.BaseStar, data.CurStar);
 
 			sEnemyPvpList.Add(data);
 			// Totals each opponent's deviation from the friendly averages; these sums are sent to
