@@ -274,7 +274,8 @@ public class DungeonMgr : MonoBehaviour
     /// Credits tickets for itime seconds spent away from the game. When itime is greater than the
     /// time needed to fill every missing ticket, the count is set to full and the countdown stops.
     /// Otherwise one ticket is added per full DG_TimeJoin. For example, with DG_TimeJoin 600 and
-    /// itime 1500, two tickets are added and LeftTime goes down by 1200.
+    /// itime 1500, two tickets are added and LeftTime goes down by the remaining 300, with one more
+    /// ticket if that runs it out.
     /// </summary>
     public void DecreaseTime(int itime)
     {
@@ -310,15 +311,20 @@ public class DungeonMgr : MonoBehaviour
                     if (itime > 0)
                     {
                         int iresttime = itime / DataMgr.constData.DG_TimeJoin;
+                        ltDgJoinTime.LeftTime -= itime - (DataMgr.constData.DG_TimeJoin * iresttime);
+                        // If the remainder runs the countdown out, one more ticket is granted and
+                        // the leftover carries into the next interval.
+                        if (ltDgJoinTime.LeftTime < 1)
+                        {
+                            iresttime++;
+                            ltDgJoinTime.LeftTime += DataMgr.constData.DG_TimeJoin;
+                        }
                         DataMgr.playData.DgJoin += iresttime;
                         if (DataMgr.playData.DgJoin > DataMgr.Instance.DGMaxJoin)
                         {
                             DataMgr.playData.DgJoin = DataMgr.Instance.DGMaxJoin;
                         }
 
-                        ltDgJoinTime.LeftTime -= (DataMgr.constData.DG_TimeJoin * iresttime);
-                        // Once the countdown reaches zero or below, a full interval is started
-                        // rather than leaving a negative value.
                         if (ltDgJoinTime.LeftTime < 1)
                         {
                             ltDgJoinTime.LeftTime = DataMgr.constData.DG_TimeJoin;
