@@ -1,5 +1,6 @@
 namespace SelroLin {
 	using System;
+	using System.Globalization;
 	using System.Collections.Generic;
 	using UnityEngine;
     using ScottGarland;
@@ -67,17 +68,16 @@ namespace SelroLin {
         /// string. It is rebuilt from the current ServerDateTime on every serialize.
         /// </summary>
         public void OnBeforeSerialize() {
-            serverTime = ServerDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            serverTime = ServerDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// An empty or unparsable serverTime leaves ServerDateTime as it was, which is
-        /// default(DateTime) on a new object. TryParse without a culture argument follows the
-        /// current culture.
+        /// default(DateTime) on a new object. TryParse reads it with the invariant culture.
         /// </summary>
         public void OnAfterDeserialize() {
             if(!string.IsNullOrEmpty(serverTime)) {
                 DateTime temptime = new DateTime();
-                if(DateTime.TryParse(serverTime, out temptime)) {
+                if(DateTime.TryParse(serverTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out temptime)) {
                     ServerDateTime = temptime;
                 }
             }
@@ -725,7 +725,7 @@ namespace SelroLin {
         /// itself.
         /// </summary>
         public void OnBeforeSerialize() {
-            serverTime = ServerDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            serverTime = ServerDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// A missing or bad serverTime keeps the previous ServerDateTime rather than throwing.
@@ -733,7 +733,7 @@ namespace SelroLin {
         public void OnAfterDeserialize() {
             if(!string.IsNullOrEmpty(serverTime)) {
                 DateTime temptime = new DateTime();
-                if(DateTime.TryParse(serverTime, out temptime)) {
+                if(DateTime.TryParse(serverTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out temptime)) {
                     ServerDateTime = temptime;
                 }
             }
@@ -759,7 +759,7 @@ namespace SelroLin {
         /// serverTime is overwritten from ServerDateTime each time this object is serialized.
         /// </summary>
         public void OnBeforeSerialize() {
-            serverTime = ServerDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            serverTime = ServerDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// A parse failure is ignored, and ServerDateTime keeps its earlier value.
@@ -767,7 +767,7 @@ namespace SelroLin {
         public void OnAfterDeserialize() {
             if(!string.IsNullOrEmpty(serverTime)) {
                 DateTime temptime = new DateTime();
-                if(DateTime.TryParse(serverTime, out temptime)) {
+                if(DateTime.TryParse(serverTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out temptime)) {
                     ServerDateTime = temptime;
                 }
             }
@@ -825,8 +825,8 @@ namespace SelroLin {
         /// DateTime values, not the strings.
         /// </summary>
         public void OnBeforeSerialize() {
-            BeginTime = BeginDateTime.ToString("yyyy-MM-dd HH:mm:ss");
-            EndTime = EndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            BeginTime = BeginDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            EndTime = EndDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Each bound is parsed on its own. If one fails, that DateTime stays unchanged and the
@@ -835,13 +835,13 @@ namespace SelroLin {
         public void OnAfterDeserialize() {
             if(!string.IsNullOrEmpty(BeginTime)) {
                 DateTime temptime = new DateTime();
-                if(DateTime.TryParse(BeginTime, out temptime)) {
+                if(DateTime.TryParse(BeginTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out temptime)) {
                     BeginDateTime = temptime;
                 }
             }
             if(!string.IsNullOrEmpty(EndTime)) {
                 DateTime temptime = new DateTime();
-                if(DateTime.TryParse(EndTime, out temptime)) {
+                if(DateTime.TryParse(EndTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out temptime)) {
                     EndDateTime = temptime;
                 }
             }

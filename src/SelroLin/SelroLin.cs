@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System;
+using System.Globalization;
 using UnityEngine;
 using ScottGarland;
 namespace SelroLin
@@ -52,7 +53,7 @@ namespace SelroLin
         /// </summary>
         public void OnBeforeSerialize()
         {
-            attendDate = attendDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            attendDate = attendDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// An empty or unparsable string leaves attendDateTime as it was, so a bad date never
@@ -63,7 +64,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(attendDate))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(attendDate, out outdt))
+                if (DateTime.TryParse(attendDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     attendDateTime = outdt;
                 }
@@ -433,7 +434,7 @@ namespace SelroLin
         public jAuthData()
         {
             SignInTime = DateTime.UtcNow;
-            _SignInTime = SignInTime.ToString("yyyy-MM-dd HH:mm:ss");
+            _SignInTime = SignInTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
         public DateTime SignInTime
         {
@@ -443,7 +444,7 @@ namespace SelroLin
 
         public void OnBeforeSerialize()
         {
-            _SignInTime = SignInTime.ToString("yyyy-MM-dd HH:mm:ss");
+            _SignInTime = SignInTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -455,7 +456,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(_SignInTime))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(_SignInTime, out outdt))
+                if (DateTime.TryParse(_SignInTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     SignInTime = outdt;
                 }
@@ -520,7 +521,7 @@ namespace SelroLin
 
         public void OnBeforeSerialize()
         {
-            DailyDate = DailyDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            DailyDate = DailyDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
@@ -528,7 +529,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(DailyDate))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(DailyDate, out outdt))
+                if (DateTime.TryParse(DailyDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     DailyDateTime = outdt;
                 }
@@ -620,7 +621,7 @@ namespace SelroLin
 
         public void OnBeforeSerialize()
         {
-            UpdatedAt = UpdatedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            UpdatedAt = UpdatedTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
@@ -628,7 +629,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(UpdatedAt))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(UpdatedAt, out outdt))
+                if (DateTime.TryParse(UpdatedAt, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     UpdatedTime = outdt;
                 }
@@ -762,8 +763,8 @@ namespace SelroLin
         /// </summary>
         public void OnBeforeSerialize()
         {
-            _StartAt = StartAt.ToString("yyyy-MM-dd HH:mm:ss");
-            _EndAt = EndAt.ToString("yyyy-MM-dd HH:mm:ss");
+            _StartAt = StartAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            _EndAt = EndAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
@@ -771,7 +772,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(_StartAt))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(_StartAt, out outdt))
+                if (DateTime.TryParse(_StartAt, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     StartAt = outdt;
                 }
@@ -779,7 +780,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(_EndAt))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(_EndAt, out outdt))
+                if (DateTime.TryParse(_EndAt, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     EndAt = outdt;
                 }
@@ -849,7 +850,7 @@ namespace SelroLin
 
         public void OnBeforeSerialize()
         {
-            UpdatedAt = UpdatedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            UpdatedAt = UpdatedTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
@@ -857,7 +858,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(UpdatedAt))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(UpdatedAt, out outdt))
+                if (DateTime.TryParse(UpdatedAt, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     UpdatedTime = outdt;
                 }
@@ -995,7 +996,7 @@ namespace SelroLin
 
         public void OnBeforeSerialize()
         {
-            AttendDate = AttendDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            AttendDate = AttendDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public void OnAfterDeserialize()
@@ -1003,7 +1004,7 @@ namespace SelroLin
             if (!string.IsNullOrEmpty(AttendDate))
             {
                 DateTime outdt = new DateTime();
-                if (DateTime.TryParse(AttendDate, out outdt))
+                if (DateTime.TryParse(AttendDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out outdt))
                 {
                     AttendDateTime = outdt;
                 }

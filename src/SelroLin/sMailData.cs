@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace SelroLin
@@ -30,8 +31,8 @@ namespace SelroLin
 		{
 			// Fixed 24-hour format, for example "2000-01-02 13:04:05". The time zone is not
 			// written.
-			_MailAt = MailAt.ToString("yyyy-MM-dd HH:mm:ss");
-			_MailExpired = MailExpired.ToString("yyyy-MM-dd HH:mm:ss");
+			_MailAt = MailAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			_MailExpired = MailExpired.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
 		public void OnAfterDeserialize()
@@ -41,7 +42,7 @@ namespace SelroLin
 			if (!string.IsNullOrEmpty(_MailAt))
 			{
 				DateTime cur = new DateTime();
-				if (DateTime.TryParse(_MailAt, out cur))
+				if (DateTime.TryParse(_MailAt, CultureInfo.InvariantCulture, DateTimeStyles.None, out cur))
 				{
 					MailAt = cur;
 				}
@@ -49,7 +50,7 @@ namespace SelroLin
 			if (!string.IsNullOrEmpty(_MailExpired))
 			{
 				DateTime cur = new DateTime();
-				if (DateTime.TryParse(_MailExpired, out cur))
+				if (DateTime.TryParse(_MailExpired, CultureInfo.InvariantCulture, DateTimeStyles.None, out cur))
 				{
 					MailExpired = cur;
 				}
