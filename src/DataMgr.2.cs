@@ -308,12 +308,12 @@ public partial class DataMgr : MonoBehaviour {
 			cd.BaseDef = new BigInteger(nodelist[i].SelectSingleNode("BaseDef").InnerText);
 			cd.BaseHp = new BigInteger(nodelist[i].SelectSingleNode("BaseHp").InnerText);
 			cd.CrtRate = int.Parse(nodelist[i].SelectSingleNode("CrtRate").InnerText);
-			cd.CrtPow = float.Parse(nodelist[i].SelectSingleNode("CrtPow").InnerText) * 0.01f;
+			cd.CrtPow = float.Parse(nodelist[i].SelectSingleNode("CrtPow").InnerText, System.Globalization.CultureInfo.InvariantCulture) * 0.01f;
 			cd.AvoidRate = int.Parse(nodelist[i].SelectSingleNode("AvoidRate").InnerText);
-			cd.DamDec = float.Parse(nodelist[i].SelectSingleNode("DamDec").InnerText) * 0.01f;
-			cd.AtkTime = float.Parse(nodelist[i].SelectSingleNode("AtkTime").InnerText);
-			cd.AtkRange = float.Parse(nodelist[i].SelectSingleNode("AtkRange").InnerText);
-			cd.MoveSpd = float.Parse(nodelist[i].SelectSingleNode("MoveSpd").InnerText);
+			cd.DamDec = float.Parse(nodelist[i].SelectSingleNode("DamDec").InnerText, System.Globalization.CultureInfo.InvariantCulture) * 0.01f;
+			cd.AtkTime = float.Parse(nodelist[i].SelectSingleNode("AtkTime").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+			cd.AtkRange = float.Parse(nodelist[i].SelectSingleNode("AtkRange").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+			cd.MoveSpd = float.Parse(nodelist[i].SelectSingleNode("MoveSpd").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			cd.AtkCnt = int.Parse(nodelist[i].SelectSingleNode("AtkCnt").InnerText);
 			cd.PassiveSkill = int.Parse(nodelist[i].SelectSingleNode("PassiveSkill").InnerText);
 			cd.ActiveSkill = int.Parse(nodelist[i].SelectSingleNode("ActiveSkill").InnerText);

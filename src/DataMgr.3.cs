@@ -595,13 +595,13 @@ public partial class DataMgr : MonoBehaviour
             data.CrtRate = int.Parse(templist[i].SelectSingleNode("CrtRate").InnerText);
             // The XML values are percentages too, so they are scaled the same way as the server
             // data.
-            data.CrtPow = float.Parse(templist[i].SelectSingleNode("CrtPow").InnerText)*0.01f;
+            data.CrtPow = float.Parse(templist[i].SelectSingleNode("CrtPow").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
             data.AvoidRate = int.Parse(templist[i].SelectSingleNode("AvoidRate").InnerText);
-            data.DamDec = float.Parse(templist[i].SelectSingleNode("DamDec").InnerText)*0.01f;
-            data.AtkTime = float.Parse(templist[i].SelectSingleNode("AtkTime").InnerText);
-            data.AtkRangeMin = float.Parse(templist[i].SelectSingleNode("AtkRangeMin").InnerText);
-            data.AtkRangeMax = float.Parse(templist[i].SelectSingleNode("AtkRangeMax").InnerText);
-            data.MoveSpd = float.Parse(templist[i].SelectSingleNode("MoveSpd").InnerText);
+            data.DamDec = float.Parse(templist[i].SelectSingleNode("DamDec").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
+            data.AtkTime = float.Parse(templist[i].SelectSingleNode("AtkTime").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+            data.AtkRangeMin = float.Parse(templist[i].SelectSingleNode("AtkRangeMin").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+            data.AtkRangeMax = float.Parse(templist[i].SelectSingleNode("AtkRangeMax").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+            data.MoveSpd = float.Parse(templist[i].SelectSingleNode("MoveSpd").InnerText, System.Globalization.CultureInfo.InvariantCulture);
             data.AtkCnt = int.Parse(templist[i].SelectSingleNode("AtkCnt").InnerText);
             data.PassiveSkill = int.Parse(templist[i].SelectSingleNode("PassiveSkill").InnerText);
             data.ActiveSkill = int.Parse(templist[i].SelectSingleNode("ActiveSkill").InnerText);
@@ -736,13 +736,13 @@ public partial class DataMgr : MonoBehaviour
             data.BaseDef = new BigInteger(templist[i].SelectSingleNode("BaseDef").InnerText);
             data.BaseHp = new BigInteger(templist[i].SelectSingleNode("BaseHp").InnerText);
             data.CrtRate = int.Parse(templist[i].SelectSingleNode("CrtRate").InnerText);
-            data.CrtPow = float.Parse(templist[i].SelectSingleNode("CrtPow").InnerText)*0.01f;
+            data.CrtPow = float.Parse(templist[i].SelectSingleNode("CrtPow").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
             data.AvoidRate = int.Parse(templist[i].SelectSingleNode("AvoidRate").InnerText);
-            data.DamDec = float.Parse(templist[i].SelectSingleNode("DamDec").InnerText)*0.01f;
-            data.AtkTime = float.Parse(templist[i].SelectSingleNode("AtkTime").InnerText);
-            data.AtkRangeMin = float.Parse(templist[i].SelectSingleNode("AtkRangeMin").InnerText);
-            data.AtkRangeMax = float.Parse(templist[i].SelectSingleNode("AtkRangeMax").InnerText);
-            data.MoveSpd = float.Parse(templist[i].SelectSingleNode("MoveSpd").InnerText);
+            data.DamDec = float.Parse(templist[i].SelectSingleNode("DamDec").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
+            data.AtkTime = float.Parse(templist[i].SelectSingleNode("AtkTime").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+            data.AtkRangeMin = float.Parse(templist[i].SelectSingleNode("AtkRangeMin").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+            data.AtkRangeMax = float.Parse(templist[i].SelectSingleNode("AtkRangeMax").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+            data.MoveSpd = float.Parse(templist[i].SelectSingleNode("MoveSpd").InnerText, System.Globalization.CultureInfo.InvariantCulture);
             data.AtkCnt = int.Parse(templist[i].SelectSingleNode("AtkCnt").InnerText);
             data.PassiveSkill = int.Parse(templist[i].SelectSingleNode("PassiveSkill").InnerText);
             data.ActiveSkill = int.Parse(templist[i].SelectSingleNode("ActiveSkill").InnerText);

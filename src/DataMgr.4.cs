@@ -878,9 +878,9 @@ public partial class DataMgr : MonoBehaviour
             gearData.SortOrder   = int.Parse(xmlRoot[i].SelectSingleNode("SortOrder").InnerText);
             // Only EfcValue1 is read for the first effect. EfcType2 and EfcValue2 describe the
             // second effect.
-            gearData.EfcValue1   = float.Parse(xmlRoot[i].SelectSingleNode("EfcValue1").InnerText) * 0.01f;
+            gearData.EfcValue1   = float.Parse(xmlRoot[i].SelectSingleNode("EfcValue1").InnerText, System.Globalization.CultureInfo.InvariantCulture) * 0.01f;
             gearData.EfcType2    = int.Parse(xmlRoot[i].SelectSingleNode("EfcType2").InnerText);
-            gearData.EfcValue2   = float.Parse(xmlRoot[i].SelectSingleNode("EfcValue2").InnerText) * 0.01f;
+            gearData.EfcValue2   = float.Parse(xmlRoot[i].SelectSingleNode("EfcValue2").InnerText, System.Globalization.CultureInfo.InvariantCulture) * 0.01f;
 
             gearDataList[i] = gearData;
         }

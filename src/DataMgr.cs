@@ -733,7 +733,7 @@ public partial class DataMgr : MonoBehaviour
 			skill.Path = nodelist[ii].SelectSingleNode("Path").InnerText;
 			skill.Name = nodelist[ii].SelectSingleNode("Name").InnerText;
 			skill.Con = nodelist[ii].SelectSingleNode("Con").InnerText;
-			skill.ReuseTime = float.Parse(nodelist[ii].SelectSingleNode("ReuseTime").InnerText);
+			skill.ReuseTime = float.Parse(nodelist[ii].SelectSingleNode("ReuseTime").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			skill.Type = int.Parse(nodelist[ii].SelectSingleNode("TYPE").InnerText);
 			
 			skill.BaseValueI = new int[2];
@@ -745,14 +745,14 @@ public partial class DataMgr : MonoBehaviour
 			
 			skill.BaseValueF = new float[2];
 			// The XML stores percentages. For example, a value of 150 becomes 1.5.
-			skill.BaseValueF[0] = float.Parse(nodelist[ii].SelectSingleNode("ValueF1").InnerText)*0.01f;
-			skill.BaseValueF[1] = float.Parse(nodelist[ii].SelectSingleNode("ValueF2").InnerText)*0.01f;
+			skill.BaseValueF[0] = float.Parse(nodelist[ii].SelectSingleNode("ValueF1").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
+			skill.BaseValueF[1] = float.Parse(nodelist[ii].SelectSingleNode("ValueF2").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
 			skill.IncValueF = new float[2];
-			skill.IncValueF[0] = float.Parse(nodelist[ii].SelectSingleNode("IncF1").InnerText)*0.01f;
-			skill.IncValueF[1] = float.Parse(nodelist[ii].SelectSingleNode("IncF2").InnerText)*0.01f;
+			skill.IncValueF[0] = float.Parse(nodelist[ii].SelectSingleNode("IncF1").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
+			skill.IncValueF[1] = float.Parse(nodelist[ii].SelectSingleNode("IncF2").InnerText, System.Globalization.CultureInfo.InvariantCulture)*0.01f;
 			
-			skill.BaseTime = float.Parse(nodelist[ii].SelectSingleNode("Time1").InnerText);
-			skill.IncTime = float.Parse(nodelist[ii].SelectSingleNode("IncTime1").InnerText);
+			skill.BaseTime = float.Parse(nodelist[ii].SelectSingleNode("Time1").InnerText, System.Globalization.CultureInfo.InvariantCulture);
+			skill.IncTime = float.Parse(nodelist[ii].SelectSingleNode("IncTime1").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			
 			skillDataList[ii] = skill;
 		}
