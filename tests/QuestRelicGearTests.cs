@@ -51,6 +51,14 @@ public class QuestRelicGearTests : ServerTest
 		Assert.Equal(before.ToString(), DataMgr.playData.GameGold.ToString());
 
 		Assert.True(Play.Until(() => scene.Get<ConnectDBMgr>().GetQuestData().First(q => q.ID == DataMgr.Instance.questDataList[0].ID).Level == 111, 2f));
+
+		// the next quest, bought from level 0 with x10, runs its cycle too
+		var row1 = Screen.Field<QuestItem[]>(quest, "questItemList")[1];
+		scene.Get<GameMgr>().AddGold(100000000);
+		scene.Tap("QuestItem[1].BtnMultiPressed");
+		scene.Tap("QuestItem[1].BtnLvUp10Pressed");
+		Assert.Equal("Lv.10", Screen.Text(row1, "lblLevel"));
+		Assert.True(Play.Until(() => row1.GetBtnReward(), 60f), "the quest bought from level 0 never ran its cycle");
 	}
 
 	[Fact]
