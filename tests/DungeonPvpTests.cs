@@ -135,6 +135,13 @@ public class DungeonPvpTests : ServerTest
 		SceneBuilder.Wait(600f, 1f);
 		Assert.Equal("1/5", Screen.Text(pvp, "lblJoinCnt"));
 		Assert.StartsWith("(00:0", Screen.Text(pvp, "lblJoinTime"));
+
+		// time away shorter than a ticket still runs the countdown down
+		EngineLoop.ApplicationPause(true);
+		EngineLoop.PassBackgroundTime(300f);
+		EngineLoop.ApplicationPause(false);
+		Assert.StartsWith("(00:04:", Screen.Text(pvp, "lblJoinTime"));
+		Assert.Equal("1/5", Screen.Text(pvp, "lblJoinCnt"));
 	}
 
 	[Fact]
