@@ -1,6 +1,6 @@
 /// <summary>
 /// sCharData.WType. ARC is the type that moves along the axis; SWORD and MONK are melee and use
-/// spawn pool 1 (BattleMgr.2/3).
+/// spawn pool 1 (BattleMgr.SetBattle/TeamsAndTargets).
 /// </summary>
 public enum EWeaponType
 {

@@ -30,7 +30,7 @@ public class Global
 
 	/// <summary>
 	/// Effect types. The number is shared by charDataList[].arAbilType, the booty effect switch in
-	/// DataMgr.4, constData.arF_AbilBaseValue and arEFC_Text, so the order must not change.
+	/// DataMgr.BootyData, constData.arF_AbilBaseValue and arEFC_Text, so the order must not change.
 	/// </summary>
 	public enum eCharAddType
 	{
