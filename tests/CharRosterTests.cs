@@ -4,7 +4,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The character roster jobs (J15–J20): party placement, a battle slot, ticket summons, the
+/// <summary>The character roster jobs: party placement, a battle slot, ticket summons, the
 /// character shop, the free character, and character info with its story, illustration and the
 /// collection book — each with what its code refuses.</summary>
 public class CharRosterTests : ServerTest

@@ -4,7 +4,7 @@ using ScottGarland;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The character upgrade jobs (J07–J14): level up with gold, reinforce and its reset,
+/// <summary>The character upgrade jobs: level up with gold, reinforce and its reset,
 /// promotion, abilities and their reset, gear on and off — each with what its code refuses.</summary>
 public class CharUpgradeTests : ServerTest
 {

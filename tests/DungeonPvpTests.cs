@@ -4,7 +4,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Dungeon, event dungeon, PvP and ranking jobs (J30–J33), played from the start.</summary>
+/// <summary>Dungeon, event dungeon, PvP and ranking jobs, played from the start.</summary>
 public class DungeonPvpTests : ServerTest
 {
 	static GameObject Go(Component owner, string field) => Screen.Field<GameObject>(owner, field);

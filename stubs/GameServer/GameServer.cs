@@ -1,4 +1,4 @@
-// Stand-in for the game's server (shared/gaps/server.md, shared/DESIGN.md "The stand-in game server").
+// Stand-in for the game's server (shared/DESIGN.md "The stand-in game server").
 // This file: the HTTP plumbing (Kestrel on 127.0.0.1, one route per path whatever the host name),
 // the per-player state kept by the Device-ID header (in memory, and in DATA/players.json when a data
 // folder is given: loaded at the start, written after each request that changed it), the master

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the character, gear and kano endpoints (server.md E03–E16, E35–E37).
+// Stand-in for the game's server: the character, gear and kano endpoints.
 // Error codes as the client reads them: 6 invalid request, 7 not enough dia (or copies, materials),
 // 9 invalid data / no such character, 10 integrity.
 using System;
@@ -45,7 +45,7 @@ public sealed partial class GameServer
     CharRec FindChar(Player p, int id) => p.Chars.TryGetValue(id, out var c) ? c : null;
     CharRec OwnedChar(Player p, int id) { var c = FindChar(p, id); return c != null && c.Owned ? c : null; }
 
-    /// <summary>E03: dia summon (200 dia), N-ticket or S-ticket summon; star by the per-mille tables
+    /// <summary>Dia summon (200 dia), N-ticket or S-ticket summon; star by the per-mille tables
     /// (or onlyStar), then a random character of that base star.</summary>
     object CharGacha(Player p, JsonElement b)
     {
@@ -89,7 +89,7 @@ public sealed partial class GameServer
         return CharGoods(p, ch, isNew);
     }
 
-    /// <summary>E04: buys a character of today's shop offer at arPRICE_CharDia[BaseStar].</summary>
+    /// <summary>Buys a character of today's shop offer at arPRICE_CharDia[BaseStar].</summary>
     object CharBuy(Player p, JsonElement b)
     {
         int id = I(b, "dataId");
@@ -111,7 +111,7 @@ public sealed partial class GameServer
         return CharGoods(p, ch, isNew);
     }
 
-    /// <summary>E05: the free (completion) character, once per character.</summary>
+    /// <summary>The free (completion) character, once per character.</summary>
     object CharFree(Player p, JsonElement b)
     {
         int id = I(b, "dataId");
@@ -122,7 +122,7 @@ public sealed partial class GameServer
         return CharGoods(p, ch, isNew);
     }
 
-    /// <summary>E06: one more battle slot for (slot − 3) × 400 dia, up to 8.</summary>
+    /// <summary>One more battle slot for (slot − 3) × 400 dia, up to 8.</summary>
     object CharBuySlot(Player p, JsonElement b)
     {
         if (p.BattleSlot >= Const.MaxBattleSlot) return Err(9, "battle slots at maximum");
@@ -132,7 +132,7 @@ public sealed partial class GameServer
         return SlotGoods(p, p.BattleSlot);
     }
 
-    /// <summary>E07 (log): the client paid rein points for levelDelta rein steps.</summary>
+    /// <summary>Only logged: the client paid rein points for levelDelta rein steps.</summary>
     object CharReinUp(Player p, JsonElement b)
     {
         var ch = OwnedChar(p, I(b, "schId"));
@@ -144,7 +144,7 @@ public sealed partial class GameServer
         return Ack();
     }
 
-    /// <summary>E08: promotion, paid with copies (arW_DupProm[BaseStar][CurStar]); 6 at max star,
+    /// <summary>Promotion, paid with copies (arW_DupProm[BaseStar][CurStar]); 6 at max star,
     /// 7 without enough copies.</summary>
     object CharStar(Player p, JsonElement b)
     {
@@ -160,7 +160,7 @@ public sealed partial class GameServer
         return CharGoods(p, ch, false);
     }
 
-    /// <summary>E09: rein reset for 100 dia; the refund of rein points is the client's.</summary>
+    /// <summary>Rein reset for 100 dia; the refund of rein points is the client's.</summary>
     object CharResetRein(Player p, JsonElement b)
     {
         var ch = OwnedChar(p, I(b, "schId"));
@@ -173,7 +173,7 @@ public sealed partial class GameServer
         return Goods(p);
     }
 
-    /// <summary>E10 (log): ability subtype (0..3) raised from prevLevel by levelDelta.</summary>
+    /// <summary>Only logged: ability subtype (0..3) raised from prevLevel by levelDelta.</summary>
     object CharAbilUp(Player p, JsonElement b)
     {
         var ch = OwnedChar(p, I(b, "schId"));
@@ -187,7 +187,7 @@ public sealed partial class GameServer
         return Ack();
     }
 
-    /// <summary>E11: fifth ability +1 for 500 dia, up to level 5 (10 past it).</summary>
+    /// <summary>Fifth ability +1 for 500 dia, up to level 5 (10 past it).</summary>
     object CharAbil5Up(Player p, JsonElement b)
     {
         var ch = OwnedChar(p, I(b, "dataId"));
@@ -198,7 +198,7 @@ public sealed partial class GameServer
         return Goods(p);
     }
 
-    /// <summary>E12: abilities 1–4 back to 0 for 100 dia; the refund of rein points is the client's.</summary>
+    /// <summary>Abilities 1–4 back to 0 for 100 dia; the refund of rein points is the client's.</summary>
     object CharResetAbil(Player p, JsonElement b)
     {
         var ch = OwnedChar(p, I(b, "schId"));
@@ -225,7 +225,7 @@ public sealed partial class GameServer
 
     bool GearExists(int id) => tables.Gears.Count > 0 ? tables.Gears.ContainsKey(id) : id >= 0 && id < 15;
 
-    /// <summary>E13: puts a held, unequipped piece into a slot; replies the piece that was there
+    /// <summary>Puts a held, unequipped piece into a slot; replies the piece that was there
     /// (−1 none) with its new EquipCount and the new piece's EquipCount.</summary>
     object GearSet(Player p, JsonElement b)
     {
@@ -251,7 +251,7 @@ public sealed partial class GameServer
         return new { dataId = prev >= 0 ? prev : -1, dataLv = prevCount, dataLv2 = g.EquipCount };
     }
 
-    /// <summary>E14: empties a slot; replies the removed piece's new EquipCount.</summary>
+    /// <summary>Empties a slot; replies the removed piece's new EquipCount.</summary>
     object GearUnset(Player p, JsonElement b)
     {
         var ch = OwnedChar(p, I(b, "dataId"));
@@ -266,7 +266,7 @@ public sealed partial class GameServer
         return new { dataId = gear, dataLv = g.EquipCount, dataLv2 = 0 };
     }
 
-    /// <summary>E15: three free pieces of the material make one of the target.</summary>
+    /// <summary>Three free pieces of the material make one of the target.</summary>
     object GearCompose(Player p, JsonElement b)
     {
         int target = I(b, "dataId"), material = I(b, "dataLv");
@@ -280,7 +280,7 @@ public sealed partial class GameServer
         return new { dataId = t.IHave, dataLv = m.IHave, dataLv2 = 0 };
     }
 
-    /// <summary>E16: opens the boxes the body names (no more than held); the pieces the client rolled
+    /// <summary>Opens the boxes the body names (no more than held); the pieces the client rolled
     /// (one per box) are added to gear IDs 0..14. Replies the boxes left and the pieces held.</summary>
     object GearOpenEBox(Player p, JsonElement b)
     {
@@ -316,7 +316,7 @@ public sealed partial class GameServer
 
     object KanoGoods(Player p) => new { kanoData = new { arSlot = p.Kano }, goods = Goods(p) };
 
-    /// <summary>E35: opens the first locked slot for 200 dia.</summary>
+    /// <summary>Opens the first locked slot for 200 dia.</summary>
     object KanoBuySlot(Player p, JsonElement b)
     {
         int slot = Array.IndexOf(p.Kano, -2);
@@ -326,7 +326,7 @@ public sealed partial class GameServer
         return KanoGoods(p);
     }
 
-    /// <summary>E36: puts an owned 6-star character with rein step ≥ 1000 in the first open slot.</summary>
+    /// <summary>Puts an owned 6-star character with rein step ≥ 1000 in the first open slot.</summary>
     object KanoSet(Player p, JsonElement b)
     {
         int id = I(b, "dataId");
@@ -341,7 +341,7 @@ public sealed partial class GameServer
         return new { arSlot = p.Kano };
     }
 
-    /// <summary>E37: takes the character out of a slot for 200 dia; the slots stay packed.</summary>
+    /// <summary>Takes the character out of a slot for 200 dia; the slots stay packed.</summary>
     object KanoSayo(Player p, JsonElement b)
     {
         int slot = I(b, "dataId");

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: attendance, the save snapshot, dungeons and relics, mail, the
-// achievement/daily/goal rewards, auto quests, curios and the ad log (server.md E01, E02, E17–E34).
+// achievement/daily/goal rewards, auto quests, curios and the ad log.
 // Error codes as the client reads them: 6 invalid request, 7 not enough dia (or no dungeon ticket),
 // 9 invalid data / no such mail, 10 already received.
 using System;
@@ -11,7 +11,7 @@ public sealed partial class GameServer
 {
     // ---- attendance and save --------------------------------------------------------------------------
 
-    /// <summary>E01: once per server day a new attendance: the day's AttendData reward goes to the
+    /// <summary>Once per server day a new attendance: the day's AttendData reward goes to the
     /// wallet/boxes and the day counter moves on; a new character-shop offer each day.
     /// attendData.ID is the number of days already attended (the client shows day ID + 1, and
     /// reads 20 as the start of the next round).</summary>
@@ -64,7 +64,7 @@ public sealed partial class GameServer
         };
     }
 
-    /// <summary>E02: the client's periodic save. Kept as the player's save where the client is the
+    /// <summary>The client's periodic save. Kept as the player's save where the client is the
     /// owner of the value: stage best, dungeon tickets, the box counts and total, the point mirrors,
     /// the levels of owned characters (level, rein step, abilities 1–4), relic levels and auto quests.
     /// The wallet, character ownership, stars and copies stay the server's.</summary>
@@ -112,7 +112,7 @@ public sealed partial class GameServer
 
     // ---- dungeons and relics --------------------------------------------------------------------------
 
-    /// <summary>E17: enters a dungeon with one ticket. Tickets come back one per 1200 s up to 5; the
+    /// <summary>Enters a dungeon with one ticket. Tickets come back one per 1200 s up to 5; the
     /// count the client reports (its own timer runs on game time) is taken when it is higher.</summary>
     object DungeonJoin(Player p, JsonElement b)
     {
@@ -130,7 +130,7 @@ public sealed partial class GameServer
         return Ack();
     }
 
-    /// <summary>E18: a cleared dungeon (difficulty at most one past the best) gives DgDiff + 3 boxes of
+    /// <summary>A cleared dungeon (difficulty at most one past the best) gives DgDiff + 3 boxes of
     /// the type's box; the event version (no reward fields) only records the clear. Replies the boxes.</summary>
     object DungeonClear(Player p, JsonElement b)
     {
@@ -155,7 +155,7 @@ public sealed partial class GameServer
         return Equip(p);
     }
 
-    /// <summary>E19: one more relic slot for 200 dia, up to 15.</summary>
+    /// <summary>One more relic slot for 200 dia, up to 15.</summary>
     object BootyBuySlot(Player p, JsonElement b)
     {
         if (p.BootySlot >= Const.MaxBootySlot) return Err(9, "relic slots at maximum");
@@ -164,7 +164,7 @@ public sealed partial class GameServer
         return SlotGoods(p, p.BootySlot);
     }
 
-    /// <summary>E20 (log): a relic raised from prevLevel by levelDelta (paid with artifact points).</summary>
+    /// <summary>Only logged: a relic raised from prevLevel by levelDelta (paid with artifact points).</summary>
     object BootyLvUp(Player p, JsonElement b)
     {
         int id = I(b, "sboId");
@@ -176,7 +176,7 @@ public sealed partial class GameServer
         return Ack();
     }
 
-    /// <summary>E21: sells a held relic for 100 dia (the artifact refund is the client's).</summary>
+    /// <summary>Sells a held relic for 100 dia (the artifact refund is the client's).</summary>
     object BootySell(Player p, JsonElement b)
     {
         int id = I(b, "sboId");
@@ -187,14 +187,14 @@ public sealed partial class GameServer
         return Goods(p);
     }
 
-    /// <summary>E22: a new relic offer for 200 dia (the client rolls the offer).</summary>
+    /// <summary>A new relic offer for 200 dia (the client rolls the offer).</summary>
     object BootyChangeBuy(Player p, JsonElement b)
     {
         if (!p.SpendDia(Const.PRICE_BootyRefresh)) return Err(7, "not enough dia");
         return Goods(p);
     }
 
-    /// <summary>E23 (log): a relic bought with artifact points starts at level 1.</summary>
+    /// <summary>Only logged: a relic bought with artifact points starts at level 1.</summary>
     object BootyBuy(Player p, JsonElement b)
     {
         int id = I(b, "sboId");
@@ -210,10 +210,10 @@ public sealed partial class GameServer
 
     object MailGoods(Player p, Recv recv) => new { mailDatas = MailList(p), recvGoods = recv.Json(), goods = Goods(p), equipData = Equip(p) };
 
-    /// <summary>E24: the mails to receive.</summary>
+    /// <summary>The mails to receive.</summary>
     object MailReadAll(Player p, JsonElement b) => MailList(p);
 
-    /// <summary>E25: receives every mail but the character ones (16, 17).</summary>
+    /// <summary>Receives every mail but the character ones (16, 17).</summary>
     object MailRecvAll(Player p, JsonElement b)
     {
         DateTime now = Now();
@@ -232,7 +232,7 @@ public sealed partial class GameServer
         return null;
     }
 
-    /// <summary>E26: receives one mail (not a character one).</summary>
+    /// <summary>Receives one mail (not a character one).</summary>
     object MailRecv(Player p, JsonElement b)
     {
         var err = TakeMail(p, I(b, "dataId"), out var m);
@@ -244,7 +244,7 @@ public sealed partial class GameServer
         return MailGoods(p, recv);
     }
 
-    /// <summary>E27/E28: receives a character mail with the chosen character: type 16 any character of
+    /// <summary>Receives a character mail with the chosen character: type 16 any character of
     /// base star SubType1 (0 = any), type 17 one of the IDs in ItemSrc1.</summary>
     object MailRecvChar(Player p, JsonElement b, int type)
     {
@@ -264,7 +264,7 @@ public sealed partial class GameServer
 
     object EBoxGoods(Player p) => new { equipData = Equip(p), goods = Goods(p) };
 
-    /// <summary>E29: an achievement's reward at the level the client names (it must be the stored
+    /// <summary>An achievement's reward at the level the client names (it must be the stored
     /// level, which starts at 1); the level then moves on, or the achievement ends at MaxLevel.</summary>
     object RewAchieve(Player p, JsonElement b)
     {
@@ -279,7 +279,7 @@ public sealed partial class GameServer
         return EBoxGoods(p);
     }
 
-    /// <summary>E30: a daily quest's reward, once per server day.</summary>
+    /// <summary>A daily quest's reward, once per server day.</summary>
     object RewDaily(Player p, JsonElement b)
     {
         int id = I(b, "dataId");
@@ -290,7 +290,7 @@ public sealed partial class GameServer
         return EBoxGoods(p);
     }
 
-    /// <summary>E31: a goal's reward, once. The client claims a goal it has reached; the stage best of
+    /// <summary>A goal's reward, once. The client claims a goal it has reached; the stage best of
     /// the last periodic save may be minutes old, so the claim is not checked against it.</summary>
     object RewGoal(Player p, JsonElement b)
     {
@@ -302,7 +302,7 @@ public sealed partial class GameServer
         return EBoxGoods(p);
     }
 
-    /// <summary>E32: a quest on auto for 5 dia (the price the body names must be that).</summary>
+    /// <summary>A quest on auto for 5 dia (the price the body names must be that).</summary>
     object QuestAutoDia(Player p, JsonElement b)
     {
         int id = I(b, "dataId");
@@ -317,7 +317,7 @@ public sealed partial class GameServer
     /// <summary>The client's curio table (JsonCurioData.LocalCurioDatas): type and count per index.</summary>
     static readonly (int type, int count)[] Curio = { (0, 50), (1, 10), (6, 60), (9, 2) };
 
-    /// <summary>E33: a curio reward by table index: dia (type 1) to the wallet, boxes (type 9) as
+    /// <summary>A curio reward by table index: dia (type 1) to the wallet, boxes (type 9) as
     /// A-boxes; gold and time boosts are the client's.</summary>
     object CurioRewGet(Player p, JsonElement b)
     {
@@ -327,7 +327,7 @@ public sealed partial class GameServer
         return EBoxGoods(p);
     }
 
-    /// <summary>E34: logs an ad outcome.</summary>
+    /// <summary>Logs an ad outcome.</summary>
     object AdsShow(Player p, JsonElement b)
     {
         if (S(b, "vendor") == "" || S(b, "reward") == "") return Err(6, "incomplete ad log");
