@@ -496,7 +496,7 @@ public partial class CharMgr : MonoBehaviour
 			// closes the game. Other error codes are retried.
 			if (reqerror != null && reqerror.errors != null && reqerror.errors.code != 0) {
 				switch (reqerror.errors.code) {
-				case (int)AUAU.NOUSERID:
+				case (int)UserErrorCode.NOUSERID:
 					SignOut();
 					gameUIMgr.OpenPopup1Button(LocalizationText.GetText("error_multicon"), -1, LocalizationText.GetText("all_ok"), gameUIMgr.GameFinish);
 					yield break;
@@ -611,7 +611,7 @@ public partial class CharMgr : MonoBehaviour
 			} catch {}
 			if (reqerror != null && reqerror.errors != null && reqerror.errors.code != 0) {
 				switch (reqerror.errors.code) {
-				case (int)AUAU.NOUSERID:
+				case (int)UserErrorCode.NOUSERID:
 					SignOut();
 					gameUIMgr.OpenPopup1Button(LocalizationText.GetText("error_multicon"), -1, LocalizationText.GetText("all_ok"), gameUIMgr.GameFinish);
 					CoverMgr.CoverRelease();

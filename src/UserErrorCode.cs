@@ -1,7 +1,7 @@
 /// <summary>
 /// Server error code: the token belongs to another user or login (handled as code 4 everywhere).
 /// </summary>
-public enum AUAU
+public enum UserErrorCode
 {
 	NOUSERID = 4,
 }
