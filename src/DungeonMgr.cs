@@ -324,11 +324,6 @@ public class DungeonMgr : MonoBehaviour
                         {
                             DataMgr.playData.DgJoin = DataMgr.Instance.DGMaxJoin;
                         }
-
-                        if (ltDgJoinTime.LeftTime < 1)
-                        {
-                            ltDgJoinTime.LeftTime = DataMgr.constData.DG_TimeJoin;
-                        }
                     }
                 }
 

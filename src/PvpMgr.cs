@@ -152,10 +152,6 @@ public class PvpMgr : MonoBehaviour
                     {
                         DataMgr.playData.PvpJoin = DataMgr.Instance.PVPMaxJoin;
                     }
-                    if(ltPvpJoinTime.LeftTime < 1)
-                    {
-                        ltPvpJoinTime.LeftTime = 600;
-                    }
                 }
 
                 if(ltPvpJoinTime.LeftTime <= 0)
