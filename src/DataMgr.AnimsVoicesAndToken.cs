@@ -195,7 +195,7 @@ public partial class DataMgr : MonoBehaviour
         }
 
         bUnloadCharLarge = true;
-        if (assetRefCharLargeDic.ContainsKey(strname) && assetRefCharLargeDic[strname].iRef == 0) {
+        if (assetRefCharLargeDic != null && assetRefCharLargeDic.ContainsKey(strname) && assetRefCharLargeDic[strname].iRef == 0) {
             if (assetRefCharLargeDic[strname].assetBundle != null) {
                 assetRefCharLargeDic[strname].assetBundle.Unload(true);
             }
@@ -361,26 +361,9 @@ public partial class DataMgr : MonoBehaviour
             }
         }
 
-        // The lookup dictionaries are cleared right away so that no new caller receives an asset
-        // whose bundle is about to be unloaded.
+        // The coroutine drops the lookup entries with the bundle, and only for a name that is still
+        // at 0 then, so a load before it runs keeps the pending bundle and its assets.
         if (removelist != null) {
-            for (int i = 0; i < removelist.Count; i++) {
-                if (string.IsNullOrEmpty(removelist[i])) {
-                    continue;
-                }
-
-                if (acCharDic.ContainsKey(removelist[i])) {
-                    acCharDic.Remove(removelist[i]);
-                }
-
-                if (ctrCharDic.ContainsKey(removelist[i])) {
-                    ctrCharDic.Remove(removelist[i]);
-                }
-
-                if (skCharDic.ContainsKey(removelist[i])) {
-                    skCharDic.Remove(removelist[i]);
-                }
-            }
             StartCoroutine(UnloadUnusedAssetCharAnim(removelist));
         }
     }
@@ -398,9 +381,9 @@ public partial class DataMgr : MonoBehaviour
                 continue;
             }
 
-            // ContainsKey is checked again because a force unload or a reload may have changed the
-            // dictionary while this coroutine was waiting.
-            if (assetRefCharDic.ContainsKey(removelist[i])) {
+            // The dictionary and the count are checked again because a force unload or a reload may
+            // have changed them while this coroutine was waiting.
+            if (assetRefCharDic != null && assetRefCharDic.ContainsKey(removelist[i]) && assetRefCharDic[removelist[i]].iRef == 0) {
                 if (assetRefCharDic[removelist[i]].assetBundle != null) {
                     // Unload(true) also destroys the objects already loaded from the bundle,
                     // including the SkeletonDataAsset, the controller and the clip handed out
@@ -408,6 +391,9 @@ public partial class DataMgr : MonoBehaviour
                     assetRefCharDic[removelist[i]].assetBundle.Unload(true);
                 }
                 assetRefCharDic.Remove(removelist[i]);
+                acCharDic.Remove(removelist[i]);
+                ctrCharDic.Remove(removelist[i]);
+                skCharDic.Remove(removelist[i]);
             }
         }
         bUnloadChar = false;
@@ -562,23 +548,6 @@ public partial class DataMgr : MonoBehaviour
         }
 
         if (removelist != null) {
-            for (int i = 0; i < removelist.Count; i++) {
-                if (string.IsNullOrEmpty(removelist[i])) {
-                    continue;
-                }
-
-                if (acEnemyDic.ContainsKey(removelist[i])) {
-                    acEnemyDic.Remove(removelist[i]);
-                }
-
-                if (ctrEnemyDic.ContainsKey(removelist[i])) {
-                    ctrEnemyDic.Remove(removelist[i]);
-                }
-
-                if (skEnemyDic.ContainsKey(removelist[i])) {
-                    skEnemyDic.Remove(removelist[i]);
-                }
-            }
             StartCoroutine(UnloadUnusedAssetEnemyAnim(removelist));
         }
     }
@@ -599,11 +568,14 @@ public partial class DataMgr : MonoBehaviour
                 continue;
             }
 
-            if (assetRefEnemyDic.ContainsKey(removelist[i])) {
+            if (assetRefEnemyDic != null && assetRefEnemyDic.ContainsKey(removelist[i]) && assetRefEnemyDic[removelist[i]].iRef == 0) {
                 if (assetRefEnemyDic[removelist[i]].assetBundle != null) {
                     assetRefEnemyDic[removelist[i]].assetBundle.Unload(true);
                 }
                 assetRefEnemyDic.Remove(removelist[i]);
+                acEnemyDic.Remove(removelist[i]);
+                ctrEnemyDic.Remove(removelist[i]);
+                skEnemyDic.Remove(removelist[i]);
             }
         }
         bUnloadEnemy = false;
@@ -861,7 +833,7 @@ public partial class DataMgr : MonoBehaviour
                         continue;
                     }
 
-                    if (assetRefVoiceDic.ContainsKey(removelist[i])) {
+                    if (assetRefVoiceDic.ContainsKey(removelist[i]) && assetRefVoiceDic[removelist[i]].iRef == 0) {
                         if (assetRefVoiceDic[removelist[i]].assetBundle != null) {
                             assetRefVoiceDic[removelist[i]].assetBundle.Unload(true);
                         }
@@ -939,8 +911,8 @@ public partial class DataMgr : MonoBehaviour
         return ilaBGMDic[strname];
     }
     /// <summary>
-    /// Uses the same two-check grace period. The IntroloopAudio entry is removed at once, and the
-    /// bundle is unloaded a frame or more later.
+    /// Uses the same two-check grace period. The bundle and its IntroloopAudio entry go a frame or
+    /// more later, if the name is still unused then.
     /// </summary>
     public void CheckAssetBGM()
     {
@@ -975,15 +947,6 @@ public partial class DataMgr : MonoBehaviour
         }
 
         if (removelist != null) {
-            for (int i = 0; i < removelist.Count; i++) {
-                if (string.IsNullOrEmpty(removelist[i])) {
-                    continue;
-                }
-
-                if (ilaBGMDic.ContainsKey(removelist[i])) {
-                    ilaBGMDic.Remove(removelist[i]);
-                }
-            }
             StartCoroutine(UnloadUnusedAssetBGM(removelist));
         }
     }
@@ -1007,11 +970,12 @@ public partial class DataMgr : MonoBehaviour
                         continue;
                     }
 
-                    if (assetRefBGMDic.ContainsKey(removelist[i])) {
+                    if (assetRefBGMDic.ContainsKey(removelist[i]) && assetRefBGMDic[removelist[i]].iRef == 0) {
                         if (assetRefBGMDic[removelist[i]].assetBundle != null) {
                             assetRefBGMDic[removelist[i]].assetBundle.Unload(true);
                         }
                         assetRefBGMDic.Remove(removelist[i]);
+                        ilaBGMDic.Remove(removelist[i]);
                     }
                 }
             }
