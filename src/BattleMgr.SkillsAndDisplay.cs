@@ -601,7 +601,7 @@ public partial class BattleMgr : MonoBehaviour
 
 	/// <summary>
 	/// Shows a gold drop pop-up from the pool and credits gold through the effect's return value;
-	/// an offset of -0.32 is passed to ShowEfc.
+	/// an offset of -0.32 is passed to ShowEfc. With every pop-up busy the gold is credited at once.
 	/// </summary>
 	public void ShowDropGold(Vector3 v3pos, BigInteger bigold, int itype)
 	{
@@ -613,9 +613,10 @@ public partial class BattleMgr : MonoBehaviour
 				// The gold is added with the value ShowEfc returns, so it is linked to this pop-up
 				// effect.
 				gameMgr.AddGoldByEfc(bigold, arDropGold[i].ShowEfc(v3pos, -0.32f, itype));
-				break;
+				return;
 			}
 		}
+		gameMgr.AddGold(bigold);
 	}
 	
 	/// <summary>

@@ -23,6 +23,11 @@ public class BattleTests : GameTest
 		long stage = DataMgr.playData.Stage;
 		Assert.True(DataMgr.playData.GameGold > gold, "no kill gold credited");
 		Assert.Equal(DataMgr.playData.GameGold.ToStringFormat(), Screen.Text(scene.Get<GameUIMgr>(), "lblGold"));
+		gold = DataMgr.playData.GameGold;
+		for (int i = 0; i < 21; i++)	// more drops at once than the pool has gold pop-ups
+			scene.Get<BattleMgr>().ShowDropGold(Vector3.zero, new BigInteger(1000000), 0);
+		SceneBuilder.Wait(3f);
+		Assert.True(DataMgr.playData.GameGold - gold >= new BigInteger(21000000), "a drop with no free pop-up was lost");
 
 		EngineLoop.ApplicationPause(true);	// going to the background saves the local store
 		Assert.Equal(stage, scene.Get<ConnectDBMgr>().GetPlayData().Stage);
