@@ -395,7 +395,8 @@ public class UseTimeMgr : MonoBehaviour
                 // Each boost also mirrors its remaining seconds to its own PlayerPrefs key. These
                 // are flushed by the Save call at the end.
                 PlayerPrefs.SetFloat("boostaccel2", (float)boostLeftTimeList[0].LeftTime);
-                GTimeMgr.Instance.AlterShopAdd(0.5f);
+                // x2 under a running x3 keeps x3's rate.
+                GTimeMgr.Instance.AlterShopAdd(boostLeftTimeList[1].LeftTime > 0 ? 0.9f : 0.5f);
 
                 // While x5 runs, the shared icon keeps showing x5, so x2 and x3 only update their
                 // stored time.

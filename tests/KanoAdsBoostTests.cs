@@ -161,7 +161,7 @@ public class KanoAdsBoostTests : ServerTest
 		scene.Tap("MailMgr.GetMailItemAll");				// the welcome mail's 300 diamonds
 		Assert.True(Play.Until(() => DataMgr.playData.GameDia.ToString() == "850", 5f));
 		float scale = Time.timeScale;
-		foreach (int row in new[] { 14, 15, 16, 17, 18 })	// speed x2, x3, attack, stage, rebirth points
+		foreach (int row in new[] { 15, 14, 16, 17, 18 })	// speed x3, x2, attack, stage, rebirth points
 		{
 			scene.Tap("ShopItem[" + row + "].BtnBuyShopPressed");
 			scene.Tap("GameUIMgr.BtnUseDiaYesPressed");
@@ -169,6 +169,7 @@ public class KanoAdsBoostTests : ServerTest
 		}
 		Assert.Equal("50", DataMgr.playData.GameDia.ToString());
 		Assert.Equal("x3", Screen.Text(boost, "lblBtime"));
+		Assert.Equal(90, GTimeMgr.Instance.GetAddShopAll());	// x2 bought under x3 keeps x3's rate
 		Assert.True(Time.timeScale > scale);
 		Assert.True(AAtkMgr.Instance.GetBoost() && SRateMgr.Instance.GetBoost() && ReinPointMgr.Instance.GetBoost());
 		var icons = Screen.Field<GameObject[]>(boost, "arGoBoostIcon");
