@@ -722,7 +722,7 @@ public class DungeonMgr : MonoBehaviour
         lblDgPlayName.text = LocalizationText.GetText(Global.arStr_DgName[iDgTypeIndex]);
         lblDgPlayDiff.text = string.Format(LocalizationText.GetText("all_diff"), iDgDiff + 1);
         lblDgPlayRewArtf.text = Singleton<StringMgr>.Instance.CombineAllString(new string[] { "+", DataMgr.Instance.GetDgRewArtf(iDgDiff).ToStringFormat() });
-        sprDgPlayRewEBox.spriteName = LocalizationText.GetText(Global.arStrEBoxName[Global.arI_DgRewEBox[iDgTypeIndex]]);
+        sprDgPlayRewEBox.spriteName = Global.arStrEBox[Global.arI_DgRewEBox[iDgTypeIndex]];
         lblDgPlayRewEBox.text = Singleton<StringMgr>.Instance.CombineAll(new object[]
             {
                 LocalizationText.GetText(Global.arStrEBoxName[Global.arI_DgRewEBox[iDgTypeIndex]]),
@@ -1015,7 +1015,7 @@ public class DungeonMgr : MonoBehaviour
         lblDgPlayName.text = LocalizationText.GetText(Global.arStr_DgName[iDgTypeIndex]);
         lblDgPlayDiff.text = string.Format(LocalizationText.GetText("all_diff"), iDgDiff + 1);
         lblDgPlayRewArtf.text = Singleton<StringMgr>.Instance.CombineAllString(new string[] { "+", DataMgr.Instance.GetDgRewArtf(iDgDiff).ToStringFormat() });
-        sprDgPlayRewEBox.spriteName = LocalizationText.GetText(Global.arStrEBoxName[Global.arI_DgRewEBox[iDgTypeIndex]]);
+        sprDgPlayRewEBox.spriteName = Global.arStrEBox[Global.arI_DgRewEBox[iDgTypeIndex]];
         lblDgPlayRewEBox.text = Singleton<StringMgr>.Instance.CombineAll(new object[]
             {
                 LocalizationText.GetText(Global.arStrEBoxName[Global.arI_DgRewEBox[iDgTypeIndex]]),

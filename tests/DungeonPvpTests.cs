@@ -33,6 +33,7 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("DgDiffItem[0].BtnStartPressed");
 		Assert.True(Play.Until(() => Go(ui, "goPanelDgPlay").activeSelf, 10f), "no dungeon play panel");
 		Assert.Equal("4/5", Screen.Text(dg, "lblJoinCnt"));
+		Assert.Equal("ebox_weapon", Screen.Field<UISprite>(dg, "sprDgPlayRewEBox").spriteName);	// the reward box's sprite, not its name
 		// Level 0 (SubType 0) is immune to physical: its enemies wear that ward.
 		var enemies = Screen.Field<CharFSM[]>(scene.Get<BattleMgr>(), "arEnemyChar");
 		Assert.True(Play.Until(() => enemies.Any(e => e.gameObject.activeSelf && Go(Screen.Field<SkillController>(e, "skillImPhysic"), "goSkill").activeSelf), 10f), "no physical ward");
@@ -69,6 +70,8 @@ public class DungeonPvpTests : ServerTest
 		scene.Tap("DungeonMgr.BtnEvJoinPressed");
 		Assert.True(Go(ui, "goPopupDgDiff").activeSelf);
 		scene.Tap("DungeonMgr.BtnDgDiffPressed", 0);
+		Assert.True(Play.Until(() => Go(ui, "goPanelDgPlay").activeSelf, 10f), "no dungeon play panel");
+		Assert.Equal(Screen.Field<UISprite>(dg, "sprDgResultEBox").spriteName, Screen.Field<UISprite>(dg, "sprDgPlayRewEBox").spriteName);
 		Assert.True(Play.Until(() => DataMgr.playData.DgWinCount == 1, 60f), "no clear");
 		scene.Tap("DungeonMgr.BtnEvDgFinishPressed");
 		Assert.Equal(LocalizationText.GetText("msg_battleexit"), Screen.Text(ui, "lblPopup2Msg"));
