@@ -1648,18 +1648,17 @@ public class ConnectDBMgr : MonoBehaviour {
     /// <summary>
     /// When icount is larger than the stored count, new zero-time rows are appended and saved. IDs
     /// continue after the table's highest ID and NUM continues after the highest NUM for this type.
-    /// With no rows of this type both start at 0.
+    /// With no rows of this type NUM starts at 0.
     /// </summary>
     public List<LeftTimeData> GetLeftTimeData(int itype, int icount = -1) {
         string sql = "SELECT ID, TYPE, NUM, LeftTime FROM LeftTimeData WHERE TYPE = ? ORDER BY NUM ASC";
         List<LeftTimeData> listData = dbMgr.Query<LeftTimeData>(sql, itype);
 
         if(icount > 0 && icount > listData.Count) {
-            int iid = 0;
+            // MAX is aliased to a column name so the result maps onto LeftTimeData.
+            int iid = dbMgr.Query<LeftTimeData>("SELECT MAX(ID) AS ID FROM LeftTimeData")[0].ID + 1;
             int inum = 0;
             if(listData.Count > 0) {
-                // MAX is aliased to a column name so the result maps onto LeftTimeData.
-                iid = dbMgr.Query<LeftTimeData>("SELECT MAX(ID) AS ID FROM LeftTimeData")[0].ID + 1;
                 inum = dbMgr.Query<LeftTimeData>("SELECT MAX(NUM) AS NUM FROM LeftTimeData WHERE TYPE = ?", itype)[0].NUM + 1;
             }
             List<LeftTimeData> listget = new List<LeftTimeData>();
