@@ -985,11 +985,10 @@ public class SkillController : MonoBehaviour {
 		switch(skillRangeType){
 		case Global.eSkillRangeType.Range:
 		case Global.eSkillRangeType.Line:
-			// When out of range, this falls back to SetDamage, meaning the main damage, not sub
-			// damage.
+			// When out of range, the sub damage falls back to the default skill range.
 			if(colindex >= arColBoundary.Length){
 				//default skill range
-				SetDamage();
+				SetSubDamagePoint();
 			}
 			else if(arColBoundary[colindex] != null){
 				battleMgr.SetTargetDamageInside(iTeam, iIndex, iCtype, iCrtRate, fDefIgn, biSubDam, biSubDamSyn, biSubDamCrt, biSubDamCrtSyn,
@@ -1009,7 +1008,7 @@ public class SkillController : MonoBehaviour {
 		case Global.eSkillRangeType.Line:
 			if(colindex >= arColBoundary.Length){
 				//default skill range
-				SetDamage();
+				SetSubDamageRate();
 			}
 			else if(arColBoundary[colindex] != null){
 				battleMgr.SetTargetDamageInsideHpRate(iTeam, iIndex, iCtype, fSubDam, arColBoundary[colindex].bounds);
@@ -1043,7 +1042,7 @@ public class SkillController : MonoBehaviour {
 		case Global.eSkillRangeType.Line:
 			if(colindex >= arColBoundary.Length){
 				//default skill range
-				SetDamage();
+				SetSubDamagePointBtwHp();
 			}
 			else if(arColBoundary[colindex] != null){
 				battleMgr.SetTargetDamageInside(iTeam, iIndex, iCtype, iCrtRate, fDefIgn, biSubDam, biSubDamSyn, biSubDamCrt, biSubDamCrtSyn,
@@ -1063,7 +1062,7 @@ public class SkillController : MonoBehaviour {
 		case Global.eSkillRangeType.Line:
 			if(colindex >= arColBoundary.Length){
 				//default skill range
-				SetDamage();
+				SetSubDamageRateBtwHp();
 			}
 			else if(arColBoundary[colindex] != null){
 				battleMgr.SetTargetDamageInsideHpRate(iTeam, iIndex, iCtype, fSubDam, arColBoundary[colindex].bounds, fSubDamBtwHpFrom, fSubDamBtwHpTo);
