@@ -798,9 +798,7 @@ public partial class BattleMgr : MonoBehaviour
 
 	public void UseSkillHeadShot(int iteam, int ifrom, int ictype, int icrtrate, float fcrtpow, float fdefign, BigInteger biatk, int iskilllevel, Vector3 v3pos, int itarget)
 	{
-		// The skill table row is picked by the constant I_LBL_CREATE rather than by a literal
-		// index.
-		float fpercent = DataMgr.Instance.skillDataList[I_LBL_CREATE].BaseValueF[0] + iskilllevel*DataMgr.Instance.skillDataList[I_LBL_CREATE].IncValueF[0];
+		float fpercent = DataMgr.Instance.skillDataList[Global.SKILLNAME_HEADSHOT].BaseValueF[0] + iskilllevel*DataMgr.Instance.skillDataList[Global.SKILLNAME_HEADSHOT].IncValueF[0];
 		BigInteger bidam = BigInteger.MultiplyFloat(biatk, fpercent);
 
 		for(int i=0; i<skillHeadShot.Length; ++i)
